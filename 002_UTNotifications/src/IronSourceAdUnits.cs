@@ -1,0 +1,13 @@
+using UnityEngine;
+
+/// <summary>
+/// Each property returns a fixed lowercase string naming one advertising format.
+/// </summary>
+public static class IronSourceAdUnits
+{
+    public static string REWARDED_VIDEO { get { return "rewardedvideo"; } }
+    public static string INTERSTITIAL { get { return "interstitial"; } }
+    public static string OFFERWALL { get { return "offerwall"; } }
+    public static string BANNER { get { return "banner"; } }
+
+}
