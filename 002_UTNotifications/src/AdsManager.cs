@@ -396,7 +396,7 @@ public partial class AdsManager : MonoBehaviour
                     }
                     else if (source != null)
                     {
-                        SongList.instance.OpenSongAndPlay(source);
+                        SongList.instance.OpenSongAndPlay(source, 0);
                     }
                     else if (UIController.ui != null)
                     {

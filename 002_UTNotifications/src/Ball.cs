@@ -246,7 +246,7 @@ public class Ball : MonoBehaviour
     void Update()
     {
         // The ball moves only at normal time scale, so pause (timeScale 0) freezes it.
-        if (GameController.controller.game != GameStatus.OFF && Mathf.Approximately(Time.timeScale, 1))
+        if (GameController.controller.game != GameStatus.DIE && Mathf.Approximately(Time.timeScale, 1))
         {
             playerPosition = transCache.position;
             playerPosition.z += forwardSpeed * Time.deltaTime;

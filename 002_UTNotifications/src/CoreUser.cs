@@ -122,7 +122,7 @@ public class CoreUser : MonoBehaviour
         // Polls every 0.2 s while the Firebase dependencies are available but auth has not been
         // created yet. If the dependencies are unavailable, it proceeds at once, and
         // AuthStateChanged's null checks stop it.
-        while (FirebaseSDK.firebaseStatus == DependencyStatus.Available && FirebaseSDK.instance.auth == null)
+        while (FirebaseSDK.firebaseStatus == FirebaseSDK.FirebaseStatus.READY && FirebaseSDK.instance.auth == null)
         {
             yield return new WaitForSeconds(0.2f);
         }

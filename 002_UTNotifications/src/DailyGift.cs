@@ -182,7 +182,7 @@ public class DailyGift : PopupUI
                     GameObject gameObject = HomeManager.instance.ballList.ballContainer.transform.GetChild(ballActiveID).transform.GetChild(0).gameObject;
                     GameObject gameObject2 = Instantiate(ballPreview);
                     gameObject2.transform.SetParent(days[activedDay].transform, worldPositionStays: false);
-                    CoreData.SetOpenBall(ballActiveID, -1, isInUse: true);
+                    CoreData.SetOpenBall(ballActiveID, -1, achievement: true);
                     gameObject2.GetComponent<Image>().sprite = gameObject.GetComponent<Image>().sprite;
                     gameObject2.transform.GetChild(0).GetComponent<ParticleSystem>().Play();
                     days[activedDay].transform.Find("Item/Ball").gameObject.SetActive(value: false);
@@ -196,7 +196,7 @@ public class DailyGift : PopupUI
                 {
                     GameObject gameObject3 = Instantiate(songPreview);
                     gameObject3.transform.SetParent(days[activedDay].transform, worldPositionStays: false);
-                    CoreData.instance.SetOpenSong(songActive.path, -1, isInUse: true);
+                    CoreData.instance.SetOpenSong(songActive.path, -1, achievement: true);
                     gameObject3.transform.Find("Text").GetComponent<Text>().text = songActive.name;
                     gameObject3.transform.GetChild(0).GetComponent<ParticleSystem>().Play();
                     days[activedDay].transform.Find("Item/Song").gameObject.SetActive(value: false);

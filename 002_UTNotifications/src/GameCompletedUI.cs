@@ -257,7 +257,7 @@ public class GameCompletedUI : MonoBehaviour
             if (BoardManager.instance == null)
             {
                 GameObject boardObj = Util.ShowPopUp("LeaderBoard");
-                boardObj.GetComponent<BoardManager>().SetupBoard(path.SongToBoardId(), CoreData.GetBestScore(path));
+                boardObj.GetComponent<BoardManager>().SetupBoard(Util.SongToBoardId(path), CoreData.GetBestScore(path));
             }
         }
     }

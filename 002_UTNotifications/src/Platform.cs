@@ -416,8 +416,8 @@ public class Platform : MonoBehaviour {
 			if (RemoteCfg.GetBool (RemoteCfg.Key.Enable_NeonTiles)) {
 				// Scale z and the container offset grow with distance ahead of the camera: 10
 				// units ahead gives 0 and 55 ahead gives 1. Lerp clamps outside that range.
-				transform.localScale = transform.localScale.SetPositionZ(Mathf.Lerp(1f, 2f, (transform.position.z - 10 - Camera.main.transform.position.z) / 45f));
-				container.localPosition = container.localPosition.SetPositionZ(Mathf.Lerp(0f, 5f, ( tempPos.z - 10 - Camera.main.transform.position.z) / 45f));			
+				transform.localScale = Util.SetPositionZ(transform.localScale, Mathf.Lerp(1f, 2f, (transform.position.z - 10 - Camera.main.transform.position.z) / 45f));
+				container.localPosition = Util.SetPositionZ(container.localPosition, Mathf.Lerp(0f, 5f, ( tempPos.z - 10 - Camera.main.transform.position.z) / 45f));			
 			}
             
             transform.position = tempPos;
@@ -429,7 +429,7 @@ public class Platform : MonoBehaviour {
 	}
 
 	public void FlyEffect() {
-        if (GameController.controller.game == default(GameController.GAME))
+        if (GameController.controller.game == GameStatus.DIE)
         {
             return;
         }
@@ -471,7 +471,7 @@ public class Platform : MonoBehaviour {
             }
 			yield return null;
 		}
-        transform.position = transform.position.SetPositionY(0f);
+        transform.position = Util.SetPositionY(transform.position, 0f);
         gameObject.SetActive (false);
 	}
 
@@ -538,14 +538,14 @@ public class Platform : MonoBehaviour {
             {
 				GameItems.instance.burnedEffect.gameObject.SetActive (false);
 				GameItems.instance.brustEffect.gameObject.SetActive(true);
-				GameItems.instance.brustEffect.transform.position = Ball.b.transCache.position.SetPositionY(GameItems.instance.brustEffect.transform.position.y); 
+				GameItems.instance.brustEffect.transform.position = Util.SetPositionY(Ball.b.transCache.position, GameItems.instance.brustEffect.transform.position.y); 
 				GameItems.instance.brustEffect.Play ();
             }
             else
             {
 				GameItems.instance.burnedEffect.gameObject.SetActive (true);
 				GameItems.instance.brustEffect.gameObject.SetActive(false);
-				GameItems.instance.burnedEffect.transform.position = Ball.b.transCache.position.SetPositionY(GameItems.instance.burnedEffect.transform.position.y); 
+				GameItems.instance.burnedEffect.transform.position = Util.SetPositionY(Ball.b.transCache.position, GameItems.instance.burnedEffect.transform.position.y); 
 				GameItems.instance.burnedEffect.Play ();
 			}
 

@@ -1,0 +1,25 @@
+using System;
+using UnityEngine;
+
+public partial class GameController
+{
+    /// <summary>
+    /// A tap in OffGame starts the round, or resumes it after a revive.
+    /// </summary>
+    public void GameStart()
+    {
+        game = GameStatus.LIVE;
+        playTime = DateTime.Now;
+        AnalyticHelper.instance.SetCurrentLocation(LOCATION_NAME.PLAY_GAME, false);
+        Ball.b.RunBall();
+        callEvent(delegate (GameSubscriber s)
+        {
+            s.gameStart();
+        });
+        if (replayCount == 0)
+        {
+            PlayerPrefs.SetInt("PlayCount", PlayerPrefs.GetInt("PlayCount", 0) + 1);
+            AnalyticHelper.Song(SONG_STATUS.song_start, Spawner.s.song, 0, 0, SONG_PLAY_COST.Free);
+        }
+    }
+}

@@ -1,0 +1,126 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+    /// <summary>
+    /// The home screen: top bar, song list with its row templates and upload buttons, ball list,
+    /// background music and the tips screen. Home2 (the Noel event) has the same layout.
+    /// </summary>
+    public static class HomeScene
+    {
+        public static void Build()
+        {
+            GameObject canvas = Make.Ui("HomeCanvas");
+            canvas.Add<Canvas>();
+            HomeManager home = canvas.Add<HomeManager>();
+
+            BuildTopBar(canvas);
+            SongList songs = BuildSongList(canvas);
+            home.home = songs.gameObject;
+
+            GameObject balls = Make.Ui("BallList", canvas, false);
+            BallList ballList = balls.Add<BallList>();
+            ballList.videoBallIds = new[] { 3, 6, 9 };
+            ballList.ballContainer = Make.Ui("Container", balls);
+            for (int i = 0; i < InitScene.BallCount; i++)
+            {
+                GameObject ball = Make.Button("Ball" + i, ballList.ballContainer, ballList, "Ball_Click", i).gameObject;
+                Make.Image("Picture", ball).sprite = new Sprite();
+            }
+            home.ballList = ballList;
+
+            home.videoDiamondButton = Make.Button("VideoDiamondButton", canvas, null, null).gameObject;
+            GameObject music = Make.Go("GroundMusic", canvas.transform);
+            home.groundMusic = music.Add<GroundMusic>();
+            home.groundMusic.audioSource = music.Add<AudioSource>();
+
+            GameObject tipsObject = Make.Ui("Tips", canvas, false);
+            Tips tips = tipsObject.Add<Tips>();
+            GameObject window = Make.Ui("Window", tipsObject);
+            tips.title1 = Make.Text("Title1", window, "Hold and drag to steer the ball").gameObject;
+            tips.title2 = Make.Text("Title2", window, "Downloading the song...").gameObject;
+            tips.closeBtn = Make.Button("Close", window, tips, "Close").gameObject;
+            home.tips = tips;
+        }
+
+        static void BuildTopBar(GameObject canvas)
+        {
+            GameObject bar = Make.Ui("TopBar", canvas);
+            TopBar top = bar.Add<TopBar>();
+            top.diamondContainer = Make.Ui("Diamonds", bar);
+            top.diamiondText = Make.Text("Text", top.diamondContainer, "0");
+            top.diamondPlusText = Make.Text("Plus", top.diamondContainer, "", false);
+            top.diamondPlusAnim = top.diamondPlusText.gameObject.Add<Animation>();
+            GameObject score = Make.Ui("Score", bar, false);
+            top.scoreTextWhite = Make.Text("White", score, "0");
+            top.scoreTextBlack = Make.Text("Black", score, "0");
+            top.scorePlusAnim = score.Add<Animation>();
+            top.highScoreAnim = Make.Ui("HighScore", bar).Add<Animation>();
+            Make.Button("Shop", bar, top, "ShowShop");
+            Make.Button("FreeVideo", bar, top, "ShowFreeVideo");
+            Make.Button("LeaderBoard", bar, top, "ShowLeaderBoard");
+        }
+
+        static SongList BuildSongList(GameObject canvas)
+        {
+            GameObject root = Make.Ui("SongList", canvas);
+            SongList list = root.Add<SongList>();
+            GameObject scroll = Make.Ui("ScrollView", root);
+            scroll.Add<ScrollRect>();
+            GameObject content = Make.Ui("Content", scroll);
+            list.container = content.GetComponent<RectTransform>();
+            list.stBgs = new[] { new Sprite(), new Sprite() };
+
+            list.stAlbumItem = Row("AlbumRow", content, SONGTYPE.PAY, "ShopPayPackage");
+            list.stAlbumItem.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -60);
+            list.openedItem = Row("OpenedRow", content, SONGTYPE.OPEN, "ItemClick");
+            list.openedItem.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -60);
+            list.lockedItem = Row("LockedRow", content, SONGTYPE.LOCK, "ItemClick");
+            list.videoItem = Row("VideoRow", content, SONGTYPE.VIDEO, "ItemClick");
+            list.pushItem = Row("PushRow", content, SONGTYPE.PUSH, "ItemClick");
+            list.payItem = Row("PayRow", content, SONGTYPE.PAY, "ShopPaySingle");
+            list.localItem = Row("LocalRow", content, SONGTYPE.OPEN, "ItemClick");
+            Make.Button("Details", list.localItem, list.localItem.GetComponent<SongItem>(), "ShowDetails_Click");
+
+            Make.Button("Button1", content, list, "UploadButton_Click", 1, false);
+            Make.Button("Button2", content, list, "UploadButton_Click", 2, false);
+            GameObject button3 = Make.Button("Button3", content, list, "UploadButton_Click", 3, false).gameObject;
+            Make.Text("Text", Make.Ui("Icon", button3));
+
+            list.upButton = Make.Button("UpButton", root, list, "ScrollToTop", null, false).gameObject;
+            return list;
+        }
+
+        /// <summary>
+        /// A row template, inactive in the list content; SongList places copies of it.
+        /// </summary>
+        static GameObject Row(string name, GameObject content, SONGTYPE type, string click)
+        {
+            GameObject row = Make.Ui(name, content, false);
+            row.Add<Image>();
+            SongItem item = row.Add<SongItem>();
+            item.type = type;
+            item.nameText = Make.Text("Name", row);
+            item.bestScoreText = Make.Text("BestScore", row, "--");
+            item.priceText = Make.Text("Price", row);
+            item.rankPanel = Make.Button("Rank", row, item, "ShowBoard").gameObject;
+            Make.Text("Text", item.rankPanel, "--");
+            item.star1 = Make.Image("Star1", row, false).gameObject;
+            item.star2 = Make.Image("Star2", row, false).gameObject;
+            item.star3 = Make.Image("Star3", row, false).gameObject;
+            GameObject disk = Make.Ui("Disk", row);
+            item.diskAnim = Make.Ui("Anim", disk).Add<Animation>();
+            Make.Button("Play", disk, item, "ItemPlaySong");
+            Make.Button("Pause", disk, item, "ItemPlaySong", null, false);
+            Make.Ui("Loading", disk, false);
+            Make.Button("Button", row, item, click);
+            if (type == SONGTYPE.PUSH)
+            {
+                Make.Button("TryButton", row, item, "ItemClick", null, false);
+                Make.Button("VideoButton", row, item, "ItemClick", null, false);
+            }
+            return row;
+        }
+    }
+}

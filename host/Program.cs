@@ -1,0 +1,135 @@
+using System;
+using System.Globalization;
+using System.IO;
+using UnityEngine;
+
+namespace Host
+{
+    /// <summary>
+    /// The start: runs the game from its Init scene at 60 frames a second, prints what the screens
+    /// show, and takes typed lines as a player's touches.
+    /// </summary>
+    public static class Program
+    {
+        const string Usage = @"dotnet run --project host [-- options]
+  --data DIR            save folder (default: ./save)
+  --seconds N           seconds to run after the last command (default 10)
+  --song PATH           make PATH the current song (e.g. TrapHipHop.mp3)
+  --autoplay            let the game play itself (the dev autoplay switch)
+  --remote-config FILE  remote config values (JSON), as GAME_REMOTE_CONFIG
+  --seed N              random seed (default 1)
+Typed lines, one a line: tap [X] | hold [X] | drag X | release | click NAME | wait SECONDS
+                         | buttons | screen | quit";
+
+        public static int Main(string[] args)
+        {
+            string data = Path.GetFullPath("save");
+            float seconds = 10f;
+            int seed = 1;
+            string song = null;
+            bool autoplay = false;
+            for (int i = 0; i < args.Length; i++)
+            {
+                switch (args[i])
+                {
+                    case "--data": data = Path.GetFullPath(args[++i]); break;
+                    case "--seconds": seconds = float.Parse(args[++i], CultureInfo.InvariantCulture); break;
+                    case "--seed": seed = int.Parse(args[++i]); break;
+                    case "--song": song = args[++i]; break;
+                    case "--autoplay": autoplay = true; break;
+                    case "--remote-config": Environment.SetEnvironmentVariable("GAME_REMOTE_CONFIG", Path.GetFullPath(args[++i])); break;
+                    default: Console.WriteLine(Usage); return args[i] == "--help" ? 0 : 2;
+                }
+            }
+
+            Session.Start(data, seed);
+            if (song != null)
+            {
+                PlayerPrefs.SetString("current_song", song);
+            }
+            if (autoplay)
+            {
+                PlayerPrefs.SetInt("isAutoPlay", 1);
+            }
+            Step(3f);
+            string line;
+            while (!Application.isQuitRequested && (line = Console.ReadLine()) != null)
+            {
+                if (!Command(line.Trim()))
+                {
+                    break;
+                }
+            }
+            Step(seconds);
+            PlayerPrefs.Save();
+            return 0;
+        }
+
+        static bool Command(string line)
+        {
+            string[] words = line.Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0)
+            {
+                return true;
+            }
+            string rest = words.Length > 1 ? words[1] : null;
+            switch (words[0])
+            {
+                case "tap":
+                    Press(rest);
+                    Step(Session.FrameTime);
+                    Input.SetMouseButton(false);
+                    Step(0.5f);
+                    break;
+                case "hold":
+                    Press(rest);
+                    Step(0.5f);
+                    break;
+                case "drag":
+                    Input.mousePosition = new Vector3(X(rest), Screen.height / 2f, 0);
+                    Step(0.25f);
+                    break;
+                case "release":
+                    Input.SetMouseButton(false);
+                    Step(0.5f);
+                    break;
+                case "click":
+                    Console.WriteLine(Screens.Click(rest ?? string.Empty) ? "clicked " + rest : "no button " + rest);
+                    Step(0.5f);
+                    break;
+                case "wait":
+                    Step(float.Parse(rest ?? "1", CultureInfo.InvariantCulture));
+                    break;
+                case "buttons":
+                    Screens.Buttons().ForEach(b => Console.WriteLine("button " + b));
+                    break;
+                case "screen":
+                    Screens.Texts().ForEach(t => Console.WriteLine(t.Key + ": " + t.Value.Replace("\n", " | ")));
+                    break;
+                case "quit":
+                    return false;
+                default:
+                    Console.WriteLine("unknown command: " + line);
+                    break;
+            }
+            return true;
+        }
+
+        static void Press(string x)
+        {
+            Input.mousePosition = new Vector3(X(x), Screen.height / 2f, 0);
+            Input.SetMouseButton(true);
+        }
+
+        static float X(string x)
+        {
+            return x == null ? Screen.width / 2f : float.Parse(x, CultureInfo.InvariantCulture);
+        }
+
+        static void Step(float seconds)
+        {
+            Session.Run(seconds);
+            Screens.PrintChanges(Console.Out);
+        }
+    }
+}

@@ -1,0 +1,163 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Host
+{
+    /// <summary>
+    /// One run of the game, as a device starts the app: statics as a new process has them, the
+    /// save folder, the scenes and assets registered, then the Init scene; frames at a fixed rate.
+    /// </summary>
+    public static class Session
+    {
+        public const float FrameTime = 1f / 60f;
+        static List<KeyValuePair<FieldInfo, object>> initialStatics;
+
+        public static void Start(string dataPath, int seed = 1)
+        {
+            PlayerLoop.Reset();
+            RestoreStatics();
+            Application.persistentDataPath = dataPath;
+            Application.platform = RuntimePlatform.Android;
+            Application.productName = "Rhythm Ball";
+            Application.identifier = "com.example.rhythmball";
+            UnityEngine.Random.InitState(seed);
+            Scenes.Register();
+            SceneManager.LoadScene("Init");
+        }
+
+        public static void Run(float seconds)
+        {
+            for (float t = 0; t < seconds; t += FrameTime)
+            {
+                Frame();
+            }
+        }
+
+        /// <summary>
+        /// One frame. The short sleep lets work the game left on other threads (the Firebase
+        /// callbacks) keep pace with frames that run faster than real time.
+        /// </summary>
+        public static void Frame()
+        {
+            PlayerLoop.Step(FrameTime);
+            Thread.Sleep(1);
+        }
+
+        /// <summary>
+        /// Runs frames until condition holds; false if it did not within maxSeconds.
+        /// </summary>
+        public static bool RunUntil(Func<bool> condition, float maxSeconds = 20f)
+        {
+            for (float t = 0; t < maxSeconds; t += FrameTime)
+            {
+                if (condition())
+                {
+                    return true;
+                }
+                Frame();
+            }
+            return condition();
+        }
+
+        /// <summary>
+        /// Puts every static field of the game and its plug-ins back to the value it had before
+        /// the first run, collections as fresh copies, as a new process would.
+        /// </summary>
+        static void RestoreStatics()
+        {
+            if (initialStatics == null)
+            {
+                initialStatics = new List<KeyValuePair<FieldInfo, object>>();
+                foreach (Assembly assembly in new[] { typeof(GameController).Assembly, typeof(iTween).Assembly })
+                {
+                    foreach (Type type in assembly.GetTypes())
+                    {
+                        if (type.IsGenericTypeDefinition)
+                        {
+                            continue;
+                        }
+                        foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        {
+                            if (!field.IsLiteral)
+                            {
+                                initialStatics.Add(new KeyValuePair<FieldInfo, object>(field, Copy(field.GetValue(null))));
+                            }
+                        }
+                    }
+                }
+                return;
+            }
+            foreach (var pair in initialStatics)
+            {
+                if (!pair.Key.IsInitOnly)
+                {
+                    pair.Key.SetValue(null, Copy(pair.Value));
+                }
+                else if (pair.Key.GetValue(null) is IList list && !list.IsFixedSize)
+                {
+                    list.Clear();
+                    foreach (object item in (IEnumerable)pair.Value)
+                    {
+                        list.Add(item);
+                    }
+                }
+                else
+                {
+                    ClearSet(pair.Key.GetValue(null), pair.Value);
+                }
+            }
+        }
+
+        static object Copy(object value)
+        {
+            if (value is Array array)
+            {
+                return array.Clone();
+            }
+            if (value is IEnumerable && !(value is string) && value.GetType().IsGenericType)
+            {
+                try
+                {
+                    return Activator.CreateInstance(value.GetType(), value);
+                }
+                catch (MissingMethodException)
+                {
+                }
+            }
+            return value;
+        }
+
+        // Read-only sets and dictionaries are emptied and refilled in place.
+        static void ClearSet(object current, object initial)
+        {
+            if (current == null || current is string || !(current is IEnumerable))
+            {
+                return;
+            }
+            MethodInfo clear = current.GetType().GetMethod("Clear", Type.EmptyTypes);
+            MethodInfo add = current.GetType().GetMethod("Add");
+            if (clear == null || add == null)
+            {
+                return;
+            }
+            clear.Invoke(current, null);
+            foreach (object item in (IEnumerable)initial)
+            {
+                if (add.GetParameters().Length == 1)
+                {
+                    add.Invoke(current, new[] { item });
+                }
+                else
+                {
+                    Type pairType = item.GetType();
+                    add.Invoke(current, new[] { pairType.GetProperty("Key").GetValue(item), pairType.GetProperty("Value").GetValue(item) });
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,50 @@
+// Stand-in for the Unity engine (UnityEngine core): AudioSource and AudioClip (lengths read from mp3 data with NLayer).
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+    public enum AudioDataLoadState { Unloaded = 0, Loading = 1, Loaded = 2, Failed = 3 }
+
+    public sealed class AudioClip : Object
+    {
+        public float length { get; private set; }
+        public AudioDataLoadState loadState { get; private set; }
+
+        // Host-facing: a clip of a given length.
+        public static AudioClip Create(string name, float length) => new AudioClip { name = name, length = length, loadState = AudioDataLoadState.Loaded };
+
+        internal static AudioClip FromMp3(string name, byte[] data)
+        {
+            var seconds = Mp3Seconds(data);
+            return new AudioClip { name = name, length = seconds ?? 0, loadState = seconds.HasValue ? AudioDataLoadState.Loaded : AudioDataLoadState.Failed };
+        }
+
+        internal static float? Mp3Seconds(byte[] data)
+        {
+            if (data == null || data.Length == 0) return null;
+            try
+            {
+                using var mp3 = new NLayer.MpegFile(new MemoryStream(data));
+                return (float)mp3.Duration.TotalSeconds;
+            }
+            catch (Exception) { return null; }
+        }
+    }
+
+    // Plays on real (unscaled) time; a clip that is not looping stops at its end.
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip { get; set; }
+        public float volume { get; set; } = 1f;
+        public float pitch { get; set; } = 1f;
+        public bool loop { get; set; }
+        [NonSerialized] bool playing;
+        [NonSerialized] float startedAt;
+
+        public bool isPlaying => playing && clip != null && (loop || Time.unscaledTime - startedAt < clip.length / Math.Max(Math.Abs(pitch), 1e-6f));
+        public float time => playing && clip != null && clip.length > 0 ? (Time.unscaledTime - startedAt) * Math.Abs(pitch) % clip.length : 0;
+        public void Play() { playing = clip != null; startedAt = Time.unscaledTime; }
+        public void Stop() => playing = false;
+    }
+}
