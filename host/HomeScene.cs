@@ -44,7 +44,10 @@ namespace Host
             home.tips = tips;
         }
 
-        static void BuildTopBar(GameObject canvas)
+        /// <summary>
+        /// The bar over both home and theme screens: diamonds, the round's score, shop buttons.
+        /// </summary>
+        public static void BuildTopBar(GameObject canvas)
         {
             GameObject bar = Make.Ui("TopBar", canvas);
             TopBar top = bar.Add<TopBar>();

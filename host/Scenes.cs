@@ -17,6 +17,7 @@ namespace Host
             {
                 Make.Asset("BallMaterials/" + i, () => new Material());
             }
+            ThemeScene.Register();
             Popups.Register();
         }
     }

@@ -3,6 +3,7 @@ using System.IO;
 using Host;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Xunit;
 
 namespace Game.Tests
 {
@@ -45,6 +46,41 @@ namespace Game.Tests
                 throw new InvalidOperationException("the home screen did not open, scene " + Scene);
             }
             return data;
+        }
+
+        /// <summary>
+        /// From home, taps a song row's play button and waits for its theme scene to be ready
+        /// for the first tap.
+        /// </summary>
+        public static void OpenSong(string song)
+        {
+            Session.Run(1f);
+            Assert.True(Screens.Click("Row[" + song + "]/Button"), "no row for " + song);
+            WaitForRound();
+        }
+
+        public static void WaitForRound()
+        {
+            if (!Session.RunUntil(() => GameController.controller != null && Ball.b != null && Ball.b.gameObject.activeSelf && SuperpoweredSDK.instance.IsReady()))
+            {
+                throw new InvalidOperationException("the song did not open, scene " + Scene);
+            }
+        }
+
+        /// <summary>
+        /// Presses at x (0 is the left edge of the screen) and keeps holding.
+        /// </summary>
+        public static void Hold(float x = 540f)
+        {
+            Input.mousePosition = new Vector3(x, 960f, 0f);
+            Input.SetMouseButton(true);
+            Session.Frame();
+        }
+
+        public static void Release()
+        {
+            Input.SetMouseButton(false);
+            Session.Frame();
         }
 
         public static string Scene

@@ -4,6 +4,14 @@ using UnityEngine;
 public partial class GameController
 {
     /// <summary>
+    /// A theme scene opens with the tiles laid out and the ball waiting for the first tap.
+    /// </summary>
+    void Start()
+    {
+        GamePrepare();
+    }
+
+    /// <summary>
     /// A tap in OffGame starts the round, or resumes it after a revive.
     /// </summary>
     public void GameStart()
