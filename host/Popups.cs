@@ -16,6 +16,41 @@ namespace Host
                 popup.message = Make.Text("Message", window);
                 Make.Button("Close", window, popup, "Close");
             });
+            Popup<X2Diamond>("X2Diamond", (popup, window) =>
+            {
+                popup.diamondText = Make.Text("Diamonds", window);
+                Make.Button("Watch", window, popup, "X2Diamond_Click");
+                Make.Button("Close", window, popup, "Close");
+            });
+            Popup<BoardManager>("LeaderBoard", (board, window) =>
+            {
+                board.titleText = Make.Text("Title", window);
+                board.tab1Text = Make.Text("Tab1", window, "Friends");
+                board.tab2Text = Make.Text("Tab2", window, "Global");
+                board.activeTab = Make.Ui("ActiveTab", window);
+                board.friendButton = Make.Button("Friends", window, board, "ShowFriendsBoard").gameObject;
+                board.globalButton = Make.Button("Global", window, board, "ShowGlobalBoard").gameObject;
+                board.facebookLogin = Make.Button("FacebookLogin", window, board, "FacebookLogin_Click", null, false).gameObject;
+                board.loading = Make.Ui("Loading", window, false);
+                GameObject scroll = Make.Ui("ScrollView", board.gameObject);
+                board.container = Make.Ui("Content", scroll).GetComponent<RectTransform>();
+                board.boardItem = BoardRow("Row", board.container.gameObject, false);
+                board.boardItemMe = BoardRow("Me", window, false);
+                Make.Button("Close", window, board, "Close");
+            });
+        }
+
+        static BoardItem BoardRow(string name, GameObject parent, bool active)
+        {
+            GameObject row = Make.Ui(name, parent, active);
+            BoardItem item = row.Add<BoardItem>();
+            item.bg = row.Add<Image>();
+            item.avatarImage = Make.Image("Avatar", row);
+            item.nameText = Make.Text("Name", row);
+            item.scoreText = Make.Text("Score", row);
+            item.rankBg = Make.Image("RankBg", row);
+            item.rankText = Make.Text("Rank", row);
+            return item;
         }
 
         /// <summary>

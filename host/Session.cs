@@ -17,6 +17,14 @@ namespace Host
         public const float FrameTime = 1f / 60f;
         static List<KeyValuePair<FieldInfo, object>> initialStatics;
 
+        static Session()
+        {
+            // Spare pool threads, so the game's Firebase callbacks never queue behind a busy pool.
+            int workers, ports;
+            ThreadPool.GetMinThreads(out workers, out ports);
+            ThreadPool.SetMinThreads(Math.Max(workers, 16), ports);
+        }
+
         public static void Start(string dataPath, int seed = 1)
         {
             PlayerLoop.Reset();

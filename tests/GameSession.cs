@@ -77,6 +77,19 @@ namespace Game.Tests
             Session.Frame();
         }
 
+        /// <summary>
+        /// Plays for a while holding the centre, then steers off the tiles until the ball is
+        /// lost; the finger stays down at the edge.
+        /// </summary>
+        public static void PlayAndMiss(float seconds)
+        {
+            Hold();
+            Session.Run(seconds);
+            Input.mousePosition = new Vector3(1080f, 960f, 0f);
+            Assert.True(Session.RunUntil(() => GameController.controller.game == GameStatus.DIE, 5f), "the ball did not fall");
+            Release();
+        }
+
         public static void Release()
         {
             Input.SetMouseButton(false);

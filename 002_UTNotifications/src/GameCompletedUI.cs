@@ -209,6 +209,50 @@ public class GameCompletedUI : MonoBehaviour
         }
     }    
 
+    /// <summary>
+    /// Fills the screen for the round that just ended: saves the best score and stars, offers the
+    /// x2 video, then the next ball or else the next song, and starts the star effect and the ad.
+    /// </summary>
+    void OnEnable()
+    {
+        current = Spawner.s.song;
+        score = GameController.controller.score;
+        stars = GameController.controller.stars;
+        oldStars = CoreData.GetBestStars(current.path);
+        scoreUpdate = 0;
+        diamondUpdate = 0;
+        songName.text = current.name;
+        CoreUser.instance.ReportScore(score, current.path);
+        highestScore = CoreData.GetBestScore(current.path);
+        bestScoreText.text = highestScore.ToString();
+        if (stars > oldStars)
+        {
+            CoreData.SetBestStars(stars, current.path);
+        }
+        if (GameController.controller.perfectCountMax > PlayerPrefs.GetInt("perfect_count", 0))
+        {
+            PlayerPrefs.SetInt("perfect_count", GameController.controller.perfectCountMax);
+        }
+
+        // The x2 video is for players who see ads and reached X2Diamond_Condition points; the
+        // X2Diamond_Popup setting shows it as its own popup instead of the button here.
+        x2DiamondAvailable = !Configuration.instance.isNoAds && score >= RemoteCfg.GetInt(RemoteCfg.Key.X2Diamond_Condition);
+        x2Diamond.SetActive(x2DiamondAvailable && !RemoteCfg.GetBool(RemoteCfg.Key.X2Diamond_Popup));
+        if (x2DiamondAvailable && RemoteCfg.GetBool(RemoteCfg.Key.X2Diamond_Popup))
+        {
+            Util.ShowPopUp("X2Diamond");
+        }
+
+        nextSong = null;
+        selectedBallID = -1;
+        if (!ShowNextBall())
+        {
+            ShowNextSong();
+        }
+        StartCoroutine(MakeStarEffect());
+        StartCoroutine(ShowAd());
+    }
+
     void OnDisable()
     {
         if (effect)
@@ -499,6 +543,7 @@ public class GameCompletedUI : MonoBehaviour
     {
         // retry counts the replays made from this screen and is sent with the song-start event.
         retry++;
+        PlayerPrefs.SetInt("retry", PlayerPrefs.GetInt("retry", 0) + 1);
         SoundManager.instance.PlayGameButton();
         GameController.controller.GamePrepare();
         AnalyticHelper.Song(SONG_STATUS.song_start, Spawner.s.song, 0, retry, SONG_PLAY_COST.Free);
@@ -508,6 +553,8 @@ public class GameCompletedUI : MonoBehaviour
 
     public void Share()
     {
+        SoundManager.instance.PlayGameButton();
+        StartCoroutine(TakeSSAndShare());
     }
 
     IEnumerator TakeSSAndShare()

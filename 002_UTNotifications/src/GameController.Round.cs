@@ -19,11 +19,13 @@ public partial class GameController
         game = GameStatus.LIVE;
         playTime = DateTime.Now;
         AnalyticHelper.instance.SetCurrentLocation(LOCATION_NAME.PLAY_GAME, false);
-        Ball.b.RunBall();
+        // Subscribers go first: the music seeks to where the ball stands and autoplay drops the
+        // starting tile, so the ball's first hop aims at the next one.
         callEvent(delegate (GameSubscriber s)
         {
             s.gameStart();
         });
+        Ball.b.RunBall();
         if (replayCount == 0)
         {
             PlayerPrefs.SetInt("PlayCount", PlayerPrefs.GetInt("PlayCount", 0) + 1);

@@ -87,6 +87,8 @@ public partial class GameController : MonoBehaviour
         score = 0;
 		diamond = 0;
         stars = 0;
+        // A fresh round: music from the start, first speed, first revive price.
+        replayCount = 0;
 		// The round waits in DIE, so OffGame runs until a tap starts it.
 		game = GameStatus.DIE;
         ToggleOverlay(true);
@@ -120,19 +122,18 @@ public partial class GameController : MonoBehaviour
     public void GameContinue(SONG_PLAY_COST cost)
     {
         replayCount++;
+        PlayerPrefs.SetInt("revive", PlayerPrefs.GetInt("revive", 0) + 1);
 
 		AnalyticHelper.Song (SONG_STATUS.song_revival, Spawner.s.song, Spawner.s.savedMusicTime, replayCount, cost);
 
         UIController.ui.gameui.SetActive(true);
         TopBar.instance.ToggleScore(true);
 
-        // Subscribers hear gameContinue only if the status is already LIVE.
-        if (game == GameStatus.LIVE){
-            callEvent(delegate (GameSubscriber s)
-            {
-                s.gameContinue();
-            });
-        }
+        // The round waits in DIE again, with tiles and ball back, until a tap resumes it.
+        callEvent(delegate (GameSubscriber s)
+        {
+            s.gameContinue();
+        });
 			
     }
 
