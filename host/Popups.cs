@@ -16,6 +16,25 @@ namespace Host
                 popup.message = Make.Text("Message", window);
                 Make.Button("Close", window, popup, "Close");
             });
+            Popup<NeedDiamonds>("NeedDiamonds", (popup, window) =>
+            {
+                popup.title = Make.Text("Title", window);
+                Make.Button("Video", window, popup, "Video_Click");
+                Make.Button("Close", window, popup, "Close");
+            });
+            Popup<RateUs>("RateUs", (popup, window) =>
+            {
+                Make.Text("Title", window, "Enjoying the game? Rate us!");
+                Make.Button("Rate", window, popup, "Rate");
+                Make.Button("Later", window, popup, "RateLater");
+                Make.Button("DontAsk", window, popup, "DontAsk");
+            });
+            Popup<UnlockPushSong>("UnlockPushSong", (popup, window) =>
+            {
+                popup.title = Make.Text("Title", window);
+                Make.Button("Unlock", window, popup, "Unlock_Click");
+                Make.Button("Cancel", window, popup, "Cancel");
+            });
             Popup<X2Diamond>("X2Diamond", (popup, window) =>
             {
                 popup.diamondText = Make.Text("Diamonds", window);

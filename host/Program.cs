@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Text.Json;
+using StandIns;
 using UnityEngine;
 
 namespace Host
@@ -16,7 +19,9 @@ namespace Host
   --seconds N           seconds to run after the last command (default 10)
   --song PATH           make PATH the current song (e.g. TrapHipHop.mp3)
   --autoplay            let the game play itself (the dev autoplay switch)
-  --remote-config FILE  remote config values (JSON), as GAME_REMOTE_CONFIG
+  --remote-config FILE  remote config values (JSON), as GAME_REMOTE_CONFIG; without it the
+                        song mirrors point at a song server started on this machine
+  --songs DIR           the folder that song server serves (default: the bundled assets)
   --seed N              random seed (default 1)
 Typed lines, one a line: tap [X] | hold [X] | drag X | release | click NAME | wait SECONDS
                          | buttons | screen | quit";
@@ -28,6 +33,7 @@ Typed lines, one a line: tap [X] | hold [X] | drag X | release | click NAME | wa
             int seed = 1;
             string song = null;
             bool autoplay = false;
+            string songs = Path.Combine(AppContext.BaseDirectory, "assets");
             for (int i = 0; i < args.Length; i++)
             {
                 switch (args[i])
@@ -38,10 +44,19 @@ Typed lines, one a line: tap [X] | hold [X] | drag X | release | click NAME | wa
                     case "--song": song = args[++i]; break;
                     case "--autoplay": autoplay = true; break;
                     case "--remote-config": Environment.SetEnvironmentVariable("GAME_REMOTE_CONFIG", Path.GetFullPath(args[++i])); break;
+                    case "--songs": songs = Path.GetFullPath(args[++i]); break;
                     default: Console.WriteLine(Usage); return args[i] == "--help" ? 0 : 2;
                 }
             }
 
+            SongServer server = null;
+            if (Environment.GetEnvironmentVariable("GAME_REMOTE_CONFIG") == null)
+            {
+                server = new SongServer(songs);
+                string config = Path.Combine(Path.GetTempPath(), "rhythm-ball-remote-config.json");
+                File.WriteAllText(config, SongServerConfig(server.Url));
+                Environment.SetEnvironmentVariable("GAME_REMOTE_CONFIG", config);
+            }
             Session.Start(data, seed);
             if (song != null)
             {
@@ -62,7 +77,20 @@ Typed lines, one a line: tap [X] | hold [X] | drag X | release | click NAME | wa
             }
             Step(seconds);
             PlayerPrefs.Save();
+            if (server != null)
+            {
+                server.Dispose();
+            }
             return 0;
+        }
+
+        /// <summary>
+        /// Remote config values that point the song mirrors and the file root at server.
+        /// </summary>
+        public static string SongServerConfig(string url)
+        {
+            string mirrors = JsonSerializer.Serialize(new Dictionary<string, string> { { "1", url }, { "2", url }, { "3", url } });
+            return JsonSerializer.Serialize(new Dictionary<string, string> { { "RootPath", url }, { "Songs_MIDI_Path", mirrors }, { "Songs_BPM_Path", mirrors } });
         }
 
         static bool Command(string line)

@@ -24,11 +24,13 @@ public class HomeManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Back to the song list, with the current song playing behind it.
+    /// Back to the song list, with the current song playing behind it; the tips shown during a
+    /// download go.
     /// </summary>
     public void ShowHome()
     {
         home.SetActive(true);
+        tips.gameObject.SetActive(false);
         if (ballList != null)
         {
             ballList.gameObject.SetActive(false);

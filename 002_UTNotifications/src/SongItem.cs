@@ -58,6 +58,8 @@ public class SongItem : MonoBehaviour
 
     public void Subscribe(CoreUser coreUser)
     {
+        handler = new CoreUser.FriendLoadedHandler(FriendLoaded);
+        coreUser.onFriendLoaded += handler;
     }
 
     /// <summary>
@@ -110,12 +112,16 @@ public class SongItem : MonoBehaviour
                 }
                 break;
             default:
-                // Covers LOCK and any other type not listed; nothing happens when there are too
-                // few diamonds.
+                // Covers LOCK and any other type not listed; with too few diamonds the need-more
+                // popup offers the rest.
                 int diammond = CoreData.instance.GetDiamonds();
 				if (diammond >= price)
 				{
                     SongList.instance.OpenSongAndPlay(transform, price);
+                }
+                else
+                {
+                    Util.ShowNeedMore(price, VIDEOREWARD.UNLOCKSONG, transform);
                 }
                 break;
             case SONGTYPE.PUSH:
@@ -256,7 +262,13 @@ public class SongItem : MonoBehaviour
 
     public void ShowBoard()
     {
-
+        SoundManager.instance.PlayGameButton();
+        // One board at a time, as from the results screen.
+        if (BoardManager.instance == null)
+        {
+            GameObject boardObj = Util.ShowPopUp("LeaderBoard");
+            boardObj.GetComponent<BoardManager>().SetupBoard(Util.SongToBoardId(songID), CoreData.GetBestScore(songID));
+        }
     }
 
     public void ShowDetails_Click()

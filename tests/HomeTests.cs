@@ -1,0 +1,170 @@
+using System;
+using System.IO;
+using System.Linq;
+using Host;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class HomeTests
+    {
+        static string Row(string song)
+        {
+            return SongList.instance.items[song].name.Replace("(Clone)", string.Empty);
+        }
+
+        [Fact]
+        public void HomeListsEachSongWithTheRowItsStateGivesAndSchedulesTheNewSongReminder()
+        {
+            GameSession.StartAtHome();
+
+            Assert.Equal("OpenedRow", Row("TrapHipHop.mp3"));
+            Assert.Equal("LockedRow", Row("SummerBeat.mp3"));
+            Assert.Equal("100", SongList.instance.items["SummerBeat.mp3"].GetComponent<SongItem>().priceText.text);
+            Assert.Equal("VideoRow", Row("StarLight.mp3"));
+            Assert.Equal("PayRow", Row("AlbumOne.mp3"));
+            Assert.False(SongList.instance.items.ContainsKey("NewWave.mp3"));
+            Assert.True(SongList.instance.stAlbumItem.activeSelf);
+            Assert.True(SongList.instance.container.Find("Button1").gameObject.activeSelf);
+            var reminder = UTNotifications.Manager.Instance.Scheduled[5];
+            Assert.Equal(2 * 86400, reminder.triggerInSeconds);
+            Assert.Equal("A new song is waiting for you", reminder.text);
+        }
+
+        [Fact]
+        public void AHiddenSongTurnsPushOncePushNewSongDateDaysHavePassed()
+        {
+            GameSession.StartAtHome(() => PlayerPrefs.SetString("first_open_time", DateTime.Now.AddDays(-3).ToString()));
+
+            Assert.Equal("PushRow", Row("NewWave.mp3"));
+            Assert.Equal("PUSH", PlayerPrefs.GetString("NewWave.mp3"));
+            Assert.True(SongList.instance.items["NewWave.mp3"].transform.Find("TryButton").gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void TheAlbumRowGoesOnceAPaySongIsOpen()
+        {
+            GameSession.StartAtHome(() => PlayerPrefs.SetString("AlbumOne.mp3", "OPEN"));
+
+            Assert.False(SongList.instance.stAlbumItem.activeSelf);
+            Assert.Equal("OpenedRow", Row("AlbumOne.mp3"));
+        }
+
+        [Fact]
+        public void UnlockingALockedSongTakesItsDiamondsDownloadsItAndPlaysIt()
+        {
+            using (SongMirror mirror = new SongMirror("SummerBeat.mp3"))
+            {
+                GameSession.StartAtHome(() =>
+                {
+                    mirror.Point();
+                    PlayerPrefs.SetInt("diamonds", 150);
+                });
+
+                GameSession.OpenSong("SummerBeat.mp3");
+
+                Assert.Equal(50, CoreData.instance.GetDiamonds());
+                Assert.Equal(SONGTYPE.OPEN, CoreData.GetSongType("SummerBeat.mp3", "LOCK"));
+                Assert.Equal(new[] { "songs/SummerBeat.mp3", "songs/SummerBeat.bin" }, mirror.Requests);
+                Assert.Equal("SummerBeat.mp3", Spawner.s.song.path);
+                Assert.True(RemoteFilesData.instance.noteDatas.Count >= 50);
+            }
+        }
+
+        [Fact]
+        public void WithTooFewDiamondsTheNeedMorePopupOffersTheRest()
+        {
+            GameSession.StartAtHome(() => PlayerPrefs.SetInt("diamonds", 50));
+            Session.Run(1f);
+
+            Assert.True(Screens.Click("LockedRow[SummerBeat.mp3]/Button"));
+            Session.Run(0.5f);
+
+            Assert.NotNull(NeedDiamonds.instance);
+            Assert.Equal("You need 50 more diamonds", NeedDiamonds.instance.title.text);
+            Assert.Equal(50, CoreData.instance.GetDiamonds());
+        }
+
+        [Fact]
+        public void TheBundledSongIsCopiedFromTheAppInsteadOfDownloaded()
+        {
+            using (SongMirror mirror = new SongMirror())
+            {
+                string data = GameSession.StartAtHome(() => mirror.Point());
+                GameSession.OpenSong("TrapHipHop.mp3");
+
+                Assert.DoesNotContain(mirror.Requests, r => !r.Contains("Preview/"));
+                Assert.True(File.Exists(Path.Combine(data, "TrapHipHop.mp3")));
+                Assert.True(File.Exists(Path.Combine(data, "TrapHipHop.bin")));
+            }
+        }
+
+        [Fact]
+        public void TwoFailuresMoveToTheNextMirrorAndSixShowTheFailureMessage()
+        {
+            using (SongMirror mirror = new SongMirror("DanceNight.mp3"))
+            {
+                GameSession.StartAtHome(() => mirror.Point("none", "songs", "songs"));
+                GameSession.OpenSong("DanceNight.mp3");
+                Assert.Equal(new[] { "none/DanceNight.mp3", "none/DanceNight.mp3", "songs/DanceNight.mp3", "songs/DanceNight.bin" }, mirror.Requests);
+            }
+            using (SongMirror mirror = new SongMirror())
+            {
+                GameSession.StartAtHome(() => mirror.Point("none", "none", "none"));
+                Session.Run(1f);
+                Assert.True(Screens.Click("Row[DanceNight.mp3]/Button"));
+                Assert.True(Session.RunUntil(() => MessagePopup.instance != null, 20f));
+
+                Assert.Equal("Download failed. Please check your connection.", MessagePopup.instance.message.text);
+                Assert.Equal(6, mirror.Requests.Length);
+                Assert.Equal(new[] { "none/DanceNight.mp3" }, mirror.Requests.Distinct());
+            }
+        }
+
+        [Fact]
+        public void ANewerVersionOfADownloadedSongIsDownloadedAgain()
+        {
+            using (SongMirror mirror = new SongMirror("Remote.mp3"))
+            {
+                Action prepare = () =>
+                {
+                    mirror.Point();
+                    PlayerPrefs.SetString("rc_Songs_MIDI", "{\"songs\":[{\"path\":\"Remote.mp3\",\"name\":\"Remote\",\"bmp\":120,\"type\":\"OPEN\",\"version\":1}]}");
+                };
+                string data = GameSession.StartAtHome(prepare);
+                GameSession.OpenSong("Remote.mp3");
+                Assert.Equal(1, CoreData.GetSongVersion("Remote.mp3"));
+                Assert.Equal(2, mirror.Requests.Length);
+
+                GameSession.StartAtHome(() => PlayerPrefs.SetInt("vRemote.mp3", 0), data);
+                GameSession.OpenSong("Remote.mp3");
+                Assert.Equal(4, mirror.Requests.Length);
+
+                GameSession.StartAtHome(null, data);
+                GameSession.OpenSong("Remote.mp3");
+                Assert.Equal(4, mirror.Requests.Length);
+            }
+        }
+
+        [Fact]
+        public void ARowsPreviewPlaysFromTheServerAndItsBoardOpens()
+        {
+            using (SongMirror mirror = new SongMirror("SummerBeat.mp3"))
+            {
+                GameSession.StartAtHome(() => mirror.Point());
+                Session.Run(1f);
+
+                Assert.True(Screens.Click("LockedRow[SummerBeat.mp3]/Disk/Play"));
+                Assert.True(Session.RunUntil(() => HomeManager.instance.groundMusic.audioSource.isPlaying, 5f));
+                Assert.Contains("songs/Preview/SummerBeat.mp3", mirror.Requests);
+                Assert.True(SongList.instance.items["SummerBeat.mp3"].transform.Find("Disk/Pause").gameObject.activeSelf);
+
+                Assert.True(Screens.Click("OpenedRow[TrapHipHop.mp3]/Rank"));
+                Session.Run(0.5f);
+                Assert.Equal("Trap Hip Hop", BoardManager.instance.titleText.text);
+            }
+        }
+    }
+}
