@@ -21,7 +21,6 @@ namespace Host
 
             GameObject balls = Make.Ui("BallList", canvas, false);
             BallList ballList = balls.Add<BallList>();
-            ballList.videoBallIds = new[] { 3, 6, 9 };
             ballList.ballContainer = Make.Ui("Container", balls);
             for (int i = 0; i < InitScene.BallCount; i++)
             {

@@ -35,6 +35,34 @@ namespace Host
                 Make.Button("Unlock", window, popup, "Unlock_Click");
                 Make.Button("Cancel", window, popup, "Cancel");
             });
+            Popup<Shop>("Shop", (shop, window) =>
+            {
+                shop.title = Make.Text("Title", window, "Shop");
+                string[] amounts = { "", "", "+500", "+1200", "+2500", "+6000" };
+                for (int i = 0; i <= 5; i++)
+                {
+                    GameObject package = Make.Ui("Package" + i, window);
+                    Make.Text("Price", Make.Button("Btn", package, shop, "PurchasePackage", i).gameObject, "?");
+                    Make.Text("Title", package, i == 1 ? "No ads" : "Diamonds");
+                    Make.Text("Text", package, amounts[i]);
+                    Make.Text("Text", Make.Ui("Label", package, false));
+                }
+                Make.Button("Close", window, shop, "Close");
+            });
+            Popup<FreeVideo>("FreeVideo", (gifts, window) =>
+            {
+                gifts.ballSprite = new Sprite();
+                gifts.diamondSprite = new Sprite();
+                gifts.musicSprite = new Sprite();
+                GameObject scroll = Make.Ui("ScrollView", gifts.gameObject);
+                GameObject content = Make.Ui("Content", scroll);
+                gifts.container = content.GetComponent<RectTransform>();
+                FreeVideoItem hourly = GiftItem("Gift", content, true);
+                hourly.gameObject.Add<ItweenShakeEffect>().type = ItweenShakeEffect.ShakeType.GIFT;
+                gifts.buttonVideoDiamond = Make.Button("FreeDiamond", content, null, null).gameObject;
+                gifts.button = GiftItem("Item", content, false).gameObject;
+                Make.Button("Close", window, gifts, "Close");
+            });
             Popup<X2Diamond>("X2Diamond", (popup, window) =>
             {
                 popup.diamondText = Make.Text("Diamonds", window);
@@ -57,6 +85,25 @@ namespace Host
                 board.boardItemMe = BoardRow("Me", window, false);
                 Make.Button("Close", window, board, "Close");
             });
+        }
+
+        /// <summary>
+        /// A free-gift row: the hourly gift, or the template of the video gifts.
+        /// </summary>
+        static FreeVideoItem GiftItem(string name, GameObject parent, bool active)
+        {
+            GameObject row = Make.Ui(name, parent, active);
+            FreeVideoItem item = row.Add<FreeVideoItem>();
+            item.type = active ? FREEVIDEO_TYPE.HOURLY : FREEVIDEO_TYPE.SONG;
+            item.bg = row.Add<Image>();
+            item.title = Make.Text("Title", row);
+            item.text = Make.Text("Text", row);
+            item.ballPreview = Make.Image("Ball", row, false);
+            item.giftColorInactive = Color.black;
+            Make.Image("Image", row);
+            Make.Ui("Play", row, false);
+            Make.Button("Button", row, item, "Button_Click");
+            return item;
         }
 
         static BoardItem BoardRow(string name, GameObject parent, bool active)

@@ -27,6 +27,11 @@ namespace Host
 
         public static void Start(string dataPath, int seed = 1)
         {
+            // A run still going is closed first, as the player leaves the app, so it saves.
+            if (PlayerLoop.frameCount > 0)
+            {
+                Application.Quit();
+            }
             PlayerLoop.Reset();
             RestoreStatics();
             Application.persistentDataPath = dataPath;

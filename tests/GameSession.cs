@@ -13,18 +13,19 @@ namespace Game.Tests
     public static class GameSession
     {
         /// <summary>
-        /// prepare runs with the new save folder in place, to put saved values on the "device".
+        /// prepare runs before the first frame, to put saved values on the "device" and set up the
+        /// stand-ins.
         /// </summary>
         public static string Start(Action prepare = null, int seed = 1, string data = null)
         {
             data = data ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-            Application.persistentDataPath = data;
+            Session.Start(data, seed);
+            // The app has not woken yet: what prepare saves is what a device would hold.
             if (prepare != null)
             {
                 prepare();
                 PlayerPrefs.Save();
             }
-            Session.Start(data, seed);
             return data;
         }
 

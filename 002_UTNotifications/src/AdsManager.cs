@@ -48,6 +48,11 @@ public partial class AdsManager : MonoBehaviour
             instance = this;
             adn = mainAdn;
             DontDestroyOnLoad(gameObject);
+#if !UNITY_EDITOR && UNITY_ANDROID
+            // The Android ad shell reports rewards to the AndroidCustomAPI object; it is made once
+            // when the app opens.
+            Module.InitAndroidCustomAPI();
+#endif
         }
         else if (instance != null)
         {
@@ -58,6 +63,9 @@ public partial class AdsManager : MonoBehaviour
     public void Init()
     {
         adn.init();
+        // The first interstitial waits Ad_DelayBeforeFirstFS; the first load also caches a video.
+        SetNextAdsTime(0);
+        StartCoroutine(LoadAdData(0f, true));
     }
 
     public void ChangeAdn()

@@ -9,10 +9,10 @@ public class BallList : MonoBehaviour
 {
     public static BallList instance;
     /// <summary>
-    /// Ids of the balls that are unlocked by watching a video instead of paying.
+    /// Ids of the balls that are unlocked by watching a video instead of paying; the results
+    /// screen and the free-gift list read them without the list being open.
     /// </summary>
-    public static List<int> videoItems = new List<int>();
-    public int[] videoBallIds;
+    public static List<int> videoItems = new List<int> { 3, 6, 9 };
     /// <summary>
     /// One child per ball id; each child's first child shows the ball's picture.
     /// </summary>
@@ -22,7 +22,6 @@ public class BallList : MonoBehaviour
     void Awake()
     {
         instance = this;
-        videoItems = new List<int>(videoBallIds);
     }
 
     public void Ball_Click(int id)

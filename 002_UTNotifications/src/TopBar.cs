@@ -180,7 +180,8 @@ public class TopBar : MonoBehaviour
 
     public void ShowShop()
     {
-        
+        SoundManager.instance.PlayGameButton();
+        Util.ShowPopUp("Shop");
     }
 
     public void ShowFreeVideo()
