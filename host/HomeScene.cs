@@ -34,6 +34,10 @@ namespace Host
             home.groundMusic = music.Add<GroundMusic>();
             home.groundMusic.audioSource = music.Add<AudioSource>();
 
+            Make.Button("BallsButton", canvas, balls, "SetActive", true);
+            Make.Button("AchievementsButton", canvas, BuildAchievements(canvas), "SetActive", true);
+            Make.Button("DailyGiftButton", canvas, BuildDailyGift(canvas), "SetActive", true);
+
             GameObject tipsObject = Make.Ui("Tips", canvas, false);
             Tips tips = tipsObject.Add<Tips>();
             GameObject window = Make.Ui("Window", tipsObject);
@@ -41,6 +45,78 @@ namespace Host
             tips.title2 = Make.Text("Title2", window, "Downloading the song...").gameObject;
             tips.closeBtn = Make.Button("Close", window, tips, "Close").gameObject;
             home.tips = tips;
+        }
+
+        /// <summary>
+        /// The achievements panel: the sign-in and share tasks, then one row per achievement.
+        /// </summary>
+        static GameObject BuildAchievements(GameObject canvas)
+        {
+            GameObject panel = Make.Ui("Achievements", canvas, false);
+            Achievements achievements = panel.Add<Achievements>();
+            GameObject scroll = Make.Ui("ScrollView", panel);
+            GameObject content = Make.Ui("Content", scroll);
+            achievements.container = content.GetComponent<RectTransform>();
+            AchievementRow("FBLogin", content, AchievementType.LOGIN_1ST);
+            AchievementRow("FBShare", content, AchievementType.FB_SHARE);
+            AchievementRow("TwitterShare", content, AchievementType.TWITTER_SHARE);
+            achievements.item = AchievementRow("Item", content, AchievementType.NONE);
+            achievements.item.SetActive(false);
+            Make.Button("Close", panel, achievements, "Close");
+            return panel;
+        }
+
+        static GameObject AchievementRow(string name, GameObject parent, AchievementType type)
+        {
+            GameObject row = Make.Ui(name, parent);
+            AchievementItem item = row.Add<AchievementItem>();
+            item.obj = new AchievementObj { type = type };
+            item.titleText = Make.Text("Title", row);
+            item.subText = Make.Text("Sub", row);
+            item.diamondText = Make.Text("Text", Make.Ui("Diamond", row));
+            item.icon = Make.Image("Icon", row);
+            item.statusIcon = Make.Image("Status", row);
+            item.progressIcon = Make.Image("Progress", row);
+            item.progressText = Make.Text("ProgressText", row);
+            item.claimBtn = Make.Button("Claim", row, item, "Claim", null, false).gameObject;
+            item.diamondClaimText = Make.Text("Text", item.claimBtn);
+            if (type != AchievementType.NONE)
+            {
+                Make.Button("Do", row, item, "Claim");
+                item.titleText.gameObject.Add<LocalizedText>().key = type.ToString();
+            }
+            return row;
+        }
+
+        /// <summary>
+        /// The daily gift popup: five days, the claim button and the previews of a won ball or song.
+        /// </summary>
+        static GameObject BuildDailyGift(GameObject canvas)
+        {
+            GameObject root = Make.Ui("DailyGift", canvas, false);
+            DailyGift gift = root.Add<DailyGift>();
+            GameObject window = Make.Ui("Window", root);
+            gift.days = new Image[5];
+            for (int i = 0; i < 5; i++)
+            {
+                gift.days[i] = Make.Image("Day" + (i + 1), window);
+                GameObject item = Make.Ui("Item", gift.days[i].gameObject);
+                Make.Ui("Ball", item);
+                Make.Ui("Song", item);
+                Make.Text("Text", Make.Ui("Diamond", item));
+            }
+            gift.receivedSprite = new Sprite();
+            gift.diamonEffect = Make.Ui("Effect", window, false);
+            GameObject buttons = Make.Ui("Buttons", window);
+            gift.claimBtn = Make.Button("Claim", buttons, gift, "Claim").gameObject;
+            Make.Button("Close", buttons, gift, "Close", null, false);
+            gift.countDownText = Make.Text("CountDown", window);
+            gift.ballPreview = Make.Image("BallPreview", window, false).gameObject;
+            Make.Go("Effect", gift.ballPreview.transform).Add<ParticleSystem>();
+            gift.songPreview = Make.Ui("SongPreview", window, false);
+            Make.Go("Effect", gift.songPreview.transform).Add<ParticleSystem>();
+            Make.Text("Text", gift.songPreview);
+            return root;
         }
 
         /// <summary>

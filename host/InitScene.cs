@@ -82,7 +82,8 @@ namespace Host
             List<AchievementObj> list = new List<AchievementObj>();
             foreach (AchievementType type in Enum.GetValues(typeof(AchievementType)))
             {
-                if (type != AchievementType.NONE)
+                // The sign-in and share tasks are rows of their own on the achievements panel.
+                if (type != AchievementType.NONE && type != AchievementType.LOGIN_1ST && type != AchievementType.FB_SHARE && type != AchievementType.TWITTER_SHARE)
                 {
                     list.Add(new AchievementObj { type = type });
                 }

@@ -63,6 +63,12 @@ namespace Host
                 gifts.button = GiftItem("Item", content, false).gameObject;
                 Make.Button("Close", window, gifts, "Close");
             });
+            Popup<AchievementPopUp>("AchievementPopUp", (popup, window) =>
+            {
+                popup.achievementName = Make.Text("Name", window);
+                popup.diamondText = Make.Text("Diamonds", window);
+                Make.Button("Claim", window, popup, "Claim");
+            });
             Popup<X2Diamond>("X2Diamond", (popup, window) =>
             {
                 popup.diamondText = Make.Text("Diamonds", window);
