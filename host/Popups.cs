@@ -78,11 +78,11 @@ namespace Host
             Popup<BoardManager>("LeaderBoard", (board, window) =>
             {
                 board.titleText = Make.Text("Title", window);
-                board.tab1Text = Make.Text("Tab1", window, "Friends");
-                board.tab2Text = Make.Text("Tab2", window, "Global");
+                board.tab1Text = Make.Text("Text", Make.Button("Friends", window, board, "ShowFriendsBoard").gameObject, "Friends");
+                board.tab2Text = Make.Text("Text", Make.Button("Global", window, board, "ShowGlobalBoard").gameObject, "Global");
                 board.activeTab = Make.Ui("ActiveTab", window);
-                board.friendButton = Make.Button("Friends", window, board, "ShowFriendsBoard").gameObject;
-                board.globalButton = Make.Button("Global", window, board, "ShowGlobalBoard").gameObject;
+                board.friendButton = Make.Ui("FriendsActive", window);
+                board.globalButton = Make.Ui("GlobalActive", window);
                 board.facebookLogin = Make.Button("FacebookLogin", window, board, "FacebookLogin_Click", null, false).gameObject;
                 board.loading = Make.Ui("Loading", window, false);
                 GameObject scroll = Make.Ui("ScrollView", board.gameObject);

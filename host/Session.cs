@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Threading;
+using Firebase.Auth;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -34,6 +35,8 @@ namespace Host
             }
             PlayerLoop.Reset();
             RestoreStatics();
+            // A new process has nobody signed in; the cloud database, a server, keeps its data.
+            FirebaseAuth.DefaultInstance.Reset();
             Application.persistentDataPath = dataPath;
             Application.platform = RuntimePlatform.Android;
             Application.productName = "Rhythm Ball";

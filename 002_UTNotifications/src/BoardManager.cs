@@ -276,8 +276,54 @@ public class BoardManager : PopupUI
         }
     }
 
+    /// <summary>
+    /// Shows the chosen tab, loading it on first view. Friends come from CoreUser once they have
+    /// loaded; the global tab reads the scores at or above the player's (OnGlobalEntriesLoaded),
+    /// or the top scores when the player has none (OnRemainingEntriesLoaded).
+    /// </summary>
     private void ShowLeaderBoard(bool isGlobal = false)
     {
+        activedGlobal = isGlobal;
+        facebookLogin.SetActive(!isGlobal && CoreUser.instance.user == null);
+        if (isGlobal)
+        {
+            if (globalList != null && !isLoadingGlobal)
+            {
+                InsertEntries(globalList, isGlobal: true);
+            }
+            else if (!isLoadingGlobal)
+            {
+                isLoadingGlobal = true;
+                loading.SetActive(true);
+                globalList = new List<UserEntry>();
+                Query board = FirebaseSDK.instance.db.Child("LeaderBoards").Child(boardID).OrderByValue();
+                if (myScore > 0)
+                {
+                    board.StartAt(myScore).GetValueAsync().ContinueWith(OnGlobalEntriesLoaded);
+                }
+                else
+                {
+                    board.LimitToLast(limit * 2).GetValueAsync().ContinueWith(OnRemainingEntriesLoaded);
+                }
+            }
+        }
+        else if (CoreUser.instance.user == null)
+        {
+            InsertEntries(new List<UserEntry>());
+        }
+        else if (friendList != null)
+        {
+            InsertEntries(friendList);
+        }
+        else if (CoreUser.instance.loadedFriend)
+        {
+            FriendLoaded();
+        }
+        else
+        {
+            isLoadingFriend = true;
+            loading.SetActive(true);
+        }
     }
 
     private void HandleError(string error = null)

@@ -161,7 +161,12 @@ public class TopBar : MonoBehaviour
 
     public void ShowLeaderBoard()
     {
-        	
+        SoundManager.instance.PlayGameButton();
+        if (BoardManager.instance == null)
+        {
+            GameObject boardObj = Util.ShowPopUp("LeaderBoard");
+            boardObj.GetComponent<BoardManager>().SetupBoard("Total", CoreData.GetBestScore("Total"));
+        }
     }
 
     public void ToggleScore(bool enable)

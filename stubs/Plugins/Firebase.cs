@@ -52,6 +52,9 @@ namespace Firebase.Auth
 
         public static FirebaseAuth DefaultInstance => instance;
         public event EventHandler StateChanged;
+
+        // Host-facing: as a new process starts, nobody is signed in and nothing listens yet.
+        public void Reset() { lock (gate) { currentUser = null; StateChanged = null; } }
         public FirebaseUser CurrentUser { get { lock (gate) return currentUser; } }
 
         // The same token always gives the same user id ("uid-" + token, with characters a database key cannot hold replaced).

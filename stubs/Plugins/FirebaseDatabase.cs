@@ -1,5 +1,5 @@
 // Stand-in for the Firebase Realtime Database SDK: one in-memory tree (thread-safe), with real
-// multi-path updates, removals and OrderByValue/EndAt/LimitToLast queries; tasks complete at once.
+// multi-path updates, removals and OrderByValue/StartAt/EndAt/LimitToLast queries; tasks complete at once.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -115,19 +115,20 @@ public class Query
     internal readonly FirebaseDatabase db;
     internal readonly string[] path;
     bool orderByValue;
-    double? endAt;
+    double? startAt, endAt;
     int? limitToLast;
 
     internal Query(FirebaseDatabase db, string[] path) { this.db = db; this.path = path; }
 
     Query With(Action<Query> change)
     {
-        var q = new Query(db, path) { orderByValue = orderByValue, endAt = endAt, limitToLast = limitToLast };
+        var q = new Query(db, path) { orderByValue = orderByValue, startAt = startAt, endAt = endAt, limitToLast = limitToLast };
         change(q);
         return q;
     }
 
     public Query OrderByValue() => With(q => q.orderByValue = true);
+    public Query StartAt(double value) => With(q => q.startAt = value);
     public Query EndAt(double value) => With(q => q.endAt = value);
     public Query LimitToLast(int limit) => limit > 0 ? With(q => q.limitToLast = limit) : throw new ArgumentException("Limit must be positive");
 
@@ -137,9 +138,10 @@ public class Query
         lock (FirebaseDatabase.gate)
         {
             object stored = db.Get(path);
-            if (!(stored is FirebaseDatabase.Node node) || (!orderByValue && endAt == null && limitToLast == null))
+            if (!(stored is FirebaseDatabase.Node node) || (!orderByValue && startAt == null && endAt == null && limitToLast == null))
                 return Task.FromResult(new DataSnapshot(key, FirebaseDatabase.ToPlain(stored), null));
             var list = orderByValue ? node.OrderBy(kv => kv, ValueOrder.Instance).ToList() : node.ToList();
+            if (startAt != null) list = list.Where(kv => ValueOrder.Compare(kv.Value, startAt.Value) >= 0).ToList();
             if (endAt != null) list = list.Where(kv => ValueOrder.Compare(kv.Value, endAt.Value) <= 0).ToList();
             if (limitToLast != null) list = list.Skip(Math.Max(0, list.Count - limitToLast.Value)).ToList();
             var result = list.ToDictionary(kv => kv.Key, kv => FirebaseDatabase.ToPlain(kv.Value));
