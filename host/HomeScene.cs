@@ -37,6 +37,7 @@ namespace Host
             Make.Button("BallsButton", canvas, balls, "SetActive", true);
             Make.Button("AchievementsButton", canvas, BuildAchievements(canvas), "SetActive", true);
             Make.Button("DailyGiftButton", canvas, BuildDailyGift(canvas), "SetActive", true);
+            Make.Button("LanguageButton", canvas, BuildLanguages(canvas), "SetActive", true);
 
             GameObject tipsObject = Make.Ui("Tips", canvas, false);
             Tips tips = tipsObject.Add<Tips>();
@@ -54,8 +55,7 @@ namespace Host
         {
             GameObject panel = Make.Ui("Achievements", canvas, false);
             Achievements achievements = panel.Add<Achievements>();
-            GameObject scroll = Make.Ui("ScrollView", panel);
-            GameObject content = Make.Ui("Content", scroll);
+            GameObject content = Make.Scroll(panel);
             achievements.container = content.GetComponent<RectTransform>();
             AchievementRow("FBLogin", content, AchievementType.LOGIN_1ST);
             AchievementRow("FBShare", content, AchievementType.FB_SHARE);
@@ -86,6 +86,24 @@ namespace Host
                 item.titleText.gameObject.Add<LocalizedText>().key = type.ToString();
             }
             return row;
+        }
+
+        /// <summary>
+        /// The language popup: one button per language of the file, named as the file names it.
+        /// </summary>
+        static GameObject BuildLanguages(GameObject canvas)
+        {
+            GameObject root = Make.Ui("LanguageSelection", canvas, false);
+            LanguageSelection languages = root.Add<LanguageSelection>();
+            GameObject window = Make.Ui("Window", root);
+            languages.langContainer = Make.Ui("Languages", window);
+            foreach (string language in new[] { "English", "Vietnamese" })
+            {
+                Make.Text("LangText", Make.Button(language, languages.langContainer, null, null).gameObject, language);
+            }
+            languages.langActive = Make.Ui("Active", window);
+            Make.Button("Close", window, languages, "Close");
+            return root;
         }
 
         /// <summary>
@@ -135,7 +153,7 @@ namespace Host
             top.scoreTextBlack = Make.Text("Black", score, "0");
             top.scorePlusAnim = score.Add<Animation>();
             top.highScoreAnim = Make.Ui("HighScore", bar).Add<Animation>();
-            Make.Button("Shop", bar, top, "ShowShop");
+            Make.Text("Text", Make.Button("Shop", bar, top, "ShowShop").gameObject, "Shop").gameObject.Add<LocalizedText>().key = "SHOP";
             Make.Button("FreeVideo", bar, top, "ShowFreeVideo");
             Make.Button("LeaderBoard", bar, top, "ShowLeaderBoard");
         }
@@ -144,9 +162,7 @@ namespace Host
         {
             GameObject root = Make.Ui("SongList", canvas);
             SongList list = root.Add<SongList>();
-            GameObject scroll = Make.Ui("ScrollView", root);
-            scroll.Add<ScrollRect>();
-            GameObject content = Make.Ui("Content", scroll);
+            GameObject content = Make.Scroll(root);
             list.container = content.GetComponent<RectTransform>();
             list.stBgs = new[] { new Sprite(), new Sprite() };
 

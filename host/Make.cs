@@ -38,6 +38,16 @@ namespace Host
             return go;
         }
 
+        /// <summary>
+        /// A scroll view under parent; returns its content, where the rows go.
+        /// </summary>
+        public static GameObject Scroll(GameObject parent)
+        {
+            GameObject scroll = Ui("ScrollView", parent);
+            scroll.Add<ScrollRect>();
+            return Ui("Content", scroll);
+        }
+
         public static T Add<T>(this GameObject go) where T : Component
         {
             return go.AddComponent<T>();

@@ -54,8 +54,7 @@ namespace Host
                 gifts.ballSprite = new Sprite();
                 gifts.diamondSprite = new Sprite();
                 gifts.musicSprite = new Sprite();
-                GameObject scroll = Make.Ui("ScrollView", gifts.gameObject);
-                GameObject content = Make.Ui("Content", scroll);
+                GameObject content = Make.Scroll(gifts.gameObject);
                 gifts.container = content.GetComponent<RectTransform>();
                 FreeVideoItem hourly = GiftItem("Gift", content, true);
                 hourly.gameObject.Add<ItweenShakeEffect>().type = ItweenShakeEffect.ShakeType.GIFT;
@@ -63,6 +62,31 @@ namespace Host
                 gifts.button = GiftItem("Item", content, false).gameObject;
                 Make.Button("Close", window, gifts, "Close");
             });
+            Popup<SongDetails>("SongDetails", (popup, window) =>
+            {
+                popup.title = Make.Text("Title", window);
+                Make.Button("Remove", window, popup, "Remove");
+                Make.Button("Close", window, popup, "Close");
+            });
+            Popup<PermissionNeeded>("PermissionNeeded", (popup, window) =>
+            {
+                Make.Text("Text", window, "The game needs to read your music to import songs.");
+                Make.Button("Confirm", window, popup, "Confirm");
+                Make.Button("Close", window, popup, "Close");
+            });
+            Popup<FileSelector>("FileSelector", (selector, window) =>
+            {
+                selector.folderText = Make.Text("Folder", window);
+                GameObject content = Make.Scroll(window);
+                selector.container = content.GetComponent<RectTransform>();
+                GameObject row = Make.Ui("Row", content, false);
+                FileSelectorItem item = row.Add<FileSelectorItem>();
+                item.title = Make.Text("Title", row);
+                Make.Button("Button", row, item, "Item_Click");
+                Make.Button("Add", row, item, "Folder_Add", null, false);
+                selector.item = row;
+                Make.Button("Close", window, selector, "Close");
+            }, false);
             Popup<AchievementPopUp>("AchievementPopUp", (popup, window) =>
             {
                 popup.achievementName = Make.Text("Name", window);
@@ -85,8 +109,7 @@ namespace Host
                 board.globalButton = Make.Ui("GlobalActive", window);
                 board.facebookLogin = Make.Button("FacebookLogin", window, board, "FacebookLogin_Click", null, false).gameObject;
                 board.loading = Make.Ui("Loading", window, false);
-                GameObject scroll = Make.Ui("ScrollView", board.gameObject);
-                board.container = Make.Ui("Content", scroll).GetComponent<RectTransform>();
+                board.container = Make.Scroll(board.gameObject).GetComponent<RectTransform>();
                 board.boardItem = BoardRow("Row", board.container.gameObject, false);
                 board.boardItemMe = BoardRow("Me", window, false);
                 Make.Button("Close", window, board, "Close");

@@ -39,6 +39,7 @@ namespace Host
             FirebaseAuth.DefaultInstance.Reset();
             Application.persistentDataPath = dataPath;
             Application.platform = RuntimePlatform.Android;
+            Application.systemLanguage = SystemLanguage.English;
             Application.productName = "Rhythm Ball";
             Application.identifier = "com.example.rhythmball";
             UnityEngine.Random.InitState(seed);
