@@ -37,7 +37,23 @@ namespace Host
             Make.Button("BallsButton", canvas, balls, "SetActive", true);
             Make.Button("AchievementsButton", canvas, BuildAchievements(canvas), "SetActive", true);
             Make.Button("DailyGiftButton", canvas, BuildDailyGift(canvas), "SetActive", true);
-            Make.Button("LanguageButton", canvas, BuildLanguages(canvas), "SetActive", true);
+            GameObject languages = BuildLanguages(canvas);
+            Make.Button("LanguageButton", canvas, languages, "SetActive", true);
+            GameObject credit = Popups.Scene<Credit>("Credit", canvas, (popup, window) =>
+                popup.versionText = Make.Text("Version", window));
+            Make.Button("CreditButton", canvas, credit, "SetActive", true);
+            Make.Button("ExitButton", canvas, Popups.Scene<ExitPopUp>("ExitPopUp", canvas, (popup, window) =>
+            {
+                Make.Button("Quit", window, popup, "QuitApplication");
+                Make.Button("Close", window, popup, "Close");
+            }), "SetActive", true);
+            Make.Button("NoAdsButton", canvas, Popups.Scene<AdsPurchase>("AdsPurchase", canvas, (popup, window) =>
+            {
+                Make.Button("Purchase", window, popup, "PurchaseButton");
+                Make.Button("Close", window, popup, "Close");
+            }), "SetActive", true);
+            Make.Button("TipsButton", canvas, home, "ShowTips", 1);
+            BuildNotificationsMenu(canvas, languages, credit);
 
             GameObject tipsObject = Make.Ui("Tips", canvas, false);
             Tips tips = tipsObject.Add<Tips>();
@@ -86,6 +102,37 @@ namespace Host
                 item.titleText.gameObject.Add<LocalizedText>().key = type.ToString();
             }
             return row;
+        }
+
+        /// <summary>
+        /// The notifications sample's menu button: a popup listing menu items, each with its action.
+        /// </summary>
+        static void BuildNotificationsMenu(GameObject canvas, GameObject languages, GameObject credit)
+        {
+            GameObject itemPrefab = Make.Asset(null, () =>
+            {
+                GameObject item = Make.Ui("MenuItem");
+                item.Add<Image>();
+                item.Add<Button>();
+                Make.Text("Text", item);
+                return item;
+            });
+            GameObject popupPrefab = Make.Asset(null, () =>
+            {
+                GameObject popup = Make.Ui("MenuPopup");
+                popup.Add<UTNotifications.Popup>().ItemPrefab = itemPrefab;
+                return popup;
+            });
+            GameObject button = Make.Ui("MoreButton", canvas);
+            button.Add<Image>();
+            Make.Text("Text", button, "...");
+            UTNotifications.MoreButton more = button.Add<UTNotifications.MoreButton>();
+            more.PopupPrefab = popupPrefab;
+            more.MenuItems = new[]
+            {
+                new UTNotifications.MoreButton.PopupMenuItem("Language", () => languages.SetActive(true)),
+                new UTNotifications.MoreButton.PopupMenuItem("Credits", () => credit.SetActive(true))
+            };
         }
 
         /// <summary>

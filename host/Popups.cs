@@ -87,6 +87,32 @@ namespace Host
                 selector.item = row;
                 Make.Button("Close", window, selector, "Close");
             }, false);
+            Popup<DevInfo>("DevInfo", (info, window) =>
+            {
+                foreach (string service in new[] { "Firebase", "Facebook", "Ironsource", "Appsflyer" })
+                {
+                    GameObject row = Make.Ui(service, window);
+                    Make.Text("Value", row);
+                    Make.Button("Button", row, null, null);
+                }
+                GameObject menu = Make.Ui("Menu", window);
+                foreach (string toggle in new[] { "DebugMode", "ContentTool", "Superpowered", "AutoPlay" })
+                {
+                    GameObject row = Make.Ui(toggle, menu);
+                    Make.Button("Enable", row, info, toggle + "_Click");
+                    Make.Button("Disable", row, info, toggle + "_Click");
+                }
+                GameObject themes = Make.Ui("Theme", window);
+                info.themeSelection = themes.Add<Dropdown>();
+                info.themeSelection.onValueChanged.AddPersistentListener(info, "ThemeSelection_Change");
+                Make.Button("ShowThemes", window, info, "ShowThemeSelection");
+                Make.Button("Settings", window, info, "ShowSetting_Click");
+                Make.Button("Reset", window, info, "ResetGame");
+                Make.Button("Close", window, info, "Close");
+                GameObject details = Make.Ui("Details", info.gameObject, false);
+                Make.Text("Text", Make.Ui("Content", Make.Ui("Viewport", Make.Ui("Scroll View", details))));
+                Make.Button("Close", details, info, "CloseDetails");
+            });
             Popup<AchievementPopUp>("AchievementPopUp", (popup, window) =>
             {
                 popup.achievementName = Make.Text("Name", window);
@@ -146,6 +172,18 @@ namespace Host
             item.rankBg = Make.Image("RankBg", row);
             item.rankText = Make.Text("Rank", row);
             return item;
+        }
+
+        /// <summary>
+        /// A popup laid out in a scene, hidden until a button shows it.
+        /// </summary>
+        public static GameObject Scene<T>(string name, GameObject parent, Action<T, GameObject> build) where T : PopupUI
+        {
+            GameObject root = Make.Ui(name, parent, false);
+            T popup = root.Add<T>();
+            popup.bg = Make.Image("Background", root);
+            build(popup, Make.Ui("Window", root));
+            return root;
         }
 
         /// <summary>
