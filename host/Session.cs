@@ -18,8 +18,22 @@ namespace Host
         public const float FrameTime = 1f / 60f;
         static List<KeyValuePair<FieldInfo, object>> initialStatics;
 
+        /// <summary>
+        /// The outside servers the game's code names (its default song mirrors and file root, and
+        /// Facebook's picture server). Runs never reach them: their requests go to this machine,
+        /// where nothing answers, unless a setting points the game at a server here.
+        /// </summary>
+        static readonly string[] NamedServers =
+        {
+            "http://cdn1.example/", "http://cdn2.example/", "http://storage.example/", "https://storage.example/", "https://graph.facebook.com/"
+        };
+
         static Session()
         {
+            foreach (string server in NamedServers)
+            {
+                WWW.redirects[server] = "http://127.0.0.1:9/" + new Uri(server).Host + "/";
+            }
             // Spare pool threads, so the game's Firebase callbacks never queue behind a busy pool.
             int workers, ports;
             ThreadPool.GetMinThreads(out workers, out ports);

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine core): WWW downloads of file://, http(s):// and jar:file:// URLs.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Net.Http;
@@ -16,6 +17,17 @@ namespace UnityEngine
         volatile float m_Progress;
         byte[] m_Bytes = new byte[0];
         string m_Error;
+
+        // Host-facing: web addresses the game names, sent to this machine instead (prefix -> prefix).
+        public static readonly Dictionary<string, string> redirects = new Dictionary<string, string>();
+
+        static string Redirect(string url)
+        {
+            lock (redirects)
+                foreach (var r in redirects)
+                    if (url.StartsWith(r.Key, StringComparison.OrdinalIgnoreCase)) return r.Value + url.Substring(r.Key.Length);
+            return url;
+        }
 
         public WWW(string url)
         {
@@ -72,7 +84,7 @@ namespace UnityEngine
         {
             try
             {
-                using var resp = await http.GetAsync(m_Url, HttpCompletionOption.ResponseHeadersRead);
+                using var resp = await http.GetAsync(Redirect(m_Url), HttpCompletionOption.ResponseHeadersRead);
                 if (!resp.IsSuccessStatusCode) { m_Error = (int)resp.StatusCode + " " + resp.ReasonPhrase; return; }
                 long total = resp.Content.Headers.ContentLength ?? -1;
                 using var s = await resp.Content.ReadAsStreamAsync();
