@@ -263,12 +263,7 @@ public class SongItem : MonoBehaviour
     public void ShowBoard()
     {
         SoundManager.instance.PlayGameButton();
-        // One board at a time, as from the results screen.
-        if (BoardManager.instance == null)
-        {
-            GameObject boardObj = Util.ShowPopUp("LeaderBoard");
-            boardObj.GetComponent<BoardManager>().SetupBoard(Util.SongToBoardId(songID), CoreData.GetBestScore(songID));
-        }
+        Util.ShowLeaderBoard(Util.SongToBoardId(songID), CoreData.GetBestScore(songID));
     }
 
     public void ShowDetails_Click()

@@ -162,11 +162,7 @@ public class TopBar : MonoBehaviour
     public void ShowLeaderBoard()
     {
         SoundManager.instance.PlayGameButton();
-        if (BoardManager.instance == null)
-        {
-            GameObject boardObj = Util.ShowPopUp("LeaderBoard");
-            boardObj.GetComponent<BoardManager>().SetupBoard("Total", CoreData.GetBestScore("Total"));
-        }
+        Util.ShowLeaderBoard("Total", CoreData.GetBestScore("Total"));
     }
 
     public void ToggleScore(bool enable)

@@ -179,6 +179,17 @@ public class Util : MonoBehaviour
 		return null;
 	}
 
+	/// <summary>
+	/// Opens the board of boardID at most once, as the results screen's rank button does.
+	/// </summary>
+	public static void ShowLeaderBoard(string boardID, int myScore)
+	{
+		if (BoardManager.instance == null)
+		{
+			ShowPopUp("LeaderBoard").GetComponent<BoardManager>().SetupBoard(boardID, myScore);
+		}
+	}
+
 	public static void RateUs()
 	{
 		SoundManager.instance.PlayGameButton();
