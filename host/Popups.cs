@@ -179,11 +179,7 @@ namespace Host
         /// </summary>
         public static GameObject Scene<T>(string name, GameObject parent, Action<T, GameObject> build) where T : PopupUI
         {
-            GameObject root = Make.Ui(name, parent, false);
-            T popup = root.Add<T>();
-            popup.bg = Make.Image("Background", root);
-            build(popup, Make.Ui("Window", root));
-            return root;
+            return Layout(name, parent.transform, false, build);
         }
 
         /// <summary>
@@ -191,14 +187,16 @@ namespace Host
         /// </summary>
         public static GameObject Popup<T>(string name, Action<T, GameObject> build, bool active = true) where T : PopupUI
         {
-            return Make.Asset("Prefabs/" + name, () =>
-            {
-                GameObject root = Make.Ui(name, (Transform)null, active);
-                T popup = root.Add<T>();
-                popup.bg = Make.Image("Background", root);
-                build(popup, Make.Ui("Window", root));
-                return root;
-            });
+            return Make.Asset("Prefabs/" + name, () => Layout(name, null, active, build));
+        }
+
+        static GameObject Layout<T>(string name, Transform parent, bool active, Action<T, GameObject> build) where T : PopupUI
+        {
+            GameObject root = Make.Ui(name, parent, active);
+            T popup = root.Add<T>();
+            popup.bg = Make.Image("Background", root);
+            build(popup, Make.Ui("Window", root));
+            return root;
         }
     }
 }
