@@ -76,6 +76,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void WithBannersOnTheBannerLoadsAndShowsOnceTheScreenHasFadedIn()
+        {
+            GameSession.StartAtHome(() => PlayerPrefs.SetInt("rc_BannerAd_Enable", 1));
+            GameSession.OpenSong("TrapHipHop.mp3");
+            Session.Run(1f);
+
+            Assert.True(IronSourceStandIn.BannerVisible);
+        }
+
+        [Fact]
         public void InterstitialsWaitForTheDelayOrTheGameCount()
         {
             GameSession.StartAtHome(() =>

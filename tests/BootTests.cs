@@ -27,12 +27,33 @@ namespace Game.Tests
             Assert.True(IronSourceStandIn.Initialized);
         }
 
-        [Fact]
-        public void FetchedValuesOverrideDefaultsAndStaySavedForOfflineRuns()
+        /// <summary>
+        /// The values the remote config server answers with.
+        /// </summary>
+        static void RemoteConfig(string json)
         {
             string config = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N") + ".json");
             Directory.CreateDirectory(Path.GetDirectoryName(config));
-            File.WriteAllText(config, @"{
+            File.WriteAllText(config, json);
+            Environment.SetEnvironmentVariable("GAME_REMOTE_CONFIG", config);
+        }
+
+        [Fact]
+        public void ANewPlayerGetsTheNewUserParams()
+        {
+            RemoteConfig(@"{ ""NewUserParams"": ""DailyGift_Day3,Price_Upload_Song"", ""DailyGift_Day3"": ""90"", ""Price_Upload_Song"": 30 }");
+
+            GameSession.Start();
+            Assert.True(Session.RunUntil(() => RemoteCfg.loaded));
+
+            Assert.Equal("90", RemoteCfg.GetString(RemoteCfg.Key.DailyGift_Day3));
+            Assert.Equal(30, RemoteCfg.GetInt(RemoteCfg.Key.Price_Upload_Song));
+        }
+
+        [Fact]
+        public void FetchedValuesOverrideDefaultsAndStaySavedForOfflineRuns()
+        {
+            RemoteConfig(@"{
                 ""Enable_NoelEvent"": 0,
                 ""Price_Ball"": 75,
                 ""BallSpeed"": 20.5,
@@ -41,7 +62,6 @@ namespace Game.Tests
                 ""Reborn_Settings"": { ""MaxReborn"": 2, ""Price"": ""10,20"" },
                 ""Songs_MIDI"": ""{\""songs\"":[{\""path\"":\""Remote.mp3\"",\""name\"":\""Remote Song\"",\""bmp\"":120,\""type\"":\""OPEN\""}]}""
             }");
-            Environment.SetEnvironmentVariable("GAME_REMOTE_CONFIG", config);
 
             string data = GameSession.StartAtHome();
 

@@ -88,6 +88,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheNoAdsPopupBuysTheNoAdsProduct()
+        {
+            GameSession.StartAtHome();
+            Assert.True(Screens.Click("NoAdsButton"));
+            Session.Run(0.5f);
+
+            UnityEngine.Purchasing.UnityPurchasing.PayNextPurchase();
+            Assert.True(Screens.Click("AdsPurchase/Window/Purchase"));
+            Session.Run(1f);
+
+            Assert.True(Configuration.instance.isNoAds);
+        }
+
+        [Fact]
         public void QuittingFromTheExitPopupSavesAndQuits()
         {
             GameSession.StartAtHome(() => PlayerPrefs.SetInt("diamonds", 7));
@@ -273,6 +287,8 @@ namespace Game.Tests
             string[] events;
             lock (AppsFlyer.Events) events = AppsFlyer.Events.Select(e => e.Key).ToArray();
             Assert.Contains("new_firstopen", events);
+            // Sent once the catalogue is known: its two open songs make level 1.
+            Assert.Contains("new_lvup_1", events);
             Assert.Contains("new_session_1", events);
             Assert.Contains("video_ads", events);
             Assert.Contains("video_ads_1", events);

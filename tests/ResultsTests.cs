@@ -1,3 +1,4 @@
+using System.Linq;
 using Host;
 using UnityEngine;
 using UnityEngine.UI;
@@ -33,7 +34,14 @@ namespace Game.Tests
         [Fact]
         public void ResultsCountUpSaveTheBestScoreOpenTheBoardAndReplayStartsAFreshRound()
         {
-            PlayToResults(3f, () => PlayerPrefs.SetInt("diamonds", 200));
+            AppsFlyer.Events.Clear();
+            PlayToResults(3f, () =>
+            {
+                PlayerPrefs.SetInt("diamonds", 200);
+                // An opened video song, so each round's start reaches AppsFlyer as lv_video.
+                PlayerPrefs.SetString("rc_Songs_MIDI", "{\"songs\":[{\"path\":\"TrapHipHop.mp3\",\"name\":\"Trap Hip Hop\",\"type\":\"VIDEO\"},{\"path\":\"DanceNight.mp3\",\"name\":\"Dance Night\",\"type\":\"OPEN\"}]}");
+                PlayerPrefs.SetString("TrapHipHop.mp3", "OPEN");
+            });
             int score = GameController.controller.score;
             Assert.True(score > 3);
             Session.Frame();
@@ -60,6 +68,9 @@ namespace Game.Tests
             Assert.Equal(GameStatus.DIE, GameController.controller.game);
             Assert.True(Ball.b.gameObject.activeSelf);
             Assert.Equal(1, PlayerPrefs.GetInt("retry"));
+            GameSession.Hold();
+            GameSession.Release();
+            lock (AppsFlyer.Events) Assert.Equal(2, AppsFlyer.Events.Count(e => e.Key == "lv_video"));
         }
 
         [Fact]
@@ -142,6 +153,9 @@ namespace Game.Tests
             // Nothing was earned in the round, so the first-video amount is paid.
             Assert.Equal(20, GameController.controller.diamond);
             Assert.Equal(20, CoreData.instance.GetDiamonds());
+
+            Assert.True(Screens.Click("Results/Menu"));
+            Assert.True(Session.RunUntil(() => HomeManager.instance != null, 5f));
         }
     }
 }

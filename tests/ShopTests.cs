@@ -65,7 +65,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheNeedMoreVideoUnlocksTheSongAndTakesTheDiamondsHeld()
+        public void TheNeedMoreVideoUnlocksTheSongOrBallAndTakesTheDiamondsHeld()
         {
             GameSession.StartAtHome(() => PlayerPrefs.SetInt("diamonds", 50));
             Session.Run(1f);
@@ -76,6 +76,16 @@ namespace Game.Tests
             Session.Run(1f);
 
             Assert.Equal(SONGTYPE.OPEN, CoreData.GetSongType("SummerBeat.mp3", "LOCK"));
+            Assert.Equal(0, CoreData.instance.GetDiamonds());
+
+            CoreData.instance.SetDiamonds(20);
+            Assert.True(Screens.Click("BallsButton"));
+            Assert.True(Screens.Click("Container/Ball1"));
+            Session.Run(0.5f);
+            Assert.True(Screens.Click("NeedDiamonds/Window/Video"));
+            Session.Run(1f);
+
+            Assert.True(CoreData.IsOpenBall(1));
             Assert.Equal(0, CoreData.instance.GetDiamonds());
         }
 

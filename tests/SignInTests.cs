@@ -133,7 +133,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ANewBestScoreInARoundUpdatesTheBoards()
+        public void OnlyANewBestScoreInARoundUpdatesTheBoards()
         {
             FirebaseDatabase.DefaultInstance.Reset();
             StartSignedOut(1, 0);
@@ -147,6 +147,12 @@ namespace Game.Tests
 
             Assert.Equal((long)score, System.Convert.ToInt64(Cloud("LeaderBoards/TrapHipHop/" + uid)));
             Assert.Equal((long)score, System.Convert.ToInt64(Cloud("Users/" + uid + "/score/TrapHipHop")));
+
+            Assert.True(Screens.Click("Results/Replay"));
+            GameSession.PlayAndMiss(0.2f);
+            Session.Run(1f);
+            Assert.True(GameController.controller.score < score);
+            Assert.Equal((long)score, System.Convert.ToInt64(Cloud("LeaderBoards/TrapHipHop/" + uid)));
         }
     }
 }

@@ -66,6 +66,7 @@ public partial class AdsManager : MonoBehaviour
         // The first interstitial waits Ad_DelayBeforeFirstFS; the first load also caches a video.
         SetNextAdsTime(0);
         StartCoroutine(LoadAdData(0f, true));
+        LoadBanner();
     }
 
     public void ChangeAdn()

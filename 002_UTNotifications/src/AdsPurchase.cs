@@ -15,5 +15,6 @@ public class AdsPurchase : PopupUI
     public void PurchaseButton()
     {
         SoundManager.instance.PlayGameButton();
+        InAppPurchaser.instance.BuyProduct(1);
     }
 }

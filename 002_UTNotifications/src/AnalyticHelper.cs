@@ -127,12 +127,13 @@ public class AnalyticHelper : MonoBehaviour
 
     void Start()
     {
-        // Sessions are counted on the device; the first one is also the first open.
+        // Sessions are counted on the device; the first one is also the first open, sent once the
+        // song catalogue is loaded, since it reports the unlocked songs.
         int session = PlayerPrefs.GetInt("session_count", 0) + 1;
         PlayerPrefs.SetInt("session_count", session);
         if (session == 1)
         {
-            AppsFlyerInit.TrackEvent(AppsFlyerInit.KEY.new_firstopen);
+            RemoteFilesData.instance.onSongListLoaded += () => AppsFlyerInit.TrackEvent(AppsFlyerInit.KEY.new_firstopen);
         }
         AppsFlyerInit.TrackSession(session);
     }

@@ -42,6 +42,7 @@ public class BallList : MonoBehaviour
         }
         else
         {
+            videoBall = id;
             Util.ShowNeedMore(RemoteCfg.GetInt(RemoteCfg.Key.Price_Ball), VIDEOREWARD.UNLOCKBALL);
         }
     }

@@ -38,6 +38,11 @@ public class GameCompletedUI : MonoBehaviour
     Item current;
     int selectedBallID = -1;
 
+    void Awake()
+    {
+        menuButton.onClick.AddListener(Util.GoToHome);
+    }
+
     public IEnumerator ShowAd()
     {
         yield return null;
@@ -222,7 +227,11 @@ public class GameCompletedUI : MonoBehaviour
         scoreUpdate = 0;
         diamondUpdate = 0;
         songName.text = current.name;
-        CoreUser.instance.ReportScore(score, current.path);
+        // Only a new best is reported, so a worse round never lowers the cloud board.
+        if (score > CoreData.GetBestScore(current.path))
+        {
+            CoreUser.instance.ReportScore(score, current.path);
+        }
         highestScore = CoreData.GetBestScore(current.path);
         bestScoreText.text = highestScore.ToString();
         if (stars > oldStars)

@@ -4,11 +4,13 @@ using UnityEngine;
 public partial class GameController
 {
     /// <summary>
-    /// A theme scene opens with the tiles laid out and the ball waiting for the first tap.
+    /// A theme scene opens with the tiles laid out and the ball waiting for the first tap. Its
+    /// first round starts the song here; a replay reports its own start (GameCompletedUI.Replay).
     /// </summary>
     void Start()
     {
         GamePrepare();
+        AnalyticHelper.Song(SONG_STATUS.song_start, Spawner.s.song, 0, 0, SONG_PLAY_COST.Free);
     }
 
     /// <summary>
@@ -29,7 +31,6 @@ public partial class GameController
         if (replayCount == 0)
         {
             PlayerPrefs.SetInt("PlayCount", PlayerPrefs.GetInt("PlayCount", 0) + 1);
-            AnalyticHelper.Song(SONG_STATUS.song_start, Spawner.s.song, 0, 0, SONG_PLAY_COST.Free);
         }
     }
 }

@@ -129,11 +129,11 @@ public partial class GameController : MonoBehaviour
         UIController.ui.gameui.SetActive(true);
         TopBar.instance.ToggleScore(true);
 
-        // The round waits in DIE again, with tiles and ball back, until a tap resumes it.
-        callEvent(delegate (GameSubscriber s)
-        {
-            s.gameContinue();
-        });
+        // Subscribers hear gameContinue while the round waits in DIE, until a tap resumes it.
+            callEvent(delegate (GameSubscriber s)
+            {
+                s.gameContinue();
+            });
 			
     }
 

@@ -1,11 +1,12 @@
 // Stand-in for the Firebase Remote Config SDK (legacy static API): a fetch reads a JSON object from the
-// file named by the GAME_REMOTE_CONFIG environment variable and fails when there is none.
+// file named by the GAME_REMOTE_CONFIG environment variable on a later frame and fails when there is none.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Text.Json;
 using System.Threading.Tasks;
+using UnityEngine;
 
 namespace Firebase.RemoteConfig;
 
@@ -45,8 +46,16 @@ public static class FirebaseRemoteConfig
         lock (gate) return new ConfigValue(key != null && active.TryGetValue(key, out string s) ? s : null);
     }
 
-    // Faults (status Failure, reason Error) when GAME_REMOTE_CONFIG is unset or its file is missing or not a JSON object.
+    // Answers on the next frame of the game loop, as a server's reply comes after the request; faults
+    // (status Failure, reason Error) when GAME_REMOTE_CONFIG is unset or its file is missing or not a JSON object.
     public static Task FetchAsync(TimeSpan cacheExpiration)
+    {
+        var answer = new TaskCompletionSource<bool>();
+        PlayerLoop.Post(() => Fetch(answer));
+        return answer.Task;
+    }
+
+    static void Fetch(TaskCompletionSource<bool> answer)
     {
         string path = Environment.GetEnvironmentVariable("GAME_REMOTE_CONFIG");
         Dictionary<string, string> values;
@@ -62,7 +71,8 @@ public static class FirebaseRemoteConfig
                 info.LastFetchStatus = LastFetchStatus.Failure;
                 info.LastFetchFailureReason = FetchFailureReason.Error;
             }
-            return Task.FromException(new FirebaseException(1, "Remote config fetch failed: " + e.Message));
+            answer.SetException(new FirebaseException(1, "Remote config fetch failed: " + e.Message));
+            return;
         }
         lock (gate)
         {
@@ -70,7 +80,7 @@ public static class FirebaseRemoteConfig
             info.FetchTime = DateTime.Now;
             info.LastFetchStatus = LastFetchStatus.Success;
         }
-        return Task.CompletedTask;
+        answer.SetResult(true);
     }
 
     public static bool ActivateFetched()
