@@ -174,7 +174,7 @@ namespace Host
             gift.diamonEffect = Make.Ui("Effect", window, false);
             GameObject buttons = Make.Ui("Buttons", window);
             gift.claimBtn = Make.Button("Claim", buttons, gift, "Claim").gameObject;
-            Make.Button("Close", buttons, gift, "Close", null, false);
+            Make.Button("Close", buttons, gift, "Close");
             gift.countDownText = Make.Text("CountDown", window);
             gift.ballPreview = Make.Image("BallPreview", window, false).gameObject;
             Make.Go("Effect", gift.ballPreview.transform).Add<ParticleSystem>();
@@ -213,7 +213,7 @@ namespace Host
             list.container = content.GetComponent<RectTransform>();
             list.stBgs = new[] { new Sprite(), new Sprite() };
 
-            list.stAlbumItem = Row("AlbumRow", content, SONGTYPE.PAY, "ShopPayPackage");
+            list.stAlbumItem = Row("AlbumRow", content, SONGTYPE.PAY, "ShopPayPackage", false);
             list.stAlbumItem.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -60);
             list.openedItem = Row("OpenedRow", content, SONGTYPE.OPEN, "ItemClick");
             list.openedItem.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -60);
@@ -221,7 +221,7 @@ namespace Host
             list.videoItem = Row("VideoRow", content, SONGTYPE.VIDEO, "ItemClick");
             list.pushItem = Row("PushRow", content, SONGTYPE.PUSH, "ItemClick");
             list.payItem = Row("PayRow", content, SONGTYPE.PAY, "ShopPaySingle");
-            list.localItem = Row("LocalRow", content, SONGTYPE.OPEN, "ItemClick");
+            list.localItem = Row("LocalRow", content, SONGTYPE.OPEN, "ItemClick", false);
             Make.Button("Details", list.localItem, list.localItem.GetComponent<SongItem>(), "ShowDetails_Click");
 
             Make.Button("Button1", content, list, "UploadButton_Click", 1, false);
@@ -234,9 +234,10 @@ namespace Host
         }
 
         /// <summary>
-        /// A row template, inactive in the list content; SongList places copies of it.
+        /// A row template, inactive in the list content; SongList places copies of it. Rows of a
+        /// song with a board (not the album or an imported song) have its Rank button.
         /// </summary>
-        static GameObject Row(string name, GameObject content, SONGTYPE type, string click)
+        static GameObject Row(string name, GameObject content, SONGTYPE type, string click, bool board = true)
         {
             GameObject row = Make.Ui(name, content, false);
             row.Add<Image>();
@@ -245,8 +246,11 @@ namespace Host
             item.nameText = Make.Text("Name", row);
             item.bestScoreText = Make.Text("BestScore", row, "--");
             item.priceText = Make.Text("Price", row);
-            item.rankPanel = Make.Button("Rank", row, item, "ShowBoard").gameObject;
-            Make.Text("Text", item.rankPanel, "--");
+            if (board)
+            {
+                item.rankPanel = Make.Button("Rank", row, item, "ShowBoard").gameObject;
+                Make.Text("Text", item.rankPanel, "--");
+            }
             item.star1 = Make.Image("Star1", row, false).gameObject;
             item.star2 = Make.Image("Star2", row, false).gameObject;
             item.star3 = Make.Image("Star3", row, false).gameObject;

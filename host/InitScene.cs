@@ -59,6 +59,7 @@ namespace Host
             fader.loadingBar = Make.Ui("LoadingBar", canvas, false);
             fader.loadingProgress = Make.Image("Progress", fader.loadingBar);
             fader.percent = Make.Text("Percent", fader.loadingBar);
+            Make.Button("Cancel", fader.loadingBar, fader, "AbortDownload");
         }
 
         /// <summary>

@@ -39,7 +39,8 @@ namespace Host
             {
                 shop.title = Make.Text("Title", window, "Shop");
                 string[] amounts = { "", "", "+500", "+1200", "+2500", "+6000" };
-                for (int i = 0; i <= 5; i++)
+                Make.Ui("Package0", window);
+                for (int i = 1; i <= 5; i++)
                 {
                     GameObject package = Make.Ui("Package" + i, window);
                     Make.Text("Price", Make.Button("Btn", package, shop, "PurchasePackage", i).gameObject, "?");
@@ -138,6 +139,10 @@ namespace Host
                 board.container = Make.Scroll(board.gameObject).GetComponent<RectTransform>();
                 board.boardItem = BoardRow("Row", board.container.gameObject, false);
                 board.boardItemMe = BoardRow("Me", window, false);
+                LeaderBoardUI profile = Make.Ui("Profile", window).Add<LeaderBoardUI>();
+                profile.profileImage = Make.Image("Photo", profile.gameObject, false);
+                profile.profileText = Make.Text("Rank", profile.gameObject);
+                Make.Button("Login", profile.gameObject, profile, "FacebookLogin_Click");
                 Make.Button("Close", window, board, "Close");
             });
         }
@@ -183,7 +188,8 @@ namespace Host
         }
 
         /// <summary>
-        /// A popup prefab: the component on the root, its content in a Window child.
+        /// A popup prefab: the component on the root, its content in a Window child; a copy the
+        /// game shows is destroyed when closed.
         /// </summary>
         public static GameObject Popup<T>(string name, Action<T, GameObject> build, bool active = true) where T : PopupUI
         {
@@ -195,6 +201,7 @@ namespace Host
             GameObject root = Make.Ui(name, parent, active);
             T popup = root.Add<T>();
             popup.bg = Make.Image("Background", root);
+            popup.destroyOnClose = parent == null;
             build(popup, Make.Ui("Window", root));
             return root;
         }

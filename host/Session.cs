@@ -1,10 +1,12 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using System.Threading;
 using Firebase.Auth;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
 
 namespace Host
@@ -57,8 +59,28 @@ namespace Host
             Application.productName = "Rhythm Ball";
             Application.identifier = "com.example.rhythmball";
             UnityEngine.Random.InitState(seed);
+            StoreCatalog();
             Scenes.Register();
             SceneManager.LoadScene("Init");
+        }
+
+        /// <summary>
+        /// What the store answers for each product the game registers: its price in VND, the
+        /// price text and the store's title (the app's name in brackets); sale products cost less.
+        /// </summary>
+        static void StoreCatalog()
+        {
+            string[] ids = { "removeads", "diamond1", "diamond2", "diamond3", "diamond4", "package_st", "song_st" };
+            string[] titles = { "No ads - Best value", "500 Diamonds", "1200 Diamonds", "2500 Diamonds", "6000 Diamonds", "Song album", "Song" };
+            decimal[] prices = { 49000, 22000, 45000, 89000, 179000, 99000, 22000 };
+            for (int i = 0; i < ids.Length; i++)
+            {
+                foreach (string id in new[] { ids[i], ids[i] + "_sale" })
+                {
+                    decimal price = id.EndsWith("_sale") ? prices[i] * 7 / 10 : prices[i];
+                    UnityPurchasing.Catalog[id] = (price, string.Format(CultureInfo.InvariantCulture, "{0:N0} ₫", price), titles[i] + " (" + Application.productName + ")");
+                }
+            }
         }
 
         public static void Run(float seconds)

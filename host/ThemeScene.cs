@@ -21,6 +21,7 @@ namespace Host
                 Make.Asset("Platform/" + tile, () => Tile(tile));
             }
             Make.Asset("ContinueUI/ContinueUI1", ContinueScreen);
+            Make.Asset("ContinueUI/ContinueUI2", ContinueScreen);
         }
 
         static void Build()

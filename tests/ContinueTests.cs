@@ -12,11 +12,12 @@ namespace Game.Tests
             get { return UIController.ui.continueui.GetComponent<ContinueUI>(); }
         }
 
-        static void StartRound(int diamonds, string price = null, string options = null)
+        static void StartRound(int diamonds, string price = null, string options = null, int style = 1)
         {
             GameSession.StartAtHome(() =>
             {
                 PlayerPrefs.SetInt("diamonds", diamonds);
+                PlayerPrefs.SetInt("rc_RebornUIStyle", style);
                 PlayerPrefs.SetInt("rc_Reborn_MinScore", 0);
                 if (price != null)
                 {
@@ -61,7 +62,7 @@ namespace Game.Tests
         [Fact]
         public void ReviveByVideoThenLettingTheCountdownRunOutShowsTheResults()
         {
-            StartRound(0);
+            StartRound(0, null, null, 2);
             GameSession.PlayAndMiss(2f);
             Assert.False(Screen.continueButtonDiamond.gameObject.activeSelf);
 
@@ -72,9 +73,10 @@ namespace Game.Tests
 
             GameSession.PlayAndMiss(1f);
             Assert.True(UIController.ui.continueui.activeSelf);
-            Session.Run(4f);
+            // Style 2 counts down 3 seconds.
+            Session.Run(2.5f);
             Assert.False(UIController.ui.gameover.activeSelf);
-            Session.Run(2f);
+            Session.Run(1f);
 
             Assert.False(UIController.ui.continueui.activeSelf);
             Assert.True(UIController.ui.gameover.activeSelf);

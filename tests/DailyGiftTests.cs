@@ -28,6 +28,12 @@ namespace Game.Tests
             Assert.False(DailyGift.instance.claimBtn.activeSelf);
             Assert.Equal(0, Configuration.GetDailyGiftNumber());
             Assert.Equal(-1, DailyGift.GetActiveDay());
+
+            // Another visit that day offers only Close.
+            GameSession.StartAtHome(null, Application.persistentDataPath);
+            OpenGift();
+            Assert.False(DailyGift.instance.claimBtn.activeSelf);
+            Assert.True(Screens.Click("DailyGift/Window/Buttons/Close"));
         }
 
         [Theory]

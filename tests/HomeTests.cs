@@ -27,6 +27,7 @@ namespace Game.Tests
             Assert.Equal("PayRow", Row("AlbumOne.mp3"));
             Assert.False(SongList.instance.items.ContainsKey("NewWave.mp3"));
             Assert.True(SongList.instance.stAlbumItem.activeSelf);
+            Assert.False(Screens.Click("AlbumRow/Rank"));
             Assert.True(SongList.instance.container.Find("Button1").gameObject.activeSelf);
             var reminder = UTNotifications.Manager.Instance.Scheduled[5];
             Assert.Equal(2 * 86400, reminder.triggerInSeconds);
@@ -62,6 +63,11 @@ namespace Game.Tests
                     mirror.Point();
                     PlayerPrefs.SetInt("diamonds", 150);
                 });
+                Session.Run(1f);
+                Assert.True(Screens.Click("LockedRow[SummerBeat.mp3]/Button"));
+                Assert.True(Screens.Click("LoadingBar/Cancel"));
+                Session.Run(1f);
+                Assert.Null(GameController.controller);
 
                 GameSession.OpenSong("SummerBeat.mp3");
 

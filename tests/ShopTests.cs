@@ -17,20 +17,16 @@ namespace Game.Tests
         [Fact]
         public void TheShopShowsStorePricesAndAPurchasePaysOnlyWhenTheStorePaid()
         {
-            GameSession.StartAtHome(() =>
-            {
-                PlayerPrefs.SetInt("diamonds", 10);
-                UnityPurchasing.Catalog["diamond1"] = (19000m, "19.000 d", "Diamonds (Rhythm Ball)");
-                UnityPurchasing.Catalog["removeads"] = (49000m, "49.000 d", "No ads - Best value");
-            });
+            GameSession.StartAtHome(() => PlayerPrefs.SetInt("diamonds", 10));
 
             Assert.True(Screens.Click("TopBar/Shop"));
             Session.Run(0.5f);
-            Assert.Equal("19.000 d", Package(2, "Btn/Price").text);
+            Assert.Equal("22,000 ₫", Package(2, "Btn/Price").text);
             // The store's "(game name)" suffix is cut from the title.
-            Assert.Equal("Diamonds ", Package(2, "Title").text);
+            Assert.Equal("500 Diamonds ", Package(2, "Title").text);
             Assert.Equal("No ads", Package(1, "Title").text);
             Assert.Equal("Best value", Package(1, "Label/Text").text);
+            Assert.False(Screens.Click("Package0/Btn"));
 
             Assert.True(Screens.Click("Package2/Btn"));
             Session.Run(0.5f);
@@ -96,6 +92,11 @@ namespace Game.Tests
             Session.Frame();
             Assert.Equal(5, CoreData.instance.GetDiamonds());
 
+            // Closed, the list goes and opens anew.
+            Assert.True(Screens.Click("FreeVideo/Window/Close"));
+            Session.Run(1f);
+            Assert.True(Screens.Click("TopBar/FreeVideo"));
+            Session.Run(0.5f);
             Assert.True(Screens.Click("Content/Item/Button"));
             Session.Run(1f);
             Assert.True(CoreData.IsOpenBall(6));

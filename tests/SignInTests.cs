@@ -103,6 +103,7 @@ namespace Game.Tests
             Assert.Equal(new[] { "Friend 20001", "Player", "Friend 20002" }, board.Select(e => e.name));
             Assert.Equal(new[] { 1L, 2L, 3L }, board.Select(e => e.ranks["TrapHipHop"]));
             Assert.Equal("2", SongList.instance.items["TrapHipHop.mp3"].GetComponent<SongItem>().rankPanel.transform.Find("Text").GetComponent<UnityEngine.UI.Text>().text);
+            Assert.Equal("2", LeaderBoardUI.instance.profileText.text);
 
             Assert.True(Screens.Click("OpenedRow[TrapHipHop.mp3]/Rank"));
             Assert.True(Session.RunUntil(() => BoardManager.instance != null && !BoardManager.instance.loading.activeSelf, 5f));
