@@ -115,6 +115,7 @@ namespace Host
                 item.Add<Image>();
                 item.Add<Button>();
                 Make.Text("Text", item);
+                item.Add<UTNotifications.ButtonHelper>();
                 return item;
             });
             GameObject popupPrefab = Make.Asset(null, () =>
@@ -211,6 +212,7 @@ namespace Host
             SongList list = root.Add<SongList>();
             GameObject content = Make.Scroll(root);
             list.container = content.GetComponent<RectTransform>();
+            content.transform.parent.GetComponent<ScrollRect>().onValueChanged.AddPersistentListener(list, "ScrollChange");
             list.stBgs = new[] { new Sprite(), new Sprite() };
 
             list.stAlbumItem = Row("AlbumRow", content, SONGTYPE.PAY, "ShopPayPackage", false);

@@ -44,8 +44,9 @@ namespace Host
         public static GameObject Scroll(GameObject parent)
         {
             GameObject scroll = Ui("ScrollView", parent);
-            scroll.Add<ScrollRect>();
-            return Ui("Content", scroll);
+            GameObject content = Ui("Content", scroll);
+            scroll.Add<ScrollRect>().content = content.GetComponent<RectTransform>();
+            return content;
         }
 
         public static T Add<T>(this GameObject go) where T : Component

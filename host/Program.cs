@@ -23,7 +23,8 @@ namespace Host
                         song mirrors point at a song server started on this machine
   --songs DIR           the folder that song server serves (default: the bundled assets)
   --seed N              random seed (default 1)
-Typed lines, one a line: tap [X] | hold [X] | drag X | release | click NAME | wait SECONDS
+Typed lines, one a line: tap [X [Y]] | hold [X [Y]] | drag X | release | click NAME
+                         | pick NAME N | scroll Y | pause | resume | wait SECONDS
                          | buttons | screen | quit";
 
         public static int Main(string[] args)
@@ -125,6 +126,20 @@ Typed lines, one a line: tap [X] | hold [X] | drag X | release | click NAME | wa
                     Console.WriteLine(Screens.Click(rest ?? string.Empty) ? "clicked " + rest : "no button " + rest);
                     Step(0.5f);
                     break;
+                case "pick":
+                    int space = (rest ?? string.Empty).LastIndexOf(' ');
+                    Console.WriteLine(space > 0 && Screens.Pick(rest.Substring(0, space), int.Parse(rest.Substring(space + 1))) ? "picked " + rest : "no dropdown " + rest);
+                    Step(0.5f);
+                    break;
+                case "scroll":
+                    Console.WriteLine(Screens.Scroll(float.Parse(rest ?? "0", CultureInfo.InvariantCulture)) ? "scrolled " + rest : "no list");
+                    Step(0.5f);
+                    break;
+                case "pause":
+                case "resume":
+                    PlayerLoop.SendApplicationPause(words[0] == "pause");
+                    Step(0.5f);
+                    break;
                 case "wait":
                     Step(float.Parse(rest ?? "1", CultureInfo.InvariantCulture));
                     break;
@@ -143,9 +158,11 @@ Typed lines, one a line: tap [X] | hold [X] | drag X | release | click NAME | wa
             return true;
         }
 
-        static void Press(string x)
+        static void Press(string at)
         {
-            Input.mousePosition = new Vector3(X(x), Screen.height / 2f, 0);
+            string[] xy = (at ?? string.Empty).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            float y = xy.Length > 1 ? float.Parse(xy[1], CultureInfo.InvariantCulture) : Screen.height / 2f;
+            Input.mousePosition = new Vector3(X(xy.Length > 0 ? xy[0] : null), y, 0);
             Input.SetMouseButton(true);
         }
 

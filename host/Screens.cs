@@ -9,7 +9,7 @@ namespace Host
 {
     /// <summary>
     /// What the screens show: every visible text with its place in the hierarchy, song rows named
-    /// by their song, in the order the list lays them out.
+    /// by their song (file rows and menu items by their title), in the order the list lays them out.
     /// </summary>
     public static class Screens
     {
@@ -40,14 +40,43 @@ namespace Host
         /// </summary>
         public static bool Click(string name)
         {
-            foreach (Button button in Object.FindObjectsOfType<Button>().OrderBy(b => Order(b.transform)))
+            Button button = Shown<Button>(name);
+            return button != null && button.Click();
+        }
+
+        /// <summary>
+        /// Picks option of the first visible dropdown whose path ends with name, as a player's
+        /// pick (a new value is reported to its listeners); false if none does.
+        /// </summary>
+        public static bool Pick(string name, int option)
+        {
+            Dropdown dropdown = Shown<Dropdown>(name);
+            if (dropdown != null)
             {
-                if (button.gameObject.activeInHierarchy && PathOf(button.transform).EndsWith(name))
-                {
-                    return button.Click();
-                }
+                dropdown.value = option;
             }
-            return false;
+            return dropdown != null;
+        }
+
+        /// <summary>
+        /// Drags the front visible list until its content is y down from its top (0 is the
+        /// top); false if no list is shown.
+        /// </summary>
+        public static bool Scroll(float y)
+        {
+            ScrollRect scroll = Shown<ScrollRect>(string.Empty, true);
+            if (scroll != null)
+            {
+                scroll.content.anchoredPosition = new Vector2(scroll.content.anchoredPosition.x, y);
+            }
+            return scroll != null;
+        }
+
+        // The first (or last, the front one) visible T whose path ends with name.
+        static T Shown<T>(string name, bool front = false) where T : Component
+        {
+            var shown = Object.FindObjectsOfType<T>().OrderBy(c => Order(c.transform)).Where(c => c.gameObject.activeInHierarchy && PathOf(c.transform).EndsWith(name));
+            return front ? shown.LastOrDefault() : shown.FirstOrDefault();
         }
 
         /// <summary>
@@ -94,8 +123,11 @@ namespace Host
         static string Name(Transform t)
         {
             SongItem song = t.GetComponent<SongItem>();
+            FileSelectorItem file = t.GetComponent<FileSelectorItem>();
             string name = t.gameObject.name.Replace("(Clone)", string.Empty);
-            return song != null && song.songID.Length > 0 ? name + "[" + song.songID + "]" : name;
+            string title = song != null ? song.songID : file != null ? file.title.text
+                : t.GetComponent<UTNotifications.ButtonHelper>() != null ? t.GetComponentInChildren<Text>().text : string.Empty;
+            return title.Length > 0 ? name + "[" + title + "]" : name;
         }
 
         // Rows lower on the screen come later; otherwise the hierarchy order holds.

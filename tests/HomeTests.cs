@@ -29,6 +29,10 @@ namespace Game.Tests
             Assert.True(SongList.instance.stAlbumItem.activeSelf);
             Assert.False(Screens.Click("AlbumRow/Rank"));
             Assert.True(SongList.instance.container.Find("Button1").gameObject.activeSelf);
+            // Scrolled down the list, the up button shows.
+            Assert.True(Screens.Scroll(400));
+            Session.Frame();
+            Assert.True(SongList.instance.upButton.activeSelf);
             var reminder = UTNotifications.Manager.Instance.Scheduled[5];
             Assert.Equal(2 * 86400, reminder.triggerInSeconds);
             Assert.Equal("A new song is waiting for you", reminder.text);

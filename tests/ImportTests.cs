@@ -34,8 +34,7 @@ namespace Game.Tests
 
         static void ClickRow(string title)
         {
-            FileSelectorItem row = UnityEngine.Object.FindObjectsOfType<FileSelectorItem>().First(i => i.title.text == title);
-            Assert.True(row.transform.Find("Button").GetComponent<UnityEngine.UI.Button>().Click());
+            Assert.True(Screens.Click("Row[" + title + "]/Button"));
             Session.Run(0.5f);
         }
 

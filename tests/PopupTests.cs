@@ -120,7 +120,7 @@ namespace Game.Tests
             Assert.True(Screens.Click("Menu/DebugMode/Enable"));
             Assert.True(Screens.Click("Menu/AutoPlay/Enable"));
             Assert.True(Screens.Click("Menu/Superpowered/Disable"));
-            DevInfo.instance.themeSelection.value = 3;
+            Assert.True(Screens.Pick("Theme", 3));
             Session.Run(0.5f);
             Assert.Equal(1000, CoreData.instance.GetDiamonds());
             Assert.True(DevInfo.instance.transform.Find("Window/Menu/DebugMode/Disable").gameObject.activeSelf);
@@ -236,9 +236,9 @@ namespace Game.Tests
             Session.Frame();
             Assert.Equal(new[] { "Language", "Credits" }, Screens.Texts().Where(t => t.Key.Contains("MenuPopup")).Select(t => t.Value));
 
-            Assert.True(Screens.Click("MenuPopup/MenuItem"));
+            Assert.True(Screens.Click("MenuPopup/MenuItem[Credits]"));
             Session.Run(0.5f);
-            Assert.True(LanguageSelection.instance.gameObject.activeSelf);
+            Assert.True(HomeManager.instance.transform.Find("Credit").gameObject.activeSelf);
 
             Assert.True(Screens.Click("HomeCanvas/MoreButton"));
             Session.Frame();

@@ -38,6 +38,8 @@ namespace UnityEngine.Events
                     foreach (var m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                         if (m.Name == call.methodName && m.GetParameters().Length <= 1
                             && (m.GetParameters().Length == 0) == (call.argument == null && dynamicArgs.Length == 0)) { method = m; break; }
+                // A method without a parameter listens to any event, as a static call does in Unity.
+                method = method ?? call.target.GetType().GetMethod(call.methodName, Type.EmptyTypes);
                 if (method == null) { Debug.LogError("Missing method " + call.methodName + " on " + call.target); continue; }
                 var ps = method.GetParameters();
                 object[] args = ps.Length == 0 ? null

@@ -124,7 +124,20 @@ namespace UnityEngine.UI
 
     public class ScrollRect : MonoBehaviour
     {
+        public class ScrollRectEvent : UnityEvent<Vector2> { }
+        Vector2 m_Shown;
+        public RectTransform content { get; set; }
+        public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
         public Vector2 velocity { get; set; }
         public void StopMovement() => velocity = Vector2.zero;
+
+        // When the content has moved (a drag or the code), reports its position to onValueChanged
+        // (Unity reports it normalised; no listener here reads it).
+        void Update()
+        {
+            if (content == null || content.anchoredPosition.Equals(m_Shown)) return;
+            m_Shown = content.anchoredPosition;
+            onValueChanged.Invoke(m_Shown);
+        }
     }
 }
