@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Text.Json;
+using Facebook.Unity;
 using StandIns;
 using UnityEngine;
 
@@ -23,6 +24,9 @@ namespace Host
                         song mirrors point at a song server started on this machine
   --songs DIR           the folder that song server serves (default: the bundled assets)
   --seed N              random seed (default 1)
+  --facebook-id ID      the Facebook id that signs in (default 10001)
+  --friends ID,ID       that id's Facebook friends
+  --database FILE       keep the cloud database in FILE between runs, as GAME_DATABASE
 Typed lines, one a line: tap [X [Y]] | hold [X [Y]] | drag X | release | click NAME
                          | pick NAME N | scroll Y | pause | resume | wait SECONDS
                          | buttons | screen | quit";
@@ -35,6 +39,8 @@ Typed lines, one a line: tap [X [Y]] | hold [X [Y]] | drag X | release | click N
             string song = null;
             bool autoplay = false;
             string songs = Path.Combine(AppContext.BaseDirectory, "assets");
+            string facebookId = null;
+            string friends = string.Empty;
             for (int i = 0; i < args.Length; i++)
             {
                 switch (args[i])
@@ -46,6 +52,9 @@ Typed lines, one a line: tap [X [Y]] | hold [X [Y]] | drag X | release | click N
                     case "--autoplay": autoplay = true; break;
                     case "--remote-config": Environment.SetEnvironmentVariable("GAME_REMOTE_CONFIG", Path.GetFullPath(args[++i])); break;
                     case "--songs": songs = Path.GetFullPath(args[++i]); break;
+                    case "--facebook-id": facebookId = args[++i]; break;
+                    case "--friends": friends = args[++i]; break;
+                    case "--database": Environment.SetEnvironmentVariable("GAME_DATABASE", Path.GetFullPath(args[++i])); break;
                     default: Console.WriteLine(Usage); return args[i] == "--help" ? 0 : 2;
                 }
             }
@@ -59,6 +68,8 @@ Typed lines, one a line: tap [X [Y]] | hold [X [Y]] | drag X | release | click N
                 Environment.SetEnvironmentVariable("GAME_REMOTE_CONFIG", config);
             }
             Session.Start(data, seed);
+            FB.LocalUserId = facebookId ?? FB.LocalUserId;
+            FB.Friends.AddRange(friends.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
             if (song != null)
             {
                 PlayerPrefs.SetString("current_song", song);

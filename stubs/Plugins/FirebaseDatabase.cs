@@ -1,5 +1,6 @@
 // Stand-in for the Firebase Realtime Database SDK: one in-memory tree (thread-safe), with real
 // multi-path updates, removals and OrderByValue/StartAt/EndAt/LimitToLast queries; tasks complete at once.
+// With GAME_DATABASE naming a JSON file, the tree is read from it at start and written to it on each change.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,12 +12,18 @@ namespace Firebase.Database;
 
 public sealed class FirebaseDatabase
 {
+    static readonly string file = Environment.GetEnvironmentVariable("GAME_DATABASE");
     static readonly FirebaseDatabase instance = new FirebaseDatabase();
     internal static readonly object gate = new object();
-    internal object root; // null, a scalar, or a Node
+    internal object root = file != null && System.IO.File.Exists(file) ? ToStored(Facebook.MiniJSON.Json.Deserialize(System.IO.File.ReadAllText(file))) : null; // null, a scalar, or a Node
 
     public static FirebaseDatabase DefaultInstance => instance;
     public DatabaseReference RootReference => new DatabaseReference(this, new string[0]);
+
+    internal void Save()
+    {
+        if (file != null) System.IO.File.WriteAllText(file, Facebook.MiniJSON.Json.Serialize(ToPlain(root)));
+    }
 
     // Host/test-facing: forget every stored value.
     public void Reset() { lock (gate) root = null; }
@@ -206,7 +213,10 @@ public class DatabaseReference : Query
                     if (!ReferenceEquals(a.path, b.path) && a.path.Length <= b.path.Length && a.path.SequenceEqual(b.path.Take(a.path.Length)))
                         throw new ArgumentException("Path /" + string.Join("/", a.path) + " overlaps /" + string.Join("/", b.path) + " in one update");
             lock (FirebaseDatabase.gate)
+            {
                 foreach (var w in writes) db.Set(w.path, w.value);
+                db.Save();
+            }
             return Task.CompletedTask;
         }
         catch (Exception e) { return Task.FromException(e); }
