@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Text.Json;
+using Facebook.Unity;
 using StandIns;
 using UnityEngine;
 
@@ -23,7 +24,11 @@ namespace Host
                         song mirrors point at a song server started on this machine
   --songs DIR           the folder that song server serves (default: the bundled assets)
   --seed N              random seed (default 1)
-Typed lines, one a line: tap [X] | hold [X] | drag X | release | click NAME | wait SECONDS
+  --facebook-id ID      the Facebook id that signs in (default 10001)
+  --friends ID,ID       that id's Facebook friends
+  --database FILE       keep the cloud database in FILE between runs, as GAME_DATABASE
+Typed lines, one a line: tap [X [Y]] | hold [X [Y]] | drag X | release | click NAME
+                         | pick NAME N | scroll Y | pause | resume | wait SECONDS
                          | buttons | screen | quit";
 
         public static int Main(string[] args)
@@ -34,6 +39,8 @@ Typed lines, one a line: tap [X] | hold [X] | drag X | release | click NAME | wa
             string song = null;
             bool autoplay = false;
             string songs = Path.Combine(AppContext.BaseDirectory, "assets");
+            string facebookId = null;
+            string friends = string.Empty;
             for (int i = 0; i < args.Length; i++)
             {
                 switch (args[i])
@@ -45,6 +52,9 @@ Typed lines, one a line: tap [X] | hold [X] | drag X | release | click NAME | wa
                     case "--autoplay": autoplay = true; break;
                     case "--remote-config": Environment.SetEnvironmentVariable("GAME_REMOTE_CONFIG", Path.GetFullPath(args[++i])); break;
                     case "--songs": songs = Path.GetFullPath(args[++i]); break;
+                    case "--facebook-id": facebookId = args[++i]; break;
+                    case "--friends": friends = args[++i]; break;
+                    case "--database": Environment.SetEnvironmentVariable("GAME_DATABASE", Path.GetFullPath(args[++i])); break;
                     default: Console.WriteLine(Usage); return args[i] == "--help" ? 0 : 2;
                 }
             }
@@ -58,6 +68,8 @@ Typed lines, one a line: tap [X] | hold [X] | drag X | release | click NAME | wa
                 Environment.SetEnvironmentVariable("GAME_REMOTE_CONFIG", config);
             }
             Session.Start(data, seed);
+            FB.LocalUserId = facebookId ?? FB.LocalUserId;
+            FB.Friends.AddRange(friends.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
             if (song != null)
             {
                 PlayerPrefs.SetString("current_song", song);
@@ -125,6 +137,20 @@ Typed lines, one a line: tap [X] | hold [X] | drag X | release | click NAME | wa
                     Console.WriteLine(Screens.Click(rest ?? string.Empty) ? "clicked " + rest : "no button " + rest);
                     Step(0.5f);
                     break;
+                case "pick":
+                    int space = (rest ?? string.Empty).LastIndexOf(' ');
+                    Console.WriteLine(space > 0 && Screens.Pick(rest.Substring(0, space), int.Parse(rest.Substring(space + 1))) ? "picked " + rest : "no dropdown " + rest);
+                    Step(0.5f);
+                    break;
+                case "scroll":
+                    Console.WriteLine(Screens.Scroll(float.Parse(rest ?? "0", CultureInfo.InvariantCulture)) ? "scrolled " + rest : "no list");
+                    Step(0.5f);
+                    break;
+                case "pause":
+                case "resume":
+                    PlayerLoop.SendApplicationPause(words[0] == "pause");
+                    Step(0.5f);
+                    break;
                 case "wait":
                     Step(float.Parse(rest ?? "1", CultureInfo.InvariantCulture));
                     break;
@@ -143,9 +169,11 @@ Typed lines, one a line: tap [X] | hold [X] | drag X | release | click NAME | wa
             return true;
         }
 
-        static void Press(string x)
+        static void Press(string at)
         {
-            Input.mousePosition = new Vector3(X(x), Screen.height / 2f, 0);
+            string[] xy = (at ?? string.Empty).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            float y = xy.Length > 1 ? float.Parse(xy[1], CultureInfo.InvariantCulture) : Screen.height / 2f;
+            Input.mousePosition = new Vector3(X(xy.Length > 0 ? xy[0] : null), y, 0);
             Input.SetMouseButton(true);
         }
 
