@@ -1,18 +1,16 @@
-// Stand-in for the AppsFlyer SDK (v4 static API, global namespace): records its settings and every
-// event it is asked to send, for tests to read.
+// Stand-in for the AppsFlyer SDK (v4 static API, global namespace): records every event it is asked to
+// send, for tests to read.
 using System.Collections.Generic;
 
 public static class AppsFlyer
 {
-    public static string DevKey, AppId, UninstallToken;
-    public static bool Initialized;
     // Test-facing: the events tracked so far (name, values), oldest first; lock it to read while the game runs.
     public static readonly List<KeyValuePair<string, Dictionary<string, string>>> Events = new List<KeyValuePair<string, Dictionary<string, string>>>();
 
-    public static void setAppsFlyerKey(string key) => DevKey = key;
-    public static void setAppID(string appleAppId) => AppId = appleAppId;
-    public static void init(string devKey) { DevKey = devKey; Initialized = true; }
-    public static void updateServerUninstallToken(string token) => UninstallToken = token;
+    public static void setAppsFlyerKey(string key) { }
+    public static void setAppID(string appleAppId) { }
+    public static void init(string devKey) { }
+    public static void updateServerUninstallToken(string token) { }
 
     public static void trackRichEvent(string eventName, Dictionary<string, string> eventValues)
     {

@@ -20,7 +20,6 @@ namespace Facebook.Unity
     {
         string Error { get; }
         IDictionary<string, object> ResultDictionary { get; }
-        string RawResult { get; }
         bool Cancelled { get; }
     }
 
@@ -34,25 +33,22 @@ namespace Facebook.Unity
         {
             ResultDictionary = dict ?? new Dictionary<string, object>();
             Error = error;
-            RawResult = error == null ? MiniJSON.Json.Serialize(ResultDictionary) : null;
         }
         public string Error { get; }
         public IDictionary<string, object> ResultDictionary { get; }
-        public string RawResult { get; }
         public bool Cancelled => false;
         public AccessToken AccessToken { get; set; }
     }
 
     public class AccessToken
     {
-        internal AccessToken(string userId, IEnumerable<string> permissions)
+        internal AccessToken(string userId)
         {
-            UserId = userId; TokenString = "token-" + userId; Permissions = permissions.ToList();
+            UserId = userId; TokenString = "token-" + userId;
         }
         public static AccessToken CurrentAccessToken { get; internal set; }
         public string TokenString { get; }
         public string UserId { get; }
-        public IEnumerable<string> Permissions { get; }
     }
 
     public static class FB
@@ -80,7 +76,7 @@ namespace Facebook.Unity
                 if (!IsInitialized) result = new Result(null, "FB.Init() has not been called");
                 else
                 {
-                    var token = AccessToken.CurrentAccessToken = new AccessToken(LocalUserId, perms);
+                    var token = AccessToken.CurrentAccessToken = new AccessToken(LocalUserId);
                     result = new Result(new Dictionary<string, object>
                     {
                         { "user_id", token.UserId }, { "access_token", token.TokenString }, { "granted_permissions", string.Join(",", perms) },
@@ -89,8 +85,6 @@ namespace Facebook.Unity
                 callback?.Invoke(result);
             });
         }
-
-        public static void LogOut() => AccessToken.CurrentAccessToken = null;
 
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
         {

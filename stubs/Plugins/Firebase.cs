@@ -1,5 +1,5 @@
 // Stand-in for the Firebase app, Auth, Messaging and InstanceId SDK modules: dependencies are always
-// available, Auth signs in the credential it is given, Messaging and InstanceId pass on what the host gives.
+// available, Auth signs in the credential it is given, Messaging receives nothing, InstanceId has one local token.
 using System;
 using System.Threading.Tasks;
 
@@ -9,8 +9,7 @@ namespace Firebase
 
     public class FirebaseException : Exception
     {
-        public FirebaseException(int errorCode, string message) : base(message) { ErrorCode = errorCode; }
-        public int ErrorCode { get; }
+        public FirebaseException(int errorCode, string message) : base(message) { }
     }
 
     public sealed class FirebaseApp
@@ -24,14 +23,13 @@ namespace Firebase.Auth
 {
     public class Credential
     {
-        internal Credential(string provider, string token) { Provider = provider; Token = token; }
-        public string Provider { get; }
+        internal Credential(string token) { Token = token; }
         internal string Token { get; }
     }
 
     public static class FacebookAuthProvider
     {
-        public static Credential GetCredential(string accessToken) => new Credential("facebook.com", accessToken);
+        public static Credential GetCredential(string accessToken) => new Credential(accessToken);
     }
 
     public class FirebaseUser
@@ -46,9 +44,6 @@ namespace Firebase.Auth
         static readonly FirebaseAuth instance = new FirebaseAuth();
         readonly object gate = new object();
         FirebaseUser currentUser;
-
-        // Host-settable: the display name a newly signed-in user gets.
-        public static string LocalDisplayName = "Player";
 
         public static FirebaseAuth DefaultInstance => instance;
         public event EventHandler StateChanged;
@@ -71,18 +66,11 @@ namespace Firebase.Auth
             lock (gate)
             {
                 changed = currentUser == null || currentUser.UserId != uid;
-                if (changed) currentUser = new FirebaseUser(uid, LocalDisplayName);
+                if (changed) currentUser = new FirebaseUser(uid, "Player");
                 user = currentUser;
             }
             if (changed) StateChanged?.Invoke(this, EventArgs.Empty);
             return Task.FromResult(user);
-        }
-
-        public void SignOut()
-        {
-            bool changed;
-            lock (gate) { changed = currentUser != null; currentUser = null; }
-            if (changed) StateChanged?.Invoke(this, EventArgs.Empty);
         }
     }
 }
@@ -91,30 +79,25 @@ namespace Firebase.Messaging
 {
     public class FirebaseMessage
     {
-        public FirebaseMessage(string messageId) { MessageId = messageId; }
         public string MessageId { get; }
     }
 
     public sealed class MessageReceivedEventArgs : EventArgs
     {
-        public MessageReceivedEventArgs(FirebaseMessage message) { Message = message; }
         public FirebaseMessage Message { get; }
     }
 
     public sealed class TokenReceivedEventArgs : EventArgs
     {
-        public TokenReceivedEventArgs(string token) { Token = token; }
         public string Token { get; }
     }
 
     public static class FirebaseMessaging
     {
+#pragma warning disable CS0067 // no device here receives a token or a message
         public static event EventHandler<TokenReceivedEventArgs> TokenReceived;
         public static event EventHandler<MessageReceivedEventArgs> MessageReceived;
-
-        // Host-facing: deliver a registration token / an incoming message to the subscribers.
-        public static void RaiseToken(string token) => TokenReceived?.Invoke(null, new TokenReceivedEventArgs(token));
-        public static void RaiseMessage(string messageId) => MessageReceived?.Invoke(null, new MessageReceivedEventArgs(new FirebaseMessage(messageId)));
+#pragma warning restore CS0067
     }
 }
 
@@ -124,10 +107,7 @@ namespace Firebase.InstanceId
     {
         static readonly FirebaseInstanceId instance = new FirebaseInstanceId();
 
-        // Host-settable: the token GetTokenAsync answers.
-        public static string LocalToken = "local-instance";
-
         public static FirebaseInstanceId DefaultInstance => instance;
-        public Task<string> GetTokenAsync() => Task.FromResult(LocalToken);
+        public Task<string> GetTokenAsync() => Task.FromResult("local-instance");
     }
 }

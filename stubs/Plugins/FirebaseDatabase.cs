@@ -183,8 +183,6 @@ public class DatabaseReference : Query
 {
     internal DatabaseReference(FirebaseDatabase db, string[] path) : base(db, path) { }
 
-    public string Key => path.Length == 0 ? null : path[path.Length - 1];
-
     public DatabaseReference Child(string pathString)
     {
         var segs = FirebaseDatabase.Split(pathString);
@@ -192,7 +190,6 @@ public class DatabaseReference : Query
         return new DatabaseReference(db, path.Concat(segs).ToArray());
     }
 
-    public Task SetValueAsync(object value) => UpdateChildrenAsync(null, value);
     public Task RemoveValueAsync() => UpdateChildrenAsync(null, null);
 
     // Keys are paths relative to this reference; one may not lie inside another.
@@ -231,7 +228,6 @@ public class DataSnapshot
 
     public string Key { get; }
     public object Value { get; }
-    public bool Exists => Value != null;
     public long ChildrenCount => Value is Dictionary<string, object> d ? d.Count : 0;
 
     public IEnumerable<DataSnapshot> Children

@@ -94,17 +94,6 @@ public static class FirebaseRemoteConfig
         }
     }
 
-    // Host/test-facing: forget fetched and activated values and the fetch status.
-    public static void Reset()
-    {
-        lock (gate)
-        {
-            fetched = null;
-            active = new Dictionary<string, string>();
-            info = new ConfigInfo { LastFetchStatus = LastFetchStatus.Pending };
-        }
-    }
-
     // Strings stay as they are; numbers, booleans and objects keep their JSON text.
     static Dictionary<string, string> Parse(string json)
     {

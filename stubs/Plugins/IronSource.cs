@@ -30,7 +30,7 @@ public class IronSource
 public class IronSourceConfig
 {
     public static IronSourceConfig Instance { get; } = new IronSourceConfig();
-    public void setClientSideCallbacks(bool status) => IronSourceStandIn.ClientSideCallbacks = status;
+    public void setClientSideCallbacks(bool status) { }
 }
 
 public class IronSourceError
@@ -89,29 +89,24 @@ public class IronSourceEvents
     {
         public void init(string appKey, params string[] adUnits)
         {
-            AppKey = appKey;
             AdUnits = adUnits ?? new string[0];
             Initialized = true;
             InterstitialReady = Has("interstitial");
         }
 
-        public void validateIntegration() => IntegrationValidated = true;
-        public void onApplicationPause(bool isPaused) => Paused = isPaused;
-        public void setSegment(IronSourceSegment segment) => Segment = segment;
+        public void validateIntegration() { }
+        public void onApplicationPause(bool isPaused) { }
+        public void setSegment(IronSourceSegment segment) { }
         public bool isRewardedVideoAvailable() => Has("rewardedvideo") && RewardedVideoAvailable;
 
         // A watched video raises ended, rewarded, closed (in that order, from the next frame); a skipped one only closed.
         public void showRewardedVideo(string placementName)
         {
-            if (!isRewardedVideoAvailable() || FailNextVideo)
+            if (!isRewardedVideoAvailable())
             {
-                var error = FailNextVideo ? new IronSourceError(520, "Show Fail - Internal error") : new IronSourceError(509, "Show Fail - No ads to show");
-                FailNextVideo = false;
-                Next(() => onRewardedVideoAdShowFailedEvent?.Invoke(error));
+                Next(() => onRewardedVideoAdShowFailedEvent?.Invoke(new IronSourceError(509, "Show Fail - No ads to show")));
                 return;
             }
-            RewardedVideoShows++;
-            LastPlacement = placementName;
             if (SkipNextVideo)
             {
                 SkipNextVideo = false;
@@ -150,7 +145,6 @@ public class IronSourceEvents
 
         public void loadBanner(IronSourceBannerSize size, IronSourceBannerPosition position)
         {
-            BannerLoads++;
             BannerHidden = false;
             Next(() =>
             {
@@ -168,26 +162,14 @@ public class IronSourceEvents
 // Host/test-facing switches and records of the IronSource stand-in.
 public static class IronSourceStandIn
 {
-    // The next rewarded video is skipped (only "closed" fires) / fails to show; whether rewarded videos have fill.
-    public static bool SkipNextVideo, FailNextVideo, RewardedVideoAvailable = true;
+    // The next rewarded video is skipped (only "closed" fires); whether rewarded videos have fill.
+    public static bool SkipNextVideo, RewardedVideoAvailable = true;
 
-    public static bool Initialized, IntegrationValidated, ClientSideCallbacks, Paused;
-    public static string AppKey;
+    public static bool Initialized;
     public static string[] AdUnits = new string[0];
-    public static IronSourceSegment Segment;
-    public static string LastPlacement;
-    public static int RewardedVideoShows, RewardedVideosWatched, InterstitialShows, BannerLoads;
+    public static int RewardedVideosWatched, InterstitialShows;
     public static bool InterstitialReady, BannerLoaded, BannerHidden;
     public static bool BannerVisible => BannerLoaded && !BannerHidden;
-
-    public static void Reset()
-    {
-        SkipNextVideo = FailNextVideo = Initialized = IntegrationValidated = ClientSideCallbacks = Paused = false;
-        InterstitialReady = BannerLoaded = BannerHidden = false;
-        RewardedVideoAvailable = true;
-        AppKey = LastPlacement = null; AdUnits = new string[0]; Segment = null;
-        RewardedVideoShows = RewardedVideosWatched = InterstitialShows = BannerLoads = 0;
-    }
 
     internal static bool Has(string unit) => Initialized && (AdUnits.Length == 0 || Array.IndexOf(AdUnits, unit) >= 0);
     internal static void Next(Action a) => PlayerLoop.Post(a);

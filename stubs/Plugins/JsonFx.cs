@@ -1,8 +1,5 @@
-// Stand-in for the JsonFx.Json library: the game only imports the namespace, so it holds one small reader.
+// Stand-in for the JsonFx.Json library: the game only imports the namespace and calls nothing in it.
 namespace JsonFx.Json
 {
-    public class JsonReader
-    {
-        public object Read(string input) { return Facebook.MiniJSON.Json.Deserialize(input); }
-    }
+    public class JsonReader { }
 }

@@ -6,9 +6,8 @@ namespace UTNotifications;
 
 public class ScheduledNotification
 {
-    public int id, triggerInSeconds, badgeNumber;
-    public string title, text, notificationProfile;
-    public IDictionary<string, string> userData;
+    public int triggerInSeconds;
+    public string text;
 }
 
 public class Manager
@@ -20,11 +19,7 @@ public class Manager
 
     public void ScheduleNotification(int triggerInSeconds, string title, string text, int id, IDictionary<string, string> userData = null, string notificationProfile = null, int badgeNumber = -1)
     {
-        Scheduled[id] = new ScheduledNotification
-        {
-            id = id, triggerInSeconds = triggerInSeconds, title = title, text = text,
-            userData = userData, notificationProfile = notificationProfile, badgeNumber = badgeNumber,
-        };
+        Scheduled[id] = new ScheduledNotification { triggerInSeconds = triggerInSeconds, text = text };
     }
 
     public void CancelNotification(int id) => Scheduled.Remove(id);

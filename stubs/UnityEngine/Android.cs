@@ -61,7 +61,6 @@ namespace UnityEngine
                 case "getDuration":
                     r = assetPath != null && File.Exists(assetPath) ? (int)((AudioClip.Mp3Seconds(File.ReadAllBytes(assetPath)) ?? 0) * 1000) : 0;
                     break;
-                case "isVideoReady": r = false; break;
             }
             return r is ReturnType t ? t : default;
         }

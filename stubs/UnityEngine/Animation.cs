@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine core): legacy Animation and Animator (they record what plays).
+// Stand-in for the Unity engine (UnityEngine core): legacy Animation (it records whether it plays) and Animator.
 namespace UnityEngine
 {
     public class Animation : Behaviour
@@ -11,10 +11,7 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        string m_State;
-        // Host-facing: the state last passed to Play.
-        public string currentState => m_State;
-        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => m_State = stateName;
+        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { }
         // Leaves recorder playback mode, which this stand-in never enters.
         public void StopPlayback() { }
     }

@@ -11,9 +11,6 @@ namespace UnityEngine
         public float length { get; private set; }
         public AudioDataLoadState loadState { get; private set; }
 
-        // Host-facing: a clip of a given length.
-        public static AudioClip Create(string name, float length) => new AudioClip { name = name, length = length, loadState = AudioDataLoadState.Loaded };
-
         internal static AudioClip FromMp3(string name, byte[] data)
         {
             var seconds = Mp3Seconds(data);
@@ -32,18 +29,15 @@ namespace UnityEngine
         }
     }
 
-    // Plays on real (unscaled) time; a clip that is not looping stops at its end.
+    // Plays on real (unscaled) time and stops at the clip's end.
     public class AudioSource : Behaviour
     {
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
-        public bool loop { get; set; }
         [NonSerialized] bool playing;
         [NonSerialized] float startedAt;
 
-        public bool isPlaying => playing && clip != null && (loop || Time.unscaledTime - startedAt < clip.length / Math.Max(Math.Abs(pitch), 1e-6f));
-        public float time => playing && clip != null && clip.length > 0 ? (Time.unscaledTime - startedAt) * Math.Abs(pitch) % clip.length : 0;
+        public bool isPlaying => playing && clip != null && Time.unscaledTime - startedAt < clip.length;
         public void Play() { playing = clip != null; startedAt = Time.unscaledTime; }
         public void Stop() => playing = false;
     }

@@ -26,7 +26,6 @@ namespace UnityEngine.Events
         // Host-facing: the target's public or private method with 0 or 1 parameter.
         public void AddPersistentListener(Object target, string methodName, object argument = null) =>
             m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName, argument = argument });
-        public int GetPersistentEventCount() => m_PersistentCalls.Count;
 
         protected void InvokePersistent(object[] dynamicArgs)
         {
@@ -57,8 +56,6 @@ namespace UnityEngine.Events
     {
         [NonSerialized] List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) => calls.Add(call);
-        public void RemoveListener(UnityAction call) => calls.Remove(call);
-        public void RemoveAllListeners() => calls.Clear();
         public void Invoke()
         {
             InvokePersistent(new object[0]);
@@ -70,8 +67,6 @@ namespace UnityEngine.Events
     {
         [NonSerialized] List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
-        public void RemoveAllListeners() => calls.Clear();
         public void Invoke(T0 arg0)
         {
             InvokePersistent(new object[] { arg0 });

@@ -168,8 +168,6 @@ namespace UnityEngine
             float s = t1 == t0 ? 0 : (v1 - v0) / (t1 - t0);
             return new AnimationCurve(new Keyframe(t0, v0, 0, s), new Keyframe(t1, v1, s, 0));
         }
-        public static AnimationCurve EaseInOut(float t0, float v0, float t1, float v1) =>
-            new AnimationCurve(new Keyframe(t0, v0, 0, 0), new Keyframe(t1, v1, 0, 0));
 
         // Clamped outside the keys; linear between plain keys, cubic Hermite when a key carries tangents.
         public float Evaluate(float time)

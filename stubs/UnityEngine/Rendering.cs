@@ -10,7 +10,6 @@ namespace UnityEngine
     {
         Dictionary<string, Color> colors = new Dictionary<string, Color>();
         Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
-        HashSet<string> keywords = new HashSet<string>();
 
         public Material() { }
         public Material(Material source)
@@ -18,17 +17,14 @@ namespace UnityEngine
             name = source.name;
             colors = new Dictionary<string, Color>(source.colors);
             textures = new Dictionary<string, Texture>(source.textures);
-            keywords = new HashSet<string>(source.keywords);
         }
 
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Color GetColor(string name) => colors.TryGetValue(name, out var c) ? c : default;
         public void SetColor(string name, Color value) => colors[name] = value;
-        public Texture GetTexture(string name) => textures.TryGetValue(name, out var t) ? t : null;
         public void SetTexture(string name, Texture value) => textures[name] = value;
-        public void EnableKeyword(string keyword) => keywords.Add(keyword);
-        public void DisableKeyword(string keyword) => keywords.Remove(keyword);
-        public bool IsKeywordEnabled(string keyword) => keywords.Contains(keyword);
+        public void EnableKeyword(string keyword) { }
+        public void DisableKeyword(string keyword) { }
         internal override Object CloneObject() => new Material(this);
     }
 
@@ -229,7 +225,6 @@ namespace UnityEngine
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect, pivot = pivot };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect };
     }
 }

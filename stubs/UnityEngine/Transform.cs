@@ -126,7 +126,7 @@ namespace UnityEngine
             set => m_LocalPosition = new Vector3(value.x, value.y, m_LocalPosition.z);
         }
         public Vector2 offsetMin { get => m_OffsetMin; set => m_OffsetMin = value; }
-        public Vector2 sizeDelta { get => m_SizeDelta; set => m_SizeDelta = value; }
+        public Vector2 sizeDelta { set => m_SizeDelta = value; }
         public void SetSizeWithCurrentAnchors(Axis axis, float size)
         {
             if (axis == Axis.Horizontal) m_SizeDelta.x = size; else m_SizeDelta.y = size;

@@ -102,8 +102,6 @@ namespace UnityEngine.UI
 
         public List<OptionData> options { get => m_Options; set => m_Options = value; }
         public DropdownEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-        // Host-facing: whether Show() opened the list.
-        public bool isShown { get; private set; }
 
         // Clamped to the options; a change is reported to onValueChanged, as in Unity.
         public int value
@@ -119,7 +117,7 @@ namespace UnityEngine.UI
         }
         public void AddOptions(List<string> options) { foreach (var o in options) m_Options.Add(new OptionData(o)); }
         public void ClearOptions() { m_Options.Clear(); m_Value = 0; }
-        public void Show() => isShown = true;
+        public void Show() { }
     }
 
     public class ScrollRect : MonoBehaviour
