@@ -23,7 +23,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheRewardNeedsBothTheRewardedAndTheClosedEventInEitherOrder()
+        public void TheRewardWaitsForTheRewardedEventAfterTheClosedOneAndComesOnce()
         {
             GameSession.StartAtHome();
             IronSourceStandIn.RewardedVideoAvailable = false;

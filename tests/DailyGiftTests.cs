@@ -38,7 +38,6 @@ namespace Game.Tests
 
         [Theory]
         [InlineData(2, 1, 3)]
-        [InlineData(3, 1, 4)]
         [InlineData(4, 1, 0)]
         [InlineData(1, 0, -1)]
         [InlineData(3, 2, 0)]

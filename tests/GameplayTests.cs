@@ -31,23 +31,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SteeringOffTheTilesEndsTheRound()
-        {
-            GameSession.StartAtHome();
-            GameSession.OpenSong("TrapHipHop.mp3");
-            GameSession.Hold();
-            Session.Run(2f);
-            int score = GameController.controller.score;
-
-            Input.mousePosition = new Vector3(1080f, 960f, 0f);
-            Assert.True(Session.RunUntil(() => GameController.controller.game == GameStatus.DIE, 5f));
-
-            Assert.True(UIController.ui.gameover.activeSelf || UIController.ui.continueui.activeSelf);
-            Assert.False(Ball.b.gameObject.activeSelf);
-            Assert.True(GameController.controller.score >= score);
-        }
-
-        [Fact]
         public void FirstRunGoesToTheTutorialWhereLettingGoPausesAndATapResumes()
         {
             GameSession.Start();

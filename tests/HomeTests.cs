@@ -84,20 +84,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void WithTooFewDiamondsTheNeedMorePopupOffersTheRest()
-        {
-            GameSession.StartAtHome(() => PlayerPrefs.SetInt("diamonds", 50));
-            Session.Run(1f);
-
-            Assert.True(Screens.Click("LockedRow[SummerBeat.mp3]/Button"));
-            Session.Run(0.5f);
-
-            Assert.NotNull(NeedDiamonds.instance);
-            Assert.Equal("You need 50 more diamonds", NeedDiamonds.instance.title.text);
-            Assert.Equal(50, CoreData.instance.GetDiamonds());
-        }
-
-        [Fact]
         public void TheBundledSongIsCopiedFromTheAppInsteadOfDownloaded()
         {
             using (SongMirror mirror = new SongMirror())

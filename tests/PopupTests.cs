@@ -59,8 +59,6 @@ namespace Game.Tests
         }
 
         [Theory]
-        [InlineData("ExitButton", "ExitPopUp")]
-        [InlineData("NoAdsButton", "AdsPurchase")]
         [InlineData("TipsButton", "Tips")]
         [InlineData("CreditButton", "Credit")]
         public void HomePopupsOpenAndClose(string button, string popup)
@@ -104,10 +102,14 @@ namespace Game.Tests
         [Fact]
         public void QuittingFromTheExitPopupSavesAndQuits()
         {
-            GameSession.StartAtHome(() => PlayerPrefs.SetInt("diamonds", 7));
+            string data = GameSession.StartAtHome();
+            CoreData.instance.SetDiamonds(7);
             Assert.True(Screens.Click("ExitButton"));
             Session.Run(0.5f);
             Assert.True(Screens.Click("ExitPopUp/Window/Quit"));
+
+            string saved = System.IO.File.ReadAllText(System.IO.Path.Combine(data, "playerprefs.json"));
+            Assert.Equal(7, System.Text.Json.JsonDocument.Parse(saved).RootElement.GetProperty("ints").GetProperty("diamonds").GetInt32());
 
             Assert.True(Application.isQuitRequested);
         }

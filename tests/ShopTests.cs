@@ -67,6 +67,7 @@ namespace Game.Tests
             Session.Run(1f);
             Assert.True(Screens.Click("LockedRow[SummerBeat.mp3]/Button"));
             Session.Run(0.5f);
+            Assert.Equal("You need 50 more diamonds", NeedDiamonds.instance.title.text);
 
             Assert.True(Screens.Click("NeedDiamonds/Window/Video"));
             Session.Run(1f);
