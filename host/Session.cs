@@ -70,14 +70,15 @@ namespace Host
         /// </summary>
         static void StoreCatalog()
         {
-            string[] ids = { "removeads", "diamond1", "diamond2", "diamond3", "diamond4", "package_st", "song_st" };
+            string[] ids = { InAppPurchaser.kProductIDP1, InAppPurchaser.kProductIDP2, InAppPurchaser.kProductIDP3, InAppPurchaser.kProductIDP4, InAppPurchaser.kProductIDP5, InAppPurchaser.kProductIDP6, InAppPurchaser.kProductIDP7 };
+            string[] sales = { InAppPurchaser.kProductIDP101, InAppPurchaser.kProductIDP102, InAppPurchaser.kProductIDP103, InAppPurchaser.kProductIDP104, InAppPurchaser.kProductIDP105, InAppPurchaser.kProductIDP106, InAppPurchaser.kProductIDP107 };
             string[] titles = { "No ads - Best value", "500 Diamonds", "1200 Diamonds", "2500 Diamonds", "6000 Diamonds", "Song album", "Song" };
             decimal[] prices = { 49000, 22000, 45000, 89000, 179000, 99000, 22000 };
             for (int i = 0; i < ids.Length; i++)
             {
-                foreach (string id in new[] { ids[i], ids[i] + "_sale" })
+                foreach (string id in new[] { ids[i], sales[i] })
                 {
-                    decimal price = id.EndsWith("_sale") ? prices[i] * 7 / 10 : prices[i];
+                    decimal price = id == sales[i] ? prices[i] * 7 / 10 : prices[i];
                     UnityPurchasing.Catalog[id] = (price, string.Format(CultureInfo.InvariantCulture, "{0:N0} ₫", price), titles[i] + " (" + Application.productName + ")");
                 }
             }

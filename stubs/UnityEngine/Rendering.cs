@@ -9,20 +9,18 @@ namespace UnityEngine
     public class Material : Object
     {
         Dictionary<string, Color> colors = new Dictionary<string, Color>();
-        Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
 
         public Material() { }
         public Material(Material source)
         {
             name = source.name;
             colors = new Dictionary<string, Color>(source.colors);
-            textures = new Dictionary<string, Texture>(source.textures);
         }
 
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Color GetColor(string name) => colors.TryGetValue(name, out var c) ? c : default;
         public void SetColor(string name, Color value) => colors[name] = value;
-        public void SetTexture(string name, Texture value) => textures[name] = value;
+        public void SetTexture(string name, Texture value) { }
         public void EnableKeyword(string keyword) { }
         public void DisableKeyword(string keyword) { }
         internal override Object CloneObject() => new Material(this);

@@ -117,7 +117,7 @@ namespace UnityEngine
     {
         public enum Axis { Horizontal = 0, Vertical = 1 }
 
-        Vector2 m_OffsetMin, m_SizeDelta;
+        Vector2 m_OffsetMin;
 
         // Anchors are taken at the parent's pivot, so the anchored position is the local x, y.
         public Vector2 anchoredPosition
@@ -126,10 +126,8 @@ namespace UnityEngine
             set => m_LocalPosition = new Vector3(value.x, value.y, m_LocalPosition.z);
         }
         public Vector2 offsetMin { get => m_OffsetMin; set => m_OffsetMin = value; }
-        public Vector2 sizeDelta { set => m_SizeDelta = value; }
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            if (axis == Axis.Horizontal) m_SizeDelta.x = size; else m_SizeDelta.y = size;
-        }
+        // Sizes are set for layout, which nothing here reads.
+        public Vector2 sizeDelta { set { } }
+        public void SetSizeWithCurrentAnchors(Axis axis, float size) { }
     }
 }
