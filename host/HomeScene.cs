@@ -92,8 +92,8 @@ namespace Host
             item.diamondText = Make.Text("Text", Make.Ui("Diamond", row));
             item.icon = Make.Image("Icon", row);
             item.statusIcon = Make.Image("Status", row);
-            item.progressIcon = Make.Image("Progress", row);
-            item.progressText = Make.Text("ProgressText", row);
+            item.progressIcon = Make.Image("Progress", item.statusIcon.gameObject);
+            item.progressText = Make.Text("ProgressText", item.statusIcon.gameObject);
             item.claimBtn = Make.Button("Claim", row, item, "Claim", null, false).gameObject;
             item.diamondClaimText = Make.Text("Text", item.claimBtn);
             if (type != AchievementType.NONE)
@@ -177,11 +177,20 @@ namespace Host
             gift.claimBtn = Make.Button("Claim", buttons, gift, "Claim").gameObject;
             Make.Button("Close", buttons, gift, "Close");
             gift.countDownText = Make.Text("CountDown", window);
-            gift.ballPreview = Make.Image("BallPreview", window, false).gameObject;
-            Make.Go("Effect", gift.ballPreview.transform).Add<ParticleSystem>();
-            gift.songPreview = Make.Ui("SongPreview", window, false);
-            Make.Go("Effect", gift.songPreview.transform).Add<ParticleSystem>();
-            Make.Text("Text", gift.songPreview);
+            gift.ballPreview = Make.Asset(null, () =>
+            {
+                GameObject ball = Make.Ui("BallPreview");
+                ball.Add<Image>();
+                Make.Go("Effect", ball.transform).Add<ParticleSystem>();
+                return ball;
+            });
+            gift.songPreview = Make.Asset(null, () =>
+            {
+                GameObject song = Make.Ui("SongPreview");
+                Make.Go("Effect", song.transform).Add<ParticleSystem>();
+                Make.Text("Text", song);
+                return song;
+            });
             return root;
         }
 

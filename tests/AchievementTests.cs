@@ -64,6 +64,9 @@ namespace Game.Tests
             Session.Run(0.5f);
             Assert.Equal(20, CoreData.instance.GetDiamonds());
             Assert.False(revive.claimBtn.activeSelf);
+            // Rows are reused as the list re-sorts: a received row shows no progress.
+            Assert.All(UnityEngine.Object.FindObjectsOfType<AchievementItem>().Where(i => i.obj.status == AchievementStatus.RECEIVED),
+                i => Assert.False(i.progressText.gameObject.activeInHierarchy));
         }
 
         [Theory]

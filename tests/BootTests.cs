@@ -58,6 +58,7 @@ namespace Game.Tests
                 ""Price_Ball"": 75,
                 ""BallSpeed"": 20.5,
                 ""JumpHeight"": 9,
+                ""PushNewSongDate"": ""soon"",
                 ""NewUserParams"": ""JumpHeight"",
                 ""Reborn_Settings"": { ""MaxReborn"": 2, ""Price"": ""10,20"" },
                 ""Songs_MIDI"": ""{\""songs\"":[{\""path\"":\""Remote.mp3\"",\""name\"":\""Remote Song\"",\""bmp\"":120,\""type\"":\""OPEN\""}]}""
@@ -70,6 +71,7 @@ namespace Game.Tests
             Assert.Equal(75, RemoteCfg.GetInt(RemoteCfg.Key.Price_Ball));
             Assert.Equal(20.5f, RemoteCfg.GetFloat(RemoteCfg.Key.BallSpeed));
             Assert.Equal(5.3f, RemoteCfg.GetFloat(RemoteCfg.Key.JumpHeight));
+            Assert.Equal(2.0f, RemoteCfg.GetFloat(RemoteCfg.Key.PushNewSongDate));
             Assert.Equal(2, RemoteCfg.GetInt(RemoteCfg.Key.Reborn_MaxReborn));
             Assert.Equal("10,20", RemoteCfg.GetString(RemoteCfg.Key.Reborn_Price));
             Assert.Equal(new[] { "Remote.mp3" }, SongList.instance.items.Keys.ToArray());

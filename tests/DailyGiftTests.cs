@@ -56,6 +56,7 @@ namespace Game.Tests
             Assert.True(Screens.Click("DailyGift/Window/Buttons/Claim"));
             Session.Run(0.5f);
             Assert.Equal(SONGTYPE.OPEN, CoreData.GetSongType("RainyRoad.mp3", "LOCK"));
+            Assert.Contains(Screens.Texts(), t => t.Key.EndsWith("Day5/SongPreview/Text") && t.Value == "Rainy Road");
             Assert.Equal(0, CoreData.instance.GetDiamonds());
 
             GameSession.StartAtHome(() =>
@@ -68,6 +69,7 @@ namespace Game.Tests
             Session.Run(0.5f);
             Assert.True(CoreData.IsOpenBall(11));
             Assert.Equal(11, CoreData.GetSelectedBall());
+            Assert.True(DailyGift.instance.days[0].transform.Find("BallPreview(Clone)").gameObject.activeInHierarchy);
         }
     }
 }

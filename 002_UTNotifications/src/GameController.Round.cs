@@ -20,7 +20,6 @@ public partial class GameController
     {
         game = GameStatus.LIVE;
         playTime = DateTime.Now;
-        AnalyticHelper.instance.SetCurrentLocation(LOCATION_NAME.PLAY_GAME, false);
         // Subscribers go first: the music seeks to where the ball stands and autoplay drops the
         // starting tile, so the ball's first hop aims at the next one.
         callEvent(delegate (GameSubscriber s)

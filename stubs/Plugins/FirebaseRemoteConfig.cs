@@ -27,7 +27,8 @@ public struct ConfigValue
     internal ConfigValue(string text) { this.text = text; }
 
     public string StringValue => text ?? "";
-    public double DoubleValue => double.TryParse(StringValue, NumberStyles.Float, CultureInfo.InvariantCulture, out double d) ? d : 0.0;
+    // A value that is no number throws a FormatException, as the SDK does.
+    public double DoubleValue => double.Parse(StringValue, NumberStyles.Float, CultureInfo.InvariantCulture);
     public long LongValue => long.TryParse(StringValue, NumberStyles.Integer, CultureInfo.InvariantCulture, out long l) ? l : (long)DoubleValue;
 }
 
