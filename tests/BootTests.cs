@@ -27,6 +27,15 @@ namespace Game.Tests
             Assert.True(IronSourceStandIn.Initialized);
         }
 
+        [Fact]
+        public void ACatalogueCellThatIsNoNumberTakesTheDefaultTempoAndPrice()
+        {
+            Item song = CSVReader.GetConfig("Path,Name,BMP,Diamonds\nA.mp3,A,,many\n")["A.mp3"];
+
+            Assert.Equal(100f, song.bmp);
+            Assert.Equal(50, song.diamonds);
+        }
+
         /// <summary>
         /// The values the remote config server answers with.
         /// </summary>

@@ -72,6 +72,7 @@ namespace Game.Tests
                 Assert.True(Screens.Click("LoadingBar/Cancel"));
                 Session.Run(1f);
                 Assert.Null(GameController.controller);
+                Assert.Equal("OpenedRow", Row("SummerBeat.mp3"));
 
                 GameSession.OpenSong("SummerBeat.mp3");
 
@@ -120,6 +121,42 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASongWithoutItsNoteFileFailsToOpenAndTheNextSongStillOpens()
+        {
+            // The app's package holds the bundled song's audio but not its note file.
+            string app = Path.Combine(Path.GetTempPath(), "game-tests", "app-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(app, "assets"));
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "assets", "TrapHipHop.mp3"), Path.Combine(app, "assets", "TrapHipHop.mp3"));
+            string installed = Application.dataPath;
+            Application.dataPath = app;
+            try
+            {
+                using (SongMirror mirror = new SongMirror("DanceNight.mp3", "SummerBeat.mp3"))
+                {
+                    File.Delete(Path.Combine(mirror.Songs, "DanceNight.bin"));
+                    GameSession.StartAtHome(() =>
+                    {
+                        mirror.Point();
+                        PlayerPrefs.SetString("SummerBeat.mp3", "OPEN");
+                    });
+                    foreach (string song in new[] { "TrapHipHop.mp3", "DanceNight.mp3" })
+                    {
+                        Session.Run(1f);
+                        Assert.True(Screens.Click("Row[" + song + "]/Button"));
+                        Assert.True(Session.RunUntil(() => MessagePopup.instance != null, 10f), song + " opened");
+                        Assert.Equal("Download failed. Please check your connection.", MessagePopup.instance.message.text);
+                        Assert.True(Screens.Click("MessagePopup/Window/Close"));
+                    }
+                    GameSession.OpenSong("SummerBeat.mp3");
+                }
+            }
+            finally
+            {
+                Application.dataPath = installed;
+            }
+        }
+
+        [Fact]
         public void ANewerVersionOfADownloadedSongIsDownloadedAgain()
         {
             using (SongMirror mirror = new SongMirror("Remote.mp3"))
@@ -142,6 +179,17 @@ namespace Game.Tests
                 GameSession.OpenSong("Remote.mp3");
                 Assert.Equal(4, mirror.Requests.Length);
             }
+        }
+
+        [Fact]
+        public void ASongKeepsTheThemeItWasGiven()
+        {
+            // Without the holiday event every theme is in the shuffled list.
+            GameSession.StartAtHome(() => PlayerPrefs.SetInt("rc_Enable_NoelEvent", 0));
+
+            int theme = CoreData.GetSelectedTheme("DanceNight.mp3");
+            Assert.Equal(theme, PlayerPrefs.GetInt("DanceNight.mp3selected_theme"));
+            Assert.Equal(CoreData.instance.GetThemeArray(), CoreData.instance.GetThemeArray());
         }
 
         [Fact]

@@ -46,6 +46,20 @@ namespace Game.Tests
             Assert.False(Package(1, "Title").transform.parent.gameObject.activeSelf);
         }
 
+        [Fact]
+        public void TheDiamondCounterEndsOnTheTotalWhenASpendComesWhileAGainRolls()
+        {
+            GameSession.StartAtHome(() => PlayerPrefs.SetInt("diamonds", 500));
+            Session.Run(1f);
+
+            TopBar.instance.UpdateDiamond(300);
+            Session.Run(0.1f);
+            TopBar.instance.UpdateDiamond(-100);
+            Session.Run(2f);
+
+            Assert.Equal("700", TopBar.instance.diamiondText.text);
+        }
+
         [Theory]
         [InlineData(10, true)]
         [InlineData(9, false)]

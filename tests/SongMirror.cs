@@ -15,16 +15,18 @@ namespace Game.Tests
     public sealed class SongMirror : IDisposable
     {
         public readonly SongServer Server;
+        public readonly string Songs;
 
         public SongMirror(params string[] songs)
         {
             string root = Path.Combine(Path.GetTempPath(), "game-tests", "mirror-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(root, "songs"));
+            Songs = Path.Combine(root, "songs");
+            Directory.CreateDirectory(Songs);
             string bundled = Path.Combine(AppContext.BaseDirectory, "assets", "TrapHipHop");
             foreach (string song in songs)
             {
-                File.Copy(bundled + ".mp3", Path.Combine(root, "songs", song));
-                File.Copy(bundled + ".bin", Path.Combine(root, "songs", song.Replace(".mp3", ".bin")));
+                File.Copy(bundled + ".mp3", Path.Combine(Songs, song));
+                File.Copy(bundled + ".bin", Path.Combine(Songs, song.Replace(".mp3", ".bin")));
             }
             Server = new SongServer(root);
         }

@@ -6,8 +6,10 @@ internal class Module
 
     public static void AdShowFailed()
     {
-        AndroidJavaObject jc = new AndroidJavaObject("com.kuaiyouxi.gamepad.sdk.shell.assist.SDKAssist");
-        jc.CallStatic("showInterstitial");
+        using (AndroidJavaObject jc = new AndroidJavaObject("com.kuaiyouxi.gamepad.sdk.shell.assist.SDKAssist"))
+        {
+            jc.CallStatic("showInterstitial");
+        }
     }
     public static void InitAndroidCustomAPI()//请把这个方法放到打开应用时执行一次就可以了
     {
@@ -17,13 +19,17 @@ internal class Module
     }
     public static void AdShowBanner()
     {
-        AndroidJavaObject jc = new AndroidJavaObject("com.mobbanana.host.MobAssist");
-        jc.CallStatic("showOtherInsert");
+        using (AndroidJavaObject jc = new AndroidJavaObject("com.mobbanana.host.MobAssist"))
+        {
+            jc.CallStatic("showOtherInsert");
+        }
     }
     public static void HideBanner()
     {
-        AndroidJavaObject jc = new AndroidJavaObject("com.mobbanana.host.MobAssist");
-        jc.CallStatic("CloseOtherInsert");
+        using (AndroidJavaObject jc = new AndroidJavaObject("com.mobbanana.host.MobAssist"))
+        {
+            jc.CallStatic("CloseOtherInsert");
+        }
     }
     public void AdShowLog()
     {

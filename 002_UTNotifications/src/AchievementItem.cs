@@ -213,10 +213,10 @@ public class AchievementItem : MonoBehaviour
     {
         if (!pauseStatus)
         {
-            // waitReturn is never cleared here; the hidden status icon is what stops a second
-            // reward until the cooldown ends.
+            // waitReturn is cleared once the return is handled, so only a new share pays again.
             if (waitReturn && statusIcon.gameObject.activeSelf)
             {
+                waitReturn = false;
                 switch (obj.type)
                 {
                     case AchievementType.LOGIN_1ST:

@@ -59,8 +59,8 @@ public class AdIronSource : AdNetwork
             }
             IronSourceConfig.Instance.setClientSideCallbacks(true);
             IronSource.Agent.validateIntegration();
-            // The Android key is always used here; the iOS key field is not read.
-            IronSource.Agent.init(androidAppKey, IronSourceAdUnits.REWARDED_VIDEO, IronSourceAdUnits.INTERSTITIAL, IronSourceAdUnits.BANNER);
+            // Each platform starts the SDK with its own app key.
+            IronSource.Agent.init(Application.platform == RuntimePlatform.IPhonePlayer ? iosAppKey : androidAppKey, IronSourceAdUnits.REWARDED_VIDEO, IronSourceAdUnits.INTERSTITIAL, IronSourceAdUnits.BANNER);
 
             //--> Add Interstitial Events
             IronSourceEvents.onInterstitialAdReadyEvent += InterstitialAdReadyEvent;

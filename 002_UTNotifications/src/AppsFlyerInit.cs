@@ -66,8 +66,8 @@ public class AppsFlyerInit : MonoBehaviour
     public static void TrackLvl()
     {
         // The level is the unlocked song count minus one. Levels 0 to 10 each get their own event,
-        // and beyond that only two levels are reported: songList.Count - 2 and songList.Count. Any
-        // other level logs nothing.
+        // and beyond that only two levels are reported: songList.Count - 2 and songList.Count - 1,
+        // every song unlocked. Any other level logs nothing.
         int level = CoreData.SongUnlockCount() - 1;
         if (level <= 10) // event theo tung level
         {
@@ -77,7 +77,7 @@ public class AppsFlyerInit : MonoBehaviour
         {
             LogEvent(KEY.new_lvup.ToString() + "_maxminus2");
         }
-        else if (level == RemoteFilesData.instance.songList.Count) // event theo max
+        else if (level == RemoteFilesData.instance.songList.Count - 1) // event theo max
         {
             LogEvent(KEY.new_lvup.ToString() + "_max");
         }

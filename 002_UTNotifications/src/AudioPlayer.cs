@@ -68,8 +68,13 @@ public class AudioPlayer : MonoBehaviour
 		androidMediaPlayer = new AndroidJavaObject("android.media.MediaPlayer");
 	}
 	
-	void Destroy()
+	void OnDestroy()
 	{
+		// Only the instance that made the shared pool releases it.
+		if (instance != this)
+		{
+			return;
+		}
 		if (androidMediaPlayer != null)
 		{
 			androidMediaPlayer.Call("release");
@@ -90,7 +95,8 @@ public class AudioPlayer : MonoBehaviour
 	
 	void Update()
 	{
-		if (instance.sound && !paused)
+		// Only the instance counts down the shared channels, once a frame.
+		if (instance == this && instance.sound && !paused)
 		{
 			float deltaTime = Time.deltaTime;
 			// A zero delta (paused time scale) leaves every countdown unchanged.
@@ -144,6 +150,7 @@ public class AudioPlayer : MonoBehaviour
 							}
 
 							int id = androidSoundPool.Call<int>("load", fd, 1);
+							fd.Call("close");
 							// SoundPool returns 0 on failure; failed clips are never added, so
 							// Play silently skips them.
 							if (id != 0)

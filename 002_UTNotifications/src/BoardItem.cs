@@ -91,12 +91,12 @@ public class BoardItem : MonoBehaviour
         scoreText.text = LocalizationManager.instance.GetLocalizedValue("SCORE_X").Replace("{0}", score > 0 ? score.ToString() : "--");
         rankText.text = score > 0 ? rank.ToString() : "--";
         // A rank at the load limit means "this or lower", e.g. 100 shows as "100+".
-        if (rank == BoardManager.maximumRankLoaded)
+        if (score > 0 && rank == BoardManager.maximumRankLoaded)
         {
             rankText.text = BoardManager.maximumRankLoaded.ToString() + "+";
         }
         // Coroutines cannot start on an inactive object, so the default avatar is used then.
-        if (url != null && base.gameObject.activeSelf)
+        if (url != null && base.gameObject.activeInHierarchy)
         {
             StartCoroutine(UpdateProfilePhoto(url));
         }
@@ -112,8 +112,11 @@ public class BoardItem : MonoBehaviour
             yield return www;
             try
             {
-                // A failed download or bad image leaves the previous avatar in place.
-                this.avatarImage.sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f));
+                // A failed download leaves the previous avatar in place.
+                if (string.IsNullOrEmpty(www.error))
+                {
+                    this.avatarImage.sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f));
+                }
             }
             catch (Exception e) { }
         }

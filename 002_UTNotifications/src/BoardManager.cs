@@ -5,6 +5,7 @@ using Facebook.Unity;
 using Firebase;
 using Firebase.Auth;
 using Firebase.Database;
+using Firebase.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -192,7 +193,7 @@ public class BoardManager : PopupUI
             }
             for (int k = 0; k < entries.Count; k++)
             {
-                InsertEntry(entries[k], num2 < (long)maximumRankLoaded || !isGlobal);
+                InsertEntry(entries[k], !isGlobal || entries[k].ranks[boardID] < (long)maximumRankLoaded);
             }
             // Content height is rows plus top offset plus 150 for the bottom; e.g. 20 rows with
             // flag set: 50 + 20*105 + 150 = 2300.
@@ -299,11 +300,11 @@ public class BoardManager : PopupUI
                 Query board = FirebaseSDK.instance.db.Child("LeaderBoards").Child(boardID).OrderByValue();
                 if (myScore > 0)
                 {
-                    board.StartAt(myScore).GetValueAsync().ContinueWith(OnGlobalEntriesLoaded);
+                    board.StartAt(myScore).GetValueAsync().ContinueWithOnMainThread(OnGlobalEntriesLoaded);
                 }
                 else
                 {
-                    board.LimitToLast(limit * 2).GetValueAsync().ContinueWith(OnRemainingEntriesLoaded);
+                    board.LimitToLast(limit * 2).GetValueAsync().ContinueWithOnMainThread(OnRemainingEntriesLoaded);
                 }
             }
         }
@@ -342,7 +343,7 @@ public class BoardManager : PopupUI
         int itemDone = 0;
         foreach (UserEntry entry in globalList)
         {
-            FirebaseSDK.instance.db.Child("Users").Child(entry.auId).GetValueAsync().ContinueWith(delegate (Task<DataSnapshot> task)
+            FirebaseSDK.instance.db.Child("Users").Child(entry.auId).GetValueAsync().ContinueWithOnMainThread(delegate (Task<DataSnapshot> task)
             {
                 if (task != null && !task.IsFaulted && !task.IsCanceled)
                 {
@@ -357,11 +358,10 @@ public class BoardManager : PopupUI
                 }
                 else
                 {
-                    HandleError((task != null) ? task.Exception.ToString() : "Task is null");
+                    HandleError((task != null) ? task.Exception?.ToString() : "Task is null");
                 }
                 itemDone++;
-                // Callbacks run off the main thread through ContinueWith, and the count is not
-                // locked.
+                // Callbacks run one at a time on the main thread, so the count needs no lock.
                 if (itemDone == globalList.Count)
                 {
                     isLoadingGlobal = false;
@@ -410,9 +410,9 @@ public class BoardManager : PopupUI
 
     private void OnGlobalEntriesLoaded(Task<DataSnapshot> task)
     {
-        if (task == null || task.Result == null || task.IsFaulted || task.IsCanceled)
+        if (task == null || task.IsFaulted || task.IsCanceled || task.Result == null)
         {
-            HandleError((task != null) ? task.Exception.ToString() : "Task is null");
+            HandleError((task != null) ? task.Exception?.ToString() : "Task is null");
         }
         else if (!task.IsCompleted || task.Result == null || task.Result.ChildrenCount <= 0)
         {
@@ -443,11 +443,11 @@ public class BoardManager : PopupUI
                 // When fewer than limit*2 were found, scores strictly below the player's are
                 // fetched to fill the list up to limit*2.
                 FirebaseSDK.instance.db.Child("LeaderBoards").Child(boardID).OrderByValue().EndAt(myScore -1).LimitToLast(limit * 2 - globalList.Count).GetValueAsync()
-                    .ContinueWith(delegate (Task<DataSnapshot> task2)
+                    .ContinueWithOnMainThread(delegate (Task<DataSnapshot> task2)
                     {
                         if (task2 == null || task2.IsFaulted || task2.IsCanceled)
                         {
-                            HandleError((task2 != null) ? task2.Exception.ToString() : "Task is null");
+                            HandleError((task2 != null) ? task2.Exception?.ToString() : "Task is null");
                         }
                         else if (!task2.IsCompleted || task2.Result == null || task2.Result.ChildrenCount <= 0)
                         {
@@ -481,7 +481,7 @@ public class BoardManager : PopupUI
     {
         if (task2 == null || task2.IsFaulted || task2.IsCanceled)
         {
-            HandleError((task2 != null) ? task2.Exception.ToString() : "Task is null");
+            HandleError((task2 != null) ? task2.Exception?.ToString() : "Task is null");
         }
         else if (!task2.IsCompleted || task2.Result == null || task2.Result.ChildrenCount <= 0)
         {

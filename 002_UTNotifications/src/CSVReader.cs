@@ -34,7 +34,7 @@ public class CSVReader : MonoBehaviour
 	/// </summary>
 	public static Dictionary<string, Item> GetConfig (string csvText)
 	{
-		string[,] array = SplitCsvGrid (csvText, true);
+		string[,] array = SplitCsvGrid (csvText ?? string.Empty, true);
 		Dictionary<string, Item> dictionary = new Dictionary<string, Item>();
 		if(!string.IsNullOrEmpty(csvText))
 		{
@@ -118,10 +118,12 @@ public class CSVReader : MonoBehaviour
 						}
 						else if (num11 == num3)
 						{
-							// The default is set first because TryParse writes zero into the field
-							// when the text does not parse, e.g. "abc" gives 0, not 100.
-							item.bmp = 100f;
-							float.TryParse(text3, out item.bmp);
+							// TryParse writes zero into the field when the text does not parse, so the
+							// default 100 is set after a failed parse.
+							if (!float.TryParse(text3, out item.bmp))
+							{
+								item.bmp = 100f;
+							}
 						}
 						else if (num11 == num4)
 						{
@@ -130,8 +132,10 @@ public class CSVReader : MonoBehaviour
 						}
 						else if (num11 == num5)
 						{
-							item.diamonds = 50;
-							int.TryParse(text3, out item.diamonds);
+							if (!int.TryParse(text3, out item.diamonds))
+							{
+								item.diamonds = 50;
+							}
 						}
 						else if (num11 == num6)
 						{

@@ -218,7 +218,7 @@ public class CoreData : MonoBehaviour
     {
         if (GetSelectedBall() != id)
         {
-            AnalyticHelper.Item_Usage(Buy_Type.SONG, id.ToString());
+            AnalyticHelper.Item_Usage(Buy_Type.BALL, id.ToString());
             PlayerPrefs.SetInt("selected_ball", id);
         }
     }
@@ -370,12 +370,12 @@ public class CoreData : MonoBehaviour
 
     /// <summary>
     /// Shuffles theme ids 0..totalThemes-1 once (Fisher–Yates), saves them comma-separated, and
-    /// reloads them on later runs. The cache is checked against totalThemes-1, the length left
-    /// after the event removes theme 4.
+    /// reloads them on later runs. The cache is checked against totalThemes, less the theme 4 that
+    /// the event removes.
     /// </summary>
     public int[] GetThemeArray()
     {
-        if (themeArray == null || themeArray.Length != Configuration.instance.totalThemes - 1)
+        if (themeArray == null || themeArray.Length != Configuration.instance.totalThemes - (RemoteCfg.GetBool(RemoteCfg.Key.Enable_NoelEvent) ? 1 : 0))
         {
             string themelist = PlayerPrefs.GetString("ThemeArray");
             if (themeArray != null)

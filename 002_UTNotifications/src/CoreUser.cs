@@ -5,6 +5,7 @@ using Firebase.Auth;
 using System.Collections;
 using System.Collections.Generic;
 using Firebase.Database;
+using Firebase.Extensions;
 
 /// <summary>
 /// Persistent singleton for the Facebook and Firebase sign-in, the cloud backup of scores and
@@ -47,7 +48,7 @@ public class CoreUser : MonoBehaviour
 
     private void GetStats()
     {
-        FirebaseSDK.instance.db.Child("Users").GetValueAsync().ContinueWith(task =>
+        FirebaseSDK.instance.db.Child("Users").GetValueAsync().ContinueWithOnMainThread(task =>
         {
             if (task != null && !task.IsCanceled && !task.IsFaulted && task.Result != null && task.IsCompleted)
             {
@@ -65,7 +66,7 @@ public class CoreUser : MonoBehaviour
             y = s.path;
             // For each known song path, copies the score stored under scores/<path> into the local
             // best score.
-            if (data.Child("scores").Child(y) != null) // score is not null
+            if (data.Child("scores").Child(y).Value != null) // score is not null
             {
                 CoreData.SetBestScore(int.Parse(data.Child("scores").Child(y).Value.ToString()), y); // update local Data from FireBase
             }
@@ -136,7 +137,7 @@ public class CoreUser : MonoBehaviour
     private void FacebookLoginFireBase(string accessToken)
     {
         Credential credential = FacebookAuthProvider.GetCredential(accessToken);
-        FirebaseSDK.instance.auth.SignInWithCredentialAsync(credential).ContinueWith(task =>
+        FirebaseSDK.instance.auth.SignInWithCredentialAsync(credential).ContinueWithOnMainThread(task =>
         {
             // Only failure is handled here. On success the overlay stays up until friend loading
             // completes.
@@ -166,7 +167,7 @@ public class CoreUser : MonoBehaviour
                 // fails.
                 PlayerPrefs.SetInt("bonus_fb_login", 1);
                 // get profile from db
-                FirebaseSDK.instance.db.Child("Users").Child(user.auId).GetValueAsync().ContinueWith(task =>
+                FirebaseSDK.instance.db.Child("Users").Child(user.auId).GetValueAsync().ContinueWithOnMainThread(task =>
                 {
                     if (task != null && !task.IsCanceled && !task.IsFaulted && task.Result != null)
                     {
@@ -190,7 +191,7 @@ public class CoreUser : MonoBehaviour
                                 AnalyticHelper.FacebookLogin(LOGIN_TYPE.New_User);
                                 // neu chua ton tai data nguoi dung -> tao du lieu moi
                                 StartCoroutine(UpdateMyScores());
-                                user.createdDate = System.DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+                                user.createdDate = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                                 Debug.Log("user.Backup");
                                 user.Backup();
                                 // cho thuong point
@@ -204,6 +205,7 @@ public class CoreUser : MonoBehaviour
                     else
                     {
                         user = null;
+                        SceneFader.instance.HideOverlay();
                         Util.ShowMessage("Can't load the user. Please restart the game!");
                     }
                 });
@@ -282,7 +284,7 @@ public class CoreUser : MonoBehaviour
                 Dictionary<string, object> map = (Dictionary<string, object>)obj;
                 // Links maps a Facebook id to a Firebase auth id. Friends without a link are left
                 // out.
-                FirebaseSDK.instance.db.Child("Links").Child(map["id"].ToString()).GetValueAsync().ContinueWith(task =>
+                FirebaseSDK.instance.db.Child("Links").Child(map["id"].ToString()).GetValueAsync().ContinueWithOnMainThread(task =>
                 {
                     // Counts completions, including failed ones, so the last callback to arrive
                     // triggers ReloadFriends exactly once.
@@ -336,7 +338,7 @@ public class CoreUser : MonoBehaviour
             {
                 foreach (UserEntry friend in friendList)
                 {
-                    FirebaseSDK.instance.db.Child("Users").Child(friend.auId).GetValueAsync().ContinueWith(task =>
+                    FirebaseSDK.instance.db.Child("Users").Child(friend.auId).GetValueAsync().ContinueWithOnMainThread(task =>
                     {
                         count++;
                         if (task != null && !task.IsCanceled && !task.IsFaulted && task.Result != null && task.IsCompleted)

@@ -5,6 +5,7 @@ using System;
 using Firebase.RemoteConfig;
 using Firebase.Auth;
 using Firebase.Messaging;
+using Firebase.Extensions;
 
 /// <summary>
 /// Persistent singleton that starts Firebase and forwards auth and messaging events.
@@ -39,9 +40,9 @@ public class FirebaseSDK : MonoBehaviour
         Firebase.DependencyStatus dependencyStatus = Firebase.FirebaseApp.CheckDependencies();
         if (dependencyStatus != Firebase.DependencyStatus.Available)
         {
-            // This continuation may run off Unity's main thread, so the calls here must not touch
-            // Unity objects.
-            Firebase.FirebaseApp.FixDependenciesAsync().ContinueWith(task =>
+            // The continuation runs on Unity's main thread, since the setup below touches Unity
+            // objects.
+            Firebase.FirebaseApp.FixDependenciesAsync().ContinueWithOnMainThread(task =>
             {
                 dependencyStatus = Firebase.FirebaseApp.CheckDependencies();
                 if (dependencyStatus == Firebase.DependencyStatus.Available)
@@ -63,7 +64,7 @@ public class FirebaseSDK : MonoBehaviour
     }
     protected virtual void InitializeFirebase()
     {
-        // Set before setup succeeds, so it stays READY even if the code below throws.
+        // Set before setup, and back to FAILED if the code below throws.
         firebaseStatus = FirebaseStatus.READY;
         try {
             //set database
@@ -81,6 +82,7 @@ public class FirebaseSDK : MonoBehaviour
         catch (Exception e)
         {
             Debug.Log(e.ToString());
+            firebaseStatus = FirebaseStatus.FAILED;
             RemoteCfg.instance.EndLoad();
         }
     }

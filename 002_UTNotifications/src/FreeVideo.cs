@@ -102,7 +102,7 @@ public class FreeVideo : PopupUI {
 
     public void CompletedVideoAds()
     {
-        if (buttonList.Count > currentIndex && buttonList[currentIndex] != null)
+        if (currentIndex >= 0 && buttonList.Count > currentIndex && buttonList[currentIndex] != null)
         {
             buttonList[currentIndex].GetComponent<FreeVideoItem>().Completed();
         }

@@ -77,7 +77,7 @@ public class GroundMusic : MonoBehaviour
                 songID = item.path;
             }
 
-            StartCoroutine(LoadMp3Data());            
+            coroutine = StartCoroutine(LoadMp3Data());            
         }
     }
 
@@ -94,7 +94,11 @@ public class GroundMusic : MonoBehaviour
     public void StopMusic(bool replayGround = false)
     {
         if (coroutine != null)
+        {
             StopCoroutine(coroutine);
+            // A song load stopped here may start again on the next PlayMusic.
+            isLoading = false;
+        }
 
         if(SuperpoweredSDK.instance.IsPlaying())
         {
@@ -173,6 +177,7 @@ public class GroundMusic : MonoBehaviour
                 SongItem.loadingImg.SetActive(false);
             }
         }
+        www.Dispose();
     }
 
     /// <summary>

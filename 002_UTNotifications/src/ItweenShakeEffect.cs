@@ -32,12 +32,12 @@ public class ItweenShakeEffect : MonoBehaviour
     void OnEnable()
     {
         // Restarts a burst at full strength whenever the object is re-enabled while the gift is
-        // ready.
+        // ready. A pause cut short by the disable is over either way.
         if (isShake())
         {
             temp_shake_intensity = shake_intensity;
-            waitsharking = false;
         }
+        waitsharking = false;
     }
 
     // Update is called once per frame

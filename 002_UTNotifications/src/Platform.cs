@@ -105,9 +105,7 @@ public class Platform : MonoBehaviour {
 		} else {
 			if (sq.transform.Find ("Obj/Stroke") != null) {
 				ma = sq.transform.Find ("Obj/Color").GetComponent<MeshRenderer> ().materials;
-				// Union returns a new sequence and the result is discarded, so ma holds only the
-				// Color materials.
-				ma.Union (sq.transform.Find ("Obj/Stroke").GetComponent<MeshRenderer>().materials).ToArray();
+				ma = ma.Union (sq.transform.Find ("Obj/Stroke").GetComponent<MeshRenderer>().materials).ToArray();
 			} else {
 				ma = sq.GetComponent<MeshRenderer> ().materials;
 			}

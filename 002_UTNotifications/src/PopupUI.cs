@@ -26,6 +26,10 @@ public class PopupUI : MonoBehaviour {
 		// Non-default, non-AUTO styles only fade the background; default and AUTO slide the
 		// window, or the pop-up itself, down from y 820 to 0.
 		if (animate != default(PopUpAnimate) && animate != PopUpAnimate.AUTO) {
+			// The window hidden by the last close shows again.
+			if (window != null) {
+				window.gameObject.SetActive (true);
+			}
 			if (bg != null) {
 				bg.CrossFadeAlpha (1, animateTime, false);
 			}

@@ -76,6 +76,11 @@ public class PosterManager : MonoBehaviour
         // Stops any running transition so it cannot later hide the background shown here or swap
         // the skin.
         StopAllCoroutines();
+        // A stopped transition may have hidden the zoom effect.
+        if (posterZoomEffect != null)
+        {
+            posterZoomEffect.gameObject.SetActive(true);
+        }
         for (int i = 0; i < posterBgs.Length; i++)
         {
             posterBgs[i].gameObject.SetActive(false);

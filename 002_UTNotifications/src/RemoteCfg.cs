@@ -5,6 +5,7 @@ using Facebook.MiniJSON;
 using UnityEngine;
 using Firebase;
 using Firebase.RemoteConfig;
+using Firebase.Extensions;
 using System.Threading.Tasks;
 
 /// <summary>
@@ -377,9 +378,8 @@ public class RemoteCfg : MonoBehaviour {
         Debug.Log("Fetching data...");
         // A zero cache age asks for fresh values on every launch, which the service may throttle.
         Task fetchTask = FirebaseRemoteConfig.FetchAsync(TimeSpan.Zero);
-        // The continuation may run off the main thread, and so may EndLoad and the Unity calls it
-        // makes.
-        return fetchTask.ContinueWith(FetchComplete);
+        // The continuation runs on the main thread, as EndLoad and the Unity calls it makes need.
+        return fetchTask.ContinueWithOnMainThread(FetchComplete);
     }
 
     // Complete processing data from server.
@@ -492,13 +492,12 @@ public class RemoteCfg : MonoBehaviour {
     }
 
     /// <summary>
-    /// Outside the tutorial, a key whose name appears anywhere inside the NewUserParams text is not
-    /// overwritten. This is a substring test, so listing "Tile_Size" also matches names contained
-    /// in it, and a name such as "Tile_MaxSize" would not.
+    /// Outside the tutorial, a key named in the comma-separated NewUserParams list is not
+    /// overwritten.
     /// </summary>
     bool IsSkipUpdate(string key) {
         return (!Configuration.instance.isTutorial) && GetString (Key.NewUserParams) != null
-            && GetString (Key.NewUserParams).Contains (key);
+            && Array.Exists (GetString (Key.NewUserParams).Split (','), name => name.Trim () == key);
     }
 
     public void MergePreKeys(Dictionary<string, object> jsonDict, string pre) {
@@ -565,9 +564,8 @@ public class RemoteCfg : MonoBehaviour {
             string[] arr = GetString (key).Split (separator);
             float[] nums = new float[arr.Length];
             for (int i = 0; i < arr.Length; i++) {
-                // float.Parse follows the current culture, so "1.5" may fail on devices that use a
-                // comma for decimals.
-                nums [i] = float.Parse (arr [i]);
+                // Parsed with the invariant culture, so "1.5" reads the same on every device.
+                nums [i] = float.Parse (arr [i], System.Globalization.CultureInfo.InvariantCulture);
             }
             return nums;
         } catch (Exception ex) {

@@ -230,27 +230,27 @@ public class RemoteFilesData : MonoBehaviour
 
                 if (www.error == null)
                 {
-                    currentFileStatus = SaveFileBinary(www.bytes, Util.SongToMidi(song));
+                    status = SaveFileBinary(www.bytes, Util.SongToMidi(song));
                 }
                 else
                 {
-                    currentFileStatus = FILE_DATA_STATUS.ERROR;
+                    status = FILE_DATA_STATUS.ERROR;
                     AnalyticHelper.DownloadFailed(www.url, www.error, retry_times);
                 }
             }
-            // This overwrites the note-file result, so a failed note download still reports the
-            // audio status.
+            // With MIDI on, the note file's result is the song's status.
             currentFileStatus = status;
         }
         else
         {
             AnalyticHelper.DownloadFailed(www.url, www.error, retry_times);
             // Up to five retries follow the first attempt, six tries in all; each retry runs as a
-            // fresh coroutine that downloadCoroutine does not track.
+            // fresh coroutine that downloadCoroutine tracks, so a new request stops it.
             if (retry_times < 5)
             {
                 retry_times++;
-                StartCoroutine(DownloadMp3Data(song));
+                downloadCoroutine = StartCoroutine(DownloadMp3Data(song));
+                yield break;
             }
             else
             {
@@ -258,8 +258,6 @@ public class RemoteFilesData : MonoBehaviour
             }
         }
 
-        // This runs even when a retry was just started, so StopCoroutine in PrepareRemoteData
-        // cannot cancel that retry.
         downloadCoroutine = null;
     }
 
@@ -274,9 +272,9 @@ public class RemoteFilesData : MonoBehaviour
             {
                 // The downloaded text is saved only if it parses as a localization dictionary, so
                 // a bad download keeps the previous file.
-                if (LocalizationManager.instance.GetDictionary(www.text, null))
+                // The version is stored only once the file is written, so a failed write is retried.
+                if (LocalizationManager.instance.GetDictionary(www.text, null) && SaveFile(www.text, fileName))
                 {
-                    SaveFile(www.text, fileName);
                     Configuration.SetLanguageVersion(RemoteCfg.GetString(RemoteCfg.Key.LanguageVersion));
                 }
             }
@@ -305,9 +303,9 @@ public class RemoteFilesData : MonoBehaviour
 
     public string GetError()
     {
-        // An error is reported only after the retries run out, so callers see null while retries
-        // are pending.
-        if (retry_times >= 5)
+        // An error is reported only after the retries run out or the note file failed, so callers
+        // see null while retries are pending.
+        if (retry_times >= 5 || currentFileStatus == FILE_DATA_STATUS.ERROR)
         {
             if (www != null)
                 return www.error;
@@ -320,7 +318,7 @@ public class RemoteFilesData : MonoBehaviour
         return level.ToString();
     }
 
-    public void SaveFile(string data, string fileName)
+    public bool SaveFile(string data, string fileName)
     {
         try
         {
@@ -337,10 +335,12 @@ public class RemoteFilesData : MonoBehaviour
             }
             writer.Write(data);
             writer.Close();
+            return true;
         }
         catch (System.Exception e)
         {
             Util.ShowMessage(e.Message.ToString());
+            return false;
         }
     }
 
@@ -620,16 +620,16 @@ public class RemoteFilesData : MonoBehaviour
 
                     if (www.error == null)
                     {
-                        currentFileStatus = SaveFileBinary(www.bytes, fileName);
+                        status = SaveFileBinary(www.bytes, fileName);
                     }
                     else
                     {
-                        currentFileStatus = FILE_DATA_STATUS.ERROR;
+                        status = FILE_DATA_STATUS.ERROR;
                     }
                 }
             }
 
-            // As in DownloadMp3Data, the audio status overwrites any note-file result.
+            // As in DownloadMp3Data, with MIDI on the note file's result is the song's status.
             currentFileStatus = status;
         }
         else

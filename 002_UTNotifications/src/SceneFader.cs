@@ -170,9 +170,13 @@ public class SceneFader : MonoBehaviour {
         }
         else
         {
-            // Loading starts during the fade but activation is held until the song audio is ready.
-            async = SceneManager.LoadSceneAsync(scene);
-            async.allowSceneActivation = false;
+            // Without a song, loading starts during the fade. A song's scene loads only once its
+            // audio is ready, since a held load that is never let through blocks later loads.
+            if (song == null)
+            {
+                async = SceneManager.LoadSceneAsync(scene);
+                async.allowSceneActivation = false;
+            }
             text.gameObject.SetActive(true);
         }
 
@@ -248,11 +252,8 @@ public class SceneFader : MonoBehaviour {
             SuperpoweredSDK.instance.UpdateMusicLength();
             RemoteFilesData.instance.LoadCurrentNoteData();
 
-            // For new data the scene load starts only now, after download and audio load.
-            if (isNewData)
-            {
-                async = SceneManager.LoadSceneAsync(scene);
-            }
+            // The scene load starts only now, after download and audio load.
+            async = SceneManager.LoadSceneAsync(scene);
         }
 
         // The scene activates only when every earlier step succeeded; failures leave it through

@@ -241,10 +241,12 @@ public class SongItem : MonoBehaviour
             if(hightScore > 0)
             {
                 transform.Find("VideoButton").gameObject.SetActive(true);
+                transform.Find("TryButton").gameObject.SetActive(false);
             }
             else
             {
                 transform.Find("TryButton").gameObject.SetActive(true);
+                transform.Find("VideoButton").gameObject.SetActive(false);
             }
         }
         else if(songType == SONGTYPE.PAY)

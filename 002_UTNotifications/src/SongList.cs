@@ -469,6 +469,7 @@ public class SongList : MonoBehaviour
         string id = source.GetComponent<SongItem>().songID;
         CoreData.instance.SetOpenSong(id, price, true);
         GameObject itemObject = Instantiate(openedItem);
+        items[id] = itemObject;
         itemObject.GetComponent<SongItem>().SetSong(SONGTYPE.OPEN, RemoteFilesData.instance.songList[id]);
         itemObject.SetActive(true);
         itemObject.transform.SetParent(openedItem.transform.parent, false);

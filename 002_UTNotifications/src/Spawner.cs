@@ -934,6 +934,8 @@ public class Spawner : MonoBehaviour, GameSubscriber
                 skinSet[i].bg.transform.gameObject.SetActive(false);
             }
             skinSet[currentBg].bg.transform.gameObject.SetActive(true);
+            // An earlier transition may have faded this background out.
+            skinSet[currentBg].bg.canvasRenderer.SetAlpha(1);
         }
 
         if (cloneList.Count > 0)

@@ -79,7 +79,10 @@ public class TopBar : MonoBehaviour
         }
         else
         {
-            if (change < 0)
+            // What is still pending nets against this change, so the counter rolls by the sum.
+            int net = change + updateSign * updateAmount;
+            updateAmount = 0;
+            if (net < 0)
             {
                 updateSign = -1;
             }
@@ -87,9 +90,7 @@ public class TopBar : MonoBehaviour
             {
                 updateSign = 1;
             }
-            // updateSign times change is always non-negative, and only the sign of the latest
-            // change is kept, so pending gains and losses queued together count in one direction.
-            updateAmount += updateSign * change;
+            updateAmount += updateSign * net;
             // Step size is about four times the amount scaled by frame time. For example, 300 at
             // 0.016s gives (int)4.8 = 4, times 4 is 16 per frame; a result of 0 is raised to 1.
             updateAmountFrame = (int)(Time.deltaTime * updateAmount) * 4;
@@ -130,6 +131,9 @@ public class TopBar : MonoBehaviour
 
         diamondPlusText.transform.gameObject.SetActive(false);
 
+        // What is still rolling nets against this change, so the counter ends on the real total.
+        amount += updateSign * updateAmount;
+        updateAmount = 0;
         if (amount < 0)
         {
             updateSign = -1;

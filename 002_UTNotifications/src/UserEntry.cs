@@ -195,9 +195,7 @@ public class UserEntry
         Dictionary<string, System.Object> childUpdates = new Dictionary<string, System.Object>();
         childUpdates[profileKey + "/gameData"] = GetGameData();
         childUpdates[profileKey + "/lang"] = Configuration.GetLanguageID();
-        // hh is the 12-hour clock with no AM/PM marker, so morning and evening times are written
-        // the same.
-        childUpdates[profileKey + "/lastDate"] = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+        childUpdates[profileKey + "/lastDate"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
         childUpdates[profileKey + "/version"] = Application.version;
         // createdDate is sent at most once per instance, then cleared so later backups leave the
         // stored value alone.

@@ -128,10 +128,10 @@ public class Util : MonoBehaviour
 		// The radius is taken from the height alone, so only square textures give a full circle.
 		// For 100x100, radius and centre are both 49.
 		float diam = sourceTex.height / 2 - 1;
-		float cx = sourceTex.height / 2 - 1;
-		float cy = sourceTex.width / 2 - 1;
+		float cx = sourceTex.width / 2 - 1;
+		float cy = sourceTex.height / 2 - 1;
 		Color[] sourceColors = sourceTex.GetPixels(0, 0, sourceTex.width, sourceTex.height);
-		Texture2D resultTex = new Texture2D(height, width);
+		Texture2D resultTex = new Texture2D(width, height);
 
 		for (int i = 0; i < height * width; i++)
 		{

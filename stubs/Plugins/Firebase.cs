@@ -1,5 +1,6 @@
 // Stand-in for the Firebase app, Auth, Messaging and InstanceId SDK modules: dependencies are always
-// available, Auth signs in the credential it is given, Messaging receives nothing, InstanceId has one local token.
+// available, Auth signs in the credential it is given, Messaging receives nothing, InstanceId has one local token;
+// the task extension runs continuations on the game loop.
 using System;
 using System.Threading.Tasks;
 
@@ -16,6 +17,27 @@ namespace Firebase
     {
         public static DependencyStatus CheckDependencies() => DependencyStatus.Available;
         public static Task FixDependenciesAsync() => Task.CompletedTask;
+    }
+}
+
+namespace Firebase.Extensions
+{
+    public static class TaskExtension
+    {
+        // The continuation runs on the main thread, at the start of the frame after the task ends.
+        public static Task ContinueWithOnMainThread(this Task task, Action<Task> continuation)
+        {
+            var done = new TaskCompletionSource<bool>();
+            task.ContinueWith(t => UnityEngine.PlayerLoop.Post(() =>
+            {
+                try { continuation(t); done.SetResult(true); }
+                catch (Exception e) { done.SetException(e); }
+            }));
+            return done.Task;
+        }
+
+        public static Task ContinueWithOnMainThread<T>(this Task<T> task, Action<Task<T>> continuation) =>
+            ((Task)task).ContinueWithOnMainThread(t => continuation(task));
     }
 }
 

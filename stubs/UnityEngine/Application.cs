@@ -74,6 +74,7 @@ namespace UnityEngine
         {
             get
             {
+                PlayerLoop.MainThreadOnly("PlayerPrefs");
                 if (store == null || loadedFrom != Application.persistentDataPath) Reload();
                 return store;
             }

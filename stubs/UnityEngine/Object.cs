@@ -104,6 +104,7 @@ namespace UnityEngine
         internal static T Instantiate<T>(T original, Transform parent, bool stays) where T : Object
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
+            PlayerLoop.MainThreadOnly("Instantiate");
             if (original is Material m) return (T)(Object)new Material(m);
             GameObject srcGo = original as GameObject ?? (original as Component)?.gameObject;
             if (srcGo == null) return (T)original.CloneObject();

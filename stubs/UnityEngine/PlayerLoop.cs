@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine core): the frame loop the host drives, object registries, Time, Input, Screen, Debug, Random.
+// Stand-in for the Unity engine (UnityEngine core): the frame loop the host drives and its main thread, object registries, Time, Input, Screen, Debug, Random.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -16,6 +16,8 @@ namespace UnityEngine
         static readonly List<Component> deferred = new List<Component>();
         static readonly ConcurrentQueue<Action> posted = new ConcurrentQueue<Action>();
         internal static int buildDepth, assetDepth;
+        // The thread that resets the loop and runs its frames: Unity's main thread.
+        static System.Threading.Thread mainThread;
 
         public static int frameCount { get; private set; }
 
@@ -37,6 +39,13 @@ namespace UnityEngine
         internal static void Defer(Component c)
         {
             if (c is MonoBehaviour mb) { mb.pendingAwake = true; lock (sync) deferred.Add(c); }
+        }
+
+        // Unity refuses these engine calls from any other thread.
+        internal static void MainThreadOnly(string api)
+        {
+            if (mainThread != null && System.Threading.Thread.CurrentThread != mainThread)
+                throw new InvalidOperationException(api + " can only be called from the main thread.");
         }
 
         // Runs an action on the main loop at the start of the next frame (safe from any thread).
@@ -99,6 +108,8 @@ namespace UnityEngine
 
         internal static void SendApplicationQuit()
         {
+            // Quit comes from the thread that runs the app; a host may start its next run on another.
+            mainThread = System.Threading.Thread.CurrentThread;
             foreach (var mb in LiveBehaviours()) if (mb.awoken && !mb.destroyed && mb.gameObject.activeInHierarchy) mb.Send(mb.M.onQuit);
         }
 
@@ -106,6 +117,7 @@ namespace UnityEngine
         // scenes and assets stay.
         public static void Reset()
         {
+            mainThread = System.Threading.Thread.CurrentThread;
             foreach (var go in LiveObjects())
                 if (!go.destroyed && go.transform.parent == null)
                 {
