@@ -1,3 +1,4 @@
+using System.Linq;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -70,6 +71,31 @@ namespace Game.Tests
             // The three star pickups of the song were all collected on the way.
             Assert.Equal(3, GameController.controller.stars);
             Assert.True(GameController.controller.score > RemoteFilesData.instance.noteDatas.Count);
+        }
+
+        [Fact]
+        public void EachNewRoundShowsItsBackgroundAfterAChangeFadedOneOut()
+        {
+            GameSession.StartAtHome(() =>
+            {
+                PlayerPrefs.SetInt("rc_Reborn_MaxReborn", 0);
+                PlayerPrefs.SetInt("rc_Distance_Interval", 5);
+                PlayerPrefs.SetInt("isAutoPlay", 1);
+            });
+            GameSession.OpenSong("TrapHipHop.mp3");
+            GameSession.Hold();
+            GameSession.Release();
+            Assert.True(Session.RunUntil(() => Spawner.s.skinSet.Any(s => s.bg.canvasRenderer.GetAlpha() == 0f), 20f));
+            Configuration.instance.isAutoPlay = false;
+
+            // Each replay picks a background at random, the faded one among them.
+            for (int round = 0; round < 6; round++)
+            {
+                GameSession.PlayAndMiss(0.1f);
+                Assert.True(Screens.Click("Results/Replay"));
+                Session.Frame();
+                Assert.All(Spawner.s.skinSet.Where(s => s.bg.gameObject.activeSelf), s => Assert.Equal(1f, s.bg.canvasRenderer.GetAlpha()));
+            }
         }
     }
 }
