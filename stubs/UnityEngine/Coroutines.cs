@@ -43,10 +43,8 @@ namespace UnityEngine
         {
             var c = new Coroutine { owner = owner, root = routine };
             c.stack.Push(routine);
-            // The first step runs at once, as in Unity; the frame loop only sees the coroutine
-            // after it, so a start from another thread cannot step it twice.
-            lock (c) Advance(c);
-            if (!c.done) lock (PlayerLoop.sync) running.Add(c);
+            lock (PlayerLoop.sync) running.Add(c);
+            Advance(c);   // the first step runs at once, as in Unity
             return c;
         }
 
@@ -120,12 +118,9 @@ namespace UnityEngine
                 {
                     if (c.done) continue;
                     if (c.owner.destroyed || !c.owner.gameObject.activeInHierarchy) { Finish(c); continue; }
-                    lock (c)
-                    {
-                        bool ready;
-                        try { ready = !c.done && Ready(c); } catch (Exception ex) { Debug.LogException(ex); Finish(c); continue; }
-                        if (ready) Advance(c);
-                    }
+                    bool ready;
+                    try { ready = Ready(c); } catch (Exception ex) { Debug.LogException(ex); Finish(c); continue; }
+                    if (ready) Advance(c);
                 }
             }
             finally { inEndOfFrame = false; }
