@@ -161,10 +161,10 @@ public class BoardManager : PopupUI
         positionY = 0f;
         if (base.gameObject.activeSelf)
         {
-            // flag means the player has no row of their own in the list and needs the pinned
+            // showPinnedRow means the player has no row of their own in the list and needs the pinned
             // boardItemMe row.
-            bool flag = true;
-            long num2 = myRank;
+            bool showPinnedRow = true;
+            long rank = myRank;
             if (CoreUser.instance.user != null)
             {
                 for (int j = 0; j < entries.Count; j++)
@@ -173,8 +173,8 @@ public class BoardManager : PopupUI
                     // rank.
                     if (entries[j].auId == CoreUser.instance.user.auId)
                     {
-                        num2 = entries[j].ranks[boardID];
-                        flag = false;
+                        rank = entries[j].ranks[boardID];
+                        showPinnedRow = false;
                     }
                 }
             }
@@ -183,9 +183,9 @@ public class BoardManager : PopupUI
                 // Logged-out players get 180 units reserved at the top, presumably for the login
                 // prompt, and never get the pinned row.
                 positionY += 180f;
-                flag = false;
+                showPinnedRow = false;
             }
-            if (flag)
+            if (showPinnedRow)
             {
                 // 50 units of top offset are kept clear above the rows when the pinned row will be
                 // shown.
@@ -193,17 +193,17 @@ public class BoardManager : PopupUI
             }
             for (int k = 0; k < entries.Count; k++)
             {
-                InsertEntry(entries[k], !isGlobal || entries[k].ranks[boardID] < (long)maximumRankLoaded);
+                InsertEntry(entries[k], !isGlobal || entries[k].ranks[boardID] < maximumRankLoaded);
             }
             // Content height is rows plus top offset plus 150 for the bottom; e.g. 20 rows with
-            // flag set: 50 + 20*105 + 150 = 2300.
+            // showPinnedRow set: 50 + 20*105 + 150 = 2300.
             container.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, positionY + 150f);
-            if (flag)
+            if (showPinnedRow)
             {
                 boardItemMe.gameObject.SetActive(true);
-                // Runs only when a user exists, since flag stays true only on the logged-in
+                // Runs only when a user exists, since showPinnedRow stays true only on the logged-in
                 // branch.
-                boardItemMe.SetupMe(num2, myScore, CoreUser.instance.user.photoUrl);
+                boardItemMe.SetupMe(rank, myScore, CoreUser.instance.user.photoUrl);
                 positionY += 150f;
             }
             else
@@ -226,9 +226,9 @@ public class BoardManager : PopupUI
         // reused.
         if (currentEntry >= boardItems.Count)
         {
-            GameObject gameObject = Instantiate(boardItem.gameObject);
-            boardItems.Add(gameObject.GetComponent<BoardItem>());
-            gameObject.transform.SetParent(boardItem.transform.parent, worldPositionStays: false);
+            GameObject rowObject = Instantiate(boardItem.gameObject);
+            boardItems.Add(rowObject.GetComponent<BoardItem>());
+            rowObject.transform.SetParent(boardItem.transform.parent, worldPositionStays: false);
         }
         boardItems[currentEntry].gameObject.SetActive(value: true);
         boardItems[currentEntry].Setup(entry, boardID, isMax);
@@ -351,9 +351,9 @@ public class BoardManager : PopupUI
                     {
                         // Bind overwrites the score with the profile's value, so the leaderboard
                         // score for this board is saved and put back.
-                        int num = entry.scores[boardID];
+                        int boardScore = entry.scores[boardID];
                         entry.Bind(task.Result);
-                        entry.scores[boardID] = num;
+                        entry.scores[boardID] = boardScore;
                     }
                 }
                 else
@@ -423,17 +423,17 @@ public class BoardManager : PopupUI
             // myRank starts as the number of children returned, not as a position.
             myRank = task.Result.ChildrenCount;
             long i = 0L;
-            // Keeps only the last limit*2 children; e.g. 25 children and limit 10 gives num 5, so
+            // Keeps only the last limit*2 children; e.g. 25 children and limit 10 gives skipCount 5, so
             // children 6 to 25 are kept.
-            long num = task.Result.ChildrenCount - (long)(limit * 2);
-            foreach (DataSnapshot child2 in task.Result.Children)
+            long skipCount = task.Result.ChildrenCount - limit * 2;
+            foreach (DataSnapshot child in task.Result.Children)
             {
                 i++;
-                if (i > num)
+                if (i > skipCount)
                 {
                     // Children come in ascending order, so the last one gets rank 1: rank = count
                     // + 1 - i.
-                    UserEntry item = new UserEntry(child2, boardID, task.Result.ChildrenCount + 1L - i);
+                    UserEntry item = new UserEntry(child, boardID, task.Result.ChildrenCount + 1L - i);
                     globalList.Add(item);
                 }
             }
@@ -458,10 +458,10 @@ public class BoardManager : PopupUI
                             // Ranks carry on past those already held, counted down because the
                             // lowest score comes first.
                             rank += task2.Result.ChildrenCount;
-                            foreach (DataSnapshot child3 in task2.Result.Children)
+                            foreach (DataSnapshot child in task2.Result.Children)
                             {
-                                UserEntry item2 = new UserEntry(child3, boardID, rank);
-                                globalList.Add(item2);
+                                UserEntry item = new UserEntry(child, boardID, rank);
+                                globalList.Add(item);
                                 rank--;
                             }
                         }
@@ -477,13 +477,13 @@ public class BoardManager : PopupUI
         }
     }
 
-    private void OnRemainingEntriesLoaded(Task<DataSnapshot> task2)
+    private void OnRemainingEntriesLoaded(Task<DataSnapshot> task)
     {
-        if (task2 == null || task2.IsFaulted || task2.IsCanceled)
+        if (task == null || task.IsFaulted || task.IsCanceled)
         {
-            HandleError((task2 != null) ? task2.Exception?.ToString() : "Task is null");
+            HandleError((task != null) ? task.Exception?.ToString() : "Task is null");
         }
-        else if (!task2.IsCompleted || task2.Result == null || task2.Result.ChildrenCount <= 0)
+        else if (!task.IsCompleted || task.Result == null || task.Result.ChildrenCount <= 0)
         {
             HandleError("No result");
         }
@@ -491,12 +491,12 @@ public class BoardManager : PopupUI
         {
             // Ranks here are counted from this result alone, so the highest score in it gets rank
             // 1.
-            long num = task2.Result.ChildrenCount;
-            foreach (DataSnapshot child in task2.Result.Children)
+            long rank = task.Result.ChildrenCount;
+            foreach (DataSnapshot child in task.Result.Children)
             {
-                UserEntry item = new UserEntry(child, boardID, num);
+                UserEntry item = new UserEntry(child, boardID, rank);
                 globalList.Add(item);
-                num--;
+                rank--;
             }
         }
         UpdateEntries();

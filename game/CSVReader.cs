@@ -14,16 +14,16 @@ public class CSVReader : MonoBehaviour
 	public static void DebugOutputGrid (string[,] grid)
 	{
 		string textOutput = string.Empty;
-		int num = 0;
-		while (num < grid.GetUpperBound(1)) {
-			int num2 = 0;
-			while (num2 < grid.GetUpperBound(0)) {
-				textOutput += grid [num2, num];
+		int row = 0;
+		while (row < grid.GetUpperBound(1)) {
+			int column = 0;
+			while (column < grid.GetUpperBound(0)) {
+				textOutput += grid [column, row];
 				textOutput += "|";
-				num2++;
+				column++;
 			}
 			textOutput += "\n";
-			num++;
+			row++;
 		}
 	}
 
@@ -34,169 +34,169 @@ public class CSVReader : MonoBehaviour
 	/// </summary>
 	public static Dictionary<string, Item> GetConfig (string csvText)
 	{
-		string[,] array = SplitCsvGrid (csvText ?? string.Empty, true);
-		Dictionary<string, Item> dictionary = new Dictionary<string, Item>();
+		string[,] grid = SplitCsvGrid (csvText ?? string.Empty, true);
+		Dictionary<string, Item> songs = new Dictionary<string, Item>();
 		if(!string.IsNullOrEmpty(csvText))
 		{
-			int num = -1;
-			int num2 = -1;
-			int num3 = -1;
-			int num4 = -1;
-			int num5 = -1;
-			int num6 = -1;
-			int num7 = -1;
-			int num8 = -1;
-			int num9 = 0;
+			int pathColumn = -1;
+			int nameColumn = -1;
+			int bmpColumn = -1;
+			int startTimeColumn = -1;
+			int diamondsColumn = -1;
+			int typeColumn = -1;
+			int versionColumn = -1;
+			int themeColumn = -1;
+			int headerIndex = 0;
 			// GetUpperBound returns the last index, and the grid has one spare column, so stopping
 			// before it still covers every real column.
-			while (num9 < array.GetUpperBound(0))
+			while (headerIndex < grid.GetUpperBound(0))
 			{
-				string text = array[num9, 0];
-				if (text != null)
+				string header = grid[headerIndex, 0];
+				if (header != null)
 				{
-					string a;
-					if ((a = text.Trim()) != string.Empty)
+					string headerName;
+					if ((headerName = header.Trim()) != string.Empty)
 					{
-						if (a != null)
+						if (headerName != null)
 						{
-							if (a == "Path")
+							if (headerName == "Path")
 							{
-								num = num9;
+								pathColumn = headerIndex;
 							}
-							else if (a == "Name")
+							else if (headerName == "Name")
 							{
-								num2 = num9;
+								nameColumn = headerIndex;
 							}
-							else if (a == "BMP")
+							else if (headerName == "BMP")
 							{
-								num3 = num9;
+								bmpColumn = headerIndex;
 							}
-							else if (a == "StartTime")
+							else if (headerName == "StartTime")
 							{
-								num4 = num9;
+								startTimeColumn = headerIndex;
 							}
-							else if (a == "Diamonds")
+							else if (headerName == "Diamonds")
 							{
-								num5 = num9;
+								diamondsColumn = headerIndex;
 							}
-							else if (a == "Type")
+							else if (headerName == "Type")
 							{
-								num6 = num9;
+								typeColumn = headerIndex;
 							}
-							else if (a == "MP3 version")
+							else if (headerName == "MP3 version")
 							{
-								num7 = num9;
+								versionColumn = headerIndex;
 							}
-							else if (a == "Theme")
+							else if (headerName == "Theme")
 							{
-								num8 = num9;
+								themeColumn = headerIndex;
 							}
 						}
 					}
 				}
-				num9++;
+				headerIndex++;
 			}
 			// Row 0 holds the headers, so data starts at row 1.
-			int num10 = 1;
-			while (num10 < array.GetUpperBound(1))
+			int row = 1;
+			while (row < grid.GetUpperBound(1))
 			{
 				Item item = new Item();
-				int num11 = 0;
-				while (num11 < array.GetUpperBound(0))
+				int column = 0;
+				while (column < grid.GetUpperBound(0))
 				{
-					string text2 = array[num11, num10];
-					if (text2 != null)
+					string cell = grid[column, row];
+					if (cell != null)
 					{
-						string text3 = text2.Trim();
-						if (num11 == num)
+						string value = cell.Trim();
+						if (column == pathColumn)
 						{
-							item.path = text3;
+							item.path = value;
 						}
-						else if (num11 == num2)
+						else if (column == nameColumn)
 						{
-							item.name = text3;
+							item.name = value;
 						}
-						else if (num11 == num3)
+						else if (column == bmpColumn)
 						{
 							// TryParse writes zero into the field when the text does not parse, so the
 							// default 100 is set after a failed parse.
-							if (!float.TryParse(text3, out item.bmp))
+							if (!float.TryParse(value, out item.bmp))
 							{
 								item.bmp = 100f;
 							}
 						}
-						else if (num11 == num4)
+						else if (column == startTimeColumn)
 						{
 							item.startTime = 0f;
-							float.TryParse(text3, out item.startTime);
+							float.TryParse(value, out item.startTime);
 						}
-						else if (num11 == num5)
+						else if (column == diamondsColumn)
 						{
-							if (!int.TryParse(text3, out item.diamonds))
+							if (!int.TryParse(value, out item.diamonds))
 							{
 								item.diamonds = 50;
 							}
 						}
-						else if (num11 == num6)
+						else if (column == typeColumn)
 						{
-							item.type = text3;
+							item.type = value;
 						}
-						else if (num11 == num7 && !string.IsNullOrEmpty(text3))
+						else if (column == versionColumn && !string.IsNullOrEmpty(value))
 						{
 							item.version = 0;
-							int.TryParse(text3, out item.version);
+							int.TryParse(value, out item.version);
 						}
-						else if (num11 == num8 &&  !string.IsNullOrEmpty(text3))
+						else if (column == themeColumn &&  !string.IsNullOrEmpty(value))
 						{
 							item.theme = -1;
-							int.TryParse(text3, out item.theme);
+							int.TryParse(value, out item.theme);
 						}
 					}
-					num11++;
+					column++;
 				}
 				// Rows without a name or path are skipped, and when two rows share a path the
 				// first one wins.
 				if (!string.IsNullOrEmpty (item.name) && !string.IsNullOrEmpty(item.path)
-					&& !dictionary.ContainsKey(item.path))
+					&& !songs.ContainsKey(item.path))
 				{
-					dictionary.Add (item.path, item);
+					songs.Add (item.path, item);
 				}
-				num10++;
+				row++;
 			}
 		}
-		return dictionary;
+		return songs;
 	}
 
 	public static string[,] SplitCsvGrid (string csvText, bool useCommas = false)
 	{
 		// Splits on the newline only, so a trailing carriage return stays on each line; the comma
 		// regex keeps it out of unquoted fields.
-		string[] array = csvText.Split ("\n" [0]);
-		int num = 0;
+		string[] lines = csvText.Split ("\n" [0]);
+		int columnCount = 0;
 		int i = 0;
-		while (i < array.Length) {
-			if (array [i].Length > 0) {
-				string[] array2 = SplitCsvLine (array [i], useCommas);
-				num = Mathf.Max (num, array2.Length);
+		while (i < lines.Length) {
+			if (lines [i].Length > 0) {
+				string[] fields = SplitCsvLine (lines [i], useCommas);
+				columnCount = Mathf.Max (columnCount, fields.Length);
 			}
 			i++;
 		}
 		// Sized as columns by rows, each one larger than needed, so cells past the end of a short
 		// row stay null.
-		string[,] array3 = new string[num + 1, array.Length + 1];
+		string[,] grid = new string[columnCount + 1, lines.Length + 1];
 		int j = 0;
-		while (j < array.Length) {
-			string[] array4 = SplitCsvLine (array [j], useCommas);
+		while (j < lines.Length) {
+			string[] fields = SplitCsvLine (lines [j], useCommas);
 			int k = 0;
-			while (k < array4.Length) {
-				array3 [k, j] = array4 [k];
+			while (k < fields.Length) {
+				grid [k, j] = fields [k];
 				// A doubled quote inside a quoted field stands for one quote character.
-				array3 [k, j] = array3 [k, j].Replace ("\"\"", "\"");
+				grid [k, j] = grid [k, j].Replace ("\"\"", "\"");
 				k++;
 			}
 			j++;
 		}
-		return array3;
+		return grid;
 	}
 
 	public static string[] SplitCsvLine (string line, bool useCommas)

@@ -59,16 +59,16 @@ public class CoreUser : MonoBehaviour
 
     private IEnumerator ParseStatsData(DataSnapshot data)
     {
-        string y;
+        string songPath;
 
-        foreach (Item s in RemoteFilesData.instance.songList.Values)
+        foreach (Item song in RemoteFilesData.instance.songList.Values)
         {
-            y = s.path;
+            songPath = song.path;
             // For each known song path, copies the score stored under scores/<path> into the local
             // best score.
-            if (data.Child("scores").Child(y).Value != null) // score is not null
+            if (data.Child("scores").Child(songPath).Value != null) // score is not null
             {
-                CoreData.SetBestScore(int.Parse(data.Child("scores").Child(y).Value.ToString()), y); // update local Data from FireBase
+                CoreData.SetBestScore(int.Parse(data.Child("scores").Child(songPath).Value.ToString()), songPath); // update local Data from FireBase
             }
         }
 
@@ -99,8 +99,7 @@ public class CoreUser : MonoBehaviour
     {
         if (FB.IsLoggedIn)
         {
-            AccessToken accessToken = AccessToken.CurrentAccessToken;
-            FacebookLoginFireBase(accessToken.TokenString);
+            FacebookLoginFireBase(AccessToken.CurrentAccessToken.TokenString);
         }
         else
         {
@@ -242,17 +241,17 @@ public class CoreUser : MonoBehaviour
         {
             user.scores = new Dictionary<string, int>();
             int total = 0;
-            foreach (Item s in RemoteFilesData.instance.songList.Values)
+            foreach (Item song in RemoteFilesData.instance.songList.Values)
             {
-                SONGTYPE type = CoreData.GetSongType(s.path, s.type);
+                SONGTYPE type = CoreData.GetSongType(song.path, song.type);
                 // Only OPEN songs with a positive best score are uploaded, keyed by board id.
                 // "Total" is their sum: scores of 120 and 80 give Total 200.
                 if (type == SONGTYPE.OPEN) // Voi cac bai OPEN moi up diem
                 {
-                    int score = CoreData.GetBestScore(s.path);
+                    int score = CoreData.GetBestScore(song.path);
                     if (score > 0)
                     {
-                        user.scores[Util.SongToBoardId(s.path)] = score;
+                        user.scores[Util.SongToBoardId(song.path)] = score;
                         total += score;
                     }
                 }
@@ -398,24 +397,24 @@ public class CoreUser : MonoBehaviour
     /// </summary>
     public List<UserEntry> GetFriendList(string boardId)
     {
-        List<UserEntry> ranks = new List<UserEntry>();
+        List<UserEntry> rankedEntries = new List<UserEntry>();
         if (user != null && user.scores != null && user.scores.ContainsKey(boardId))
         {
-            ranks.Add(user);
+            rankedEntries.Add(user);
         }
         for (int i = 0; i < friendList.Count; i++)
         {
             if (friendList[i].scores != null && friendList[i].scores.ContainsKey(boardId))
             {
-                ranks.Add(friendList[i]);
+                rankedEntries.Add(friendList[i]);
             }
         }
-        ranks.Sort((x, y) => -1 * x.scores[boardId].CompareTo(y.scores[boardId]));
-        for (int i = 0; i < ranks.Count; i++)
+        rankedEntries.Sort((x, y) => -1 * x.scores[boardId].CompareTo(y.scores[boardId]));
+        for (int i = 0; i < rankedEntries.Count; i++)
         {
-            ranks[i].ranks[boardId] = i + 1;
+            rankedEntries[i].ranks[boardId] = i + 1;
         }
-        return ranks;
+        return rankedEntries;
     }
 
     void OnApplicationPause(bool pauseStatus)

@@ -319,10 +319,10 @@ public class UserEntry
                         switch (pair.Key)
                         {
                             case "diamonds":
-                                int num = 0;
-                                if (int.TryParse(pair.Value.ToString(), out num))
+                                int diamonds = 0;
+                                if (int.TryParse(pair.Value.ToString(), out diamonds))
                                 {
-                                    CoreData.instance.SetDiamonds(num);
+                                    CoreData.instance.SetDiamonds(diamonds);
                                 }
                                 break;
                             case "noads":
@@ -371,10 +371,10 @@ public class UserEntry
     /// </summary>
     private void DataUpdate_Int(KeyValuePair<string, object> pair)
     {
-        int num = 0;
-        if (int.TryParse(pair.Value.ToString(),out num))
+        int value = 0;
+        if (int.TryParse(pair.Value.ToString(),out value))
         {
-            PlayerPrefs.SetInt(pair.Key, num);
+            PlayerPrefs.SetInt(pair.Key, value);
         }
     }
 }
