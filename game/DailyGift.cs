@@ -89,11 +89,11 @@ public class DailyGift : PopupUI
     private void Prepare()
     {
         activedDay = GetActiveDay();
-        int num = Configuration.GetDailyGiftNumber();
+        int lastClaimedDay = Configuration.GetDailyGiftNumber();
         if (activedDay == 0)
         {
             // A fresh cycle shows no earlier days as received, whatever number is stored.
-            num = -1;
+            lastClaimedDay = -1;
         }
         if (activedDay == -1)
         {
@@ -105,7 +105,7 @@ public class DailyGift : PopupUI
             claimBtn.SetActive(value: true);
         }
         // Days 0 to the stored number are marked received; -1 or less marks none.
-        for (int i = 0; i <= num; i++)
+        for (int i = 0; i <= lastClaimedDay; i++)
         {
             ReceivedDay(i);
         }
@@ -114,33 +114,33 @@ public class DailyGift : PopupUI
     public static int GetActiveDay()
     {
         int result = -1;
-        DateTime dateTime = DateTime.Parse(Configuration.GetDailyGiftDate());
+        DateTime claimDate = DateTime.Parse(Configuration.GetDailyGiftDate());
         // Whole days since the last claim, counted from that day's midnight.
-        int num = (int)(DateTime.Now - dateTime.Date).TotalDays;
+        int daysPassed = (int)(DateTime.Now - claimDate.Date).TotalDays;
         // A stored date in the future counts as claimed today.
-        if (dateTime > DateTime.Now)
+        if (claimDate > DateTime.Now)
         {
-            dateTime = DateTime.Now;
-            num = 0;
+            claimDate = DateTime.Now;
+            daysPassed = 0;
         }
-        if (num > 1)
+        if (daysPassed > 1)
         {
             // A missed day resets the cycle: number -2 and yesterday's date, so day 0 becomes
             // claimable now.
             Configuration.SetDailyGift(-2, DateTime.Now.AddDays(-1.0).ToString());
             result = 0;
         }
-        else if (num == 1)
+        else if (daysPassed == 1)
         {
-            int num2 = Configuration.GetDailyGiftNumber() + 1;
-            if (num2 < 0)
+            int nextDay = Configuration.GetDailyGiftNumber() + 1;
+            if (nextDay < 0)
             {
                 // The stored -2 from a reset becomes -1 here, and is then clamped to day 0.
-                num2 = 0;
+                nextDay = 0;
             }
-            if (num2 < 5)
+            if (nextDay < 5)
             {
-                result = num2;
+                result = nextDay;
             }
             else
             {
@@ -161,30 +161,30 @@ public class DailyGift : PopupUI
             int value = 0;
             if (gift == "B")
             {
-                List<int> list = new List<int>();
+                List<int> lockedBalls = new List<int>();
                 // Index 0 is skipped, so it is never given as a gift.
                 for (int i = 1; i < CoreData.instance.ballGradient.Length; i++)
                 {
                     if (!CoreData.IsOpenBall(i))
                     {
-                        list.Add(i);
+                        lockedBalls.Add(i);
                     }
                 }
                 // When every ball is already open, the ball price is paid out in diamonds instead.
-                if (list.Count == 0)
+                if (lockedBalls.Count == 0)
                 {
                     value = RemoteCfg.GetInt(RemoteCfg.Key.Price_Ball);
                     TopBar.instance.UpdateDiamond(value, Income_Type.DAILY_GIFT);
                 }
                 else
                 {
-                    ballActiveID = list[UnityEngine.Random.Range(0, list.Count)];
-                    GameObject gameObject = HomeManager.instance.ballList.ballContainer.transform.GetChild(ballActiveID).transform.GetChild(0).gameObject;
-                    GameObject gameObject2 = Instantiate(ballPreview);
-                    gameObject2.transform.SetParent(days[activedDay].transform, worldPositionStays: false);
+                    ballActiveID = lockedBalls[UnityEngine.Random.Range(0, lockedBalls.Count)];
+                    GameObject ball = HomeManager.instance.ballList.ballContainer.transform.GetChild(ballActiveID).transform.GetChild(0).gameObject;
+                    GameObject ballIcon = Instantiate(ballPreview);
+                    ballIcon.transform.SetParent(days[activedDay].transform, worldPositionStays: false);
                     CoreData.SetOpenBall(ballActiveID, -1, achievement: true);
-                    gameObject2.GetComponent<Image>().sprite = gameObject.GetComponent<Image>().sprite;
-                    gameObject2.transform.GetChild(0).GetComponent<ParticleSystem>().Play();
+                    ballIcon.GetComponent<Image>().sprite = ball.GetComponent<Image>().sprite;
+                    ballIcon.transform.GetChild(0).GetComponent<ParticleSystem>().Play();
                     days[activedDay].transform.Find("Item/Ball").gameObject.SetActive(value: false);
                     diamonEffect.SetActive(value: true);
                 }
@@ -194,11 +194,11 @@ public class DailyGift : PopupUI
                 songActive = CoreData.instance.GetRandomSong();
                 if (songActive != null)
                 {
-                    GameObject gameObject3 = Instantiate(songPreview);
-                    gameObject3.transform.SetParent(days[activedDay].transform, worldPositionStays: false);
+                    GameObject songIcon = Instantiate(songPreview);
+                    songIcon.transform.SetParent(days[activedDay].transform, worldPositionStays: false);
                     CoreData.instance.SetOpenSong(songActive.path, -1, achievement: true);
-                    gameObject3.transform.Find("Text").GetComponent<Text>().text = songActive.name;
-                    gameObject3.transform.GetChild(0).GetComponent<ParticleSystem>().Play();
+                    songIcon.transform.Find("Text").GetComponent<Text>().text = songActive.name;
+                    songIcon.transform.GetChild(0).GetComponent<ParticleSystem>().Play();
                     days[activedDay].transform.Find("Item/Song").gameObject.SetActive(value: false);
                     diamonEffect.SetActive(value: true);
                 }

@@ -231,27 +231,27 @@ public class DevInfo : PopupUI
     {
         SoundManager.instance.PlayGameButton();
         transform.Find("Details").gameObject.SetActive(true);
-        string text = string.Empty;
+        string details = string.Empty;
         Array values = Enum.GetValues(typeof(RemoteCfg.Key));
         {
             foreach (RemoteCfg.Key item in values)
             {
                 if (RemoteCfg.instance.RemoteDict.ContainsKey(item))
                 {
-                    string text2 = RemoteCfg.instance.RemoteDict[item].ToString();
+                    string settingValue = RemoteCfg.instance.RemoteDict[item].ToString();
                     // Long values are cut to 300 characters so the text box stays readable.
-                    if (text2.Length > 300)
+                    if (settingValue.Length > 300)
                     {
-                        text = text + item.ToString() + ": <color='#FF0000'>" + text2.Substring(0, 300) + "...</color>\n";
+                        details = details + item.ToString() + ": <color='#FF0000'>" + settingValue.Substring(0, 300) + "...</color>\n";
                     }
                     else
                     {
-                        text = text + item.ToString() + ": <color='#FF0000'>" + text2 + "</color>\n";
+                        details = details + item.ToString() + ": <color='#FF0000'>" + settingValue + "</color>\n";
                     }
                 }
             }
         }
-        transform.Find("Details/Scroll View/Viewport/Content/Text").GetComponent<Text>().text = text;
+        transform.Find("Details/Scroll View/Viewport/Content/Text").GetComponent<Text>().text = details;
     }
 
     public void CloseDetails()

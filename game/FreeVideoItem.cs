@@ -37,13 +37,13 @@ public class FreeVideoItem : MonoBehaviour
 	{
 		if (type == FREEVIDEO_TYPE.HOURLY)
 		{
-			DateTime date1 = DateTime.Parse(Configuration.GetGiftTime("hourlygift_time"));
-			double timeNow = (DateTime.Now - date1).TotalSeconds;
+			DateTime giftTime = DateTime.Parse(Configuration.GetGiftTime("hourlygift_time"));
+			double elapsed = (DateTime.Now - giftTime).TotalSeconds;
 			// 30-minute cooldown; e.g. 125 s left shows 02 : 05.
-			double showTime = 30 * 60 - timeNow;
-			if (showTime > 0)
+			double secondsLeft = 30 * 60 - elapsed;
+			if (secondsLeft > 0)
 			{
-				text.text = String.Format(TIMEFORMAT, (int)(showTime / 60), (int)(showTime % 60));
+				text.text = String.Format(TIMEFORMAT, (int)(secondsLeft / 60), (int)(secondsLeft % 60));
 				giftImg.color = giftColorInactive;
 			}
 			else
@@ -89,7 +89,7 @@ public class FreeVideoItem : MonoBehaviour
 		SoundManager.instance.PlayGameButton();
 		// An active "Play" child means the item is already unlocked, so tapping plays instead of
 		// showing an ad.
-		bool isWatchVideo = transform.Find("Play").gameObject.activeSelf;
+		bool isUnlocked = transform.Find("Play").gameObject.activeSelf;
 
 
 		Dictionary<string, object> fireValue;
@@ -110,7 +110,7 @@ public class FreeVideoItem : MonoBehaviour
 		switch (type)
 		{
 			case FREEVIDEO_TYPE.SONG:
-				if (!isWatchVideo)
+				if (!isUnlocked)
 				{
 					AdsManager.instance.ShowRewardAds(VIDEOREWARD.UNLOCKSONG);
 				}
@@ -124,7 +124,7 @@ public class FreeVideoItem : MonoBehaviour
 				}
 				break;
 			case FREEVIDEO_TYPE.BALL:
-				if (!isWatchVideo)
+				if (!isUnlocked)
 				{
 					AdsManager.instance.ShowRewardAds(VIDEOREWARD.UNLOCKBALL);
 				}
@@ -135,7 +135,7 @@ public class FreeVideoItem : MonoBehaviour
 				}
 				break;
 			case FREEVIDEO_TYPE.THEME:
-				if (!isWatchVideo)
+				if (!isUnlocked)
 				{
 					AdsManager.instance.ShowRewardAds(VIDEOREWARD.UNLOCKTHEME);
 				}

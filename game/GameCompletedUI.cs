@@ -138,16 +138,14 @@ public class GameCompletedUI : MonoBehaviour
         unlockSong.SetActive(true);
         unlockSongDesc.text = LocalizationManager.instance.GetLocalizedValue("NEW_SONG_CAN_UNLOCK");        
         int diamond = CoreData.instance.GetDiamonds();
-        Item temp;
         // The first song that is affordable and locked, or opens by video, is taken, in dictionary
         // order.
-        foreach (var pair in RemoteFilesData.instance.songList.Values)
+        foreach (var song in RemoteFilesData.instance.songList.Values)
         {
-            temp = pair;
-            SONGTYPE songType = CoreData.GetSongType(temp.path, temp.type);
-            if ((songType == SONGTYPE.LOCK && temp.diamonds <= diamond) || songType == SONGTYPE.OPEN_WITH_VIDEO)
+            SONGTYPE songType = CoreData.GetSongType(song.path, song.type);
+            if ((songType == SONGTYPE.LOCK && song.diamonds <= diamond) || songType == SONGTYPE.OPEN_WITH_VIDEO)
             {
-                nextSong = temp;
+                nextSong = song;
                 break;
             }
         }
@@ -156,23 +154,23 @@ public class GameCompletedUI : MonoBehaviour
         // lets a song with 3 stars still be picked.
         if (nextSong == null)
         {
-            string randomSong = null;
-            int stars = 4;
+            string weakestSong = null;
+            int fewestStars = 4;
             foreach (var pair in RemoteFilesData.instance.songList)
             {
                 if (pair.Key != current.path)
                 {
                     int songStars = CoreData.GetBestStars(pair.Key);
-                    if (songStars < stars)
+                    if (songStars < fewestStars)
                     {
-                        stars = songStars;
-                        randomSong = pair.Key;
+                        fewestStars = songStars;
+                        weakestSong = pair.Key;
                     }
                 }
             }
-            if (randomSong != null)
+            if (weakestSong != null)
             {
-                nextSong = RemoteFilesData.instance.songList[randomSong];
+                nextSong = RemoteFilesData.instance.songList[weakestSong];
             }
         }
 
@@ -424,9 +422,9 @@ public class GameCompletedUI : MonoBehaviour
     /// </summary>
     void UpdateDiamondStarBonus()
     {
-        int star = RemoteCfg.GetInt(RemoteCfg.Key.Diamond_StarBonus);
-        TopBar.instance.UpdateDiamond(star, Income_Type.COLLECT_STARS);
-        GameController.controller.diamond += star;
+        int bonus = RemoteCfg.GetInt(RemoteCfg.Key.Diamond_StarBonus);
+        TopBar.instance.UpdateDiamond(bonus, Income_Type.COLLECT_STARS);
+        GameController.controller.diamond += bonus;
         diamondText.text = "+" + GameController.controller.diamond.ToString();
     }
 
@@ -571,17 +569,17 @@ public class GameCompletedUI : MonoBehaviour
         // Reading pixels needs the frame to be fully rendered.
         yield return new WaitForEndOfFrame();
 
-        string path = "screenshot.png";
+        string fileName = "screenshot.png";
         try
         {
-            Texture2D ss = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
-            ss.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
-            ss.Apply();
-            string filePath = Path.Combine(Application.temporaryCachePath, path);
-            File.WriteAllBytes(filePath, ss.EncodeToPNG());
+            Texture2D screenshot = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
+            screenshot.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
+            screenshot.Apply();
+            string filePath = Path.Combine(Application.temporaryCachePath, fileName);
+            File.WriteAllBytes(filePath, screenshot.EncodeToPNG());
 
             // To avoid memory leaks
-            Destroy(ss);
+            Destroy(screenshot);
             string shareText = "What an awesome trending music game! \nVery funny, exicting, and challenge!\nCheck it Out! 👉" + Application.productName + "👈 \n#" + Application.productName.Replace(" ", string.Empty);
             shareText = shareText + " \n" + Util.GetAppUrl();
             new NativeShare().AddFile(filePath, null)

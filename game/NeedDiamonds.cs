@@ -9,7 +9,7 @@ public class NeedDiamonds : PopupUI {
     public Text title;
     VIDEOREWARD rewardType;
     Transform extra;
-    int x;
+    int moreDiamond;
 
     void Awake() {
         instance = this;
@@ -19,10 +19,10 @@ public class NeedDiamonds : PopupUI {
     /// <summary>
     /// Stores the reward type and target so Video_Click can pass them to the ad.
     /// </summary>
-    public void SetNeedMore(int x, VIDEOREWARD rewardType, Transform extra)
+    public void SetNeedMore(int moreDiamond, VIDEOREWARD rewardType, Transform extra)
     {
-        this.x = x;
-        title.text = LocalizationManager.instance.GetLocalizedValue("NEED_MORE_DIAMONDS").Replace("{0}", x.ToString());
+        this.moreDiamond = moreDiamond;
+        title.text = LocalizationManager.instance.GetLocalizedValue("NEED_MORE_DIAMONDS").Replace("{0}", moreDiamond.ToString());
         this.rewardType = rewardType;
         this.extra = extra;
     }

@@ -33,22 +33,22 @@ public class Shop : PopupUI {
             if (product != null)
             {
                 priceText.text = product.metadata.localizedPriceString;
-                string text = Regex.Replace(product.metadata.localizedTitle, @"\((.*)\)", string.Empty); //Remove (Diamond)
+                string productTitle = Regex.Replace(product.metadata.localizedTitle, @"\((.*)\)", string.Empty); //Remove (Diamond)
                 // A title of the form "Name - Label" shows the second part on a separate label.
-                string[] tTitle = text.Split('-');
-                if (tTitle.Length == 2)
+                string[] titleParts = productTitle.Split('-');
+                if (titleParts.Length == 2)
                 {
                     Transform tLabel = transform.Find("Window/Package" + i + "/Label");
                     if (tLabel != null)
                     {
                         tLabel.gameObject.SetActive(true);
-                        tLabel.GetChild(0).GetComponent<Text>().text = tTitle[1].Trim();;
+                        tLabel.GetChild(0).GetComponent<Text>().text = titleParts[1].Trim();;
                     }
-                    transform.Find("Window/Package" + i + "/Title").GetComponent<Text>().text = tTitle[0].Trim();
+                    transform.Find("Window/Package" + i + "/Title").GetComponent<Text>().text = titleParts[0].Trim();
                 }
                 else
                 {
-                    transform.Find("Window/Package" + i + "/Title").GetComponent<Text>().text = text;
+                    transform.Find("Window/Package" + i + "/Title").GetComponent<Text>().text = productTitle;
                 }
             }
         }
@@ -97,9 +97,9 @@ public class Shop : PopupUI {
         p5.transform.localPosition = Vector3.up * tY;
     }
 
-    public void SetNeedMore(int x)
+    public void SetNeedMore(int moreDiamond)
     {
-        title.text = LocalizationManager.instance.GetLocalizedValue("NEED_MORE_DIAMONDS").Replace("{0}", x.ToString());
+        title.text = LocalizationManager.instance.GetLocalizedValue("NEED_MORE_DIAMONDS").Replace("{0}", moreDiamond.ToString());
         isNeedMore = true;
     }
 
