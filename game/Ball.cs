@@ -84,7 +84,7 @@ public class Ball : MonoBehaviour
                     //position test
                     transCache.position = Util.SetPositionYZ(transCache.position, ballPosition.y - 0.2f, col.gameObject.transform.position.z);
 
-                    Platform b = Spawner.s.GetBlockByName(col.transform.parent.parent.gameObject.name);
+                    Platform block = Spawner.s.GetBlockByName(col.transform.parent.parent.gameObject.name);
                     bool isPerfect = false;
                     if (Mathf.Abs(transCache.position.x - col.transform.position.x) <= RemoteCfg.GetFloat(RemoteCfg.Key.Tile_PerfectSize))
                     {
@@ -111,7 +111,7 @@ public class Ball : MonoBehaviour
                     }
                     GameController.controller.score++;
                     TopBar.instance.UpdateScore(GameController.controller.score);
-                    b.Hit(perfectCount);
+                    block.Hit(perfectCount);
                     if (perfectCount >= RemoteCfg.GetInt(RemoteCfg.Key.Tile_PerfectTrigger))
                     {
                         Spawner.s.ChangeBlockSize(perfectCount);
@@ -137,7 +137,6 @@ public class Ball : MonoBehaviour
                 //get diamond
                 SoundManager.instance.PlayDiamond();
                 brokenEffect.transform.position = transCache.position;
-                ParticleSystem.MainModule main = brokenEffect.main;
                 brokenEffect.gameObject.SetActive(true);
                 brokenEffect.Play();
                 col.transform.parent.parent.gameObject.SetActive(false);

@@ -5,7 +5,7 @@ public class HandEffect : MonoBehaviour
 {
     public ParticleSystem left, right;
     ParticleSystem.EmissionModule leftEmi, rightEmi;
-    private float x;
+    private float lastX;
     private void Start()
     {
         leftEmi = left.emission;
@@ -15,7 +15,7 @@ public class HandEffect : MonoBehaviour
     {
         if (left.isPlaying)
         {
-            if (this.transform.position.x - x > 0)
+            if (this.transform.position.x - lastX > 0)
             {
                 leftEmi.rateOverTime = 0;
                 rightEmi.rateOverTime = 1.8f;
@@ -25,7 +25,7 @@ public class HandEffect : MonoBehaviour
                 leftEmi.rateOverTime = 1.8f;
                 rightEmi.rateOverTime = 0;
             }
-            x = this.transform.position.x;
+            lastX = this.transform.position.x;
         }
     }
 }

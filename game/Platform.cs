@@ -238,7 +238,7 @@ public class Platform : MonoBehaviour {
 		container = transform.Find("Container");
 	}
 
-	public void Moving(bool isMoving, int movingtype = 0, bool fw = false, bool isPingPong = false) {
+	public void Moving(bool isMoving, int movingtype = 0, bool isForward = false, bool isPingPong = false) {
 		// Clones never slide. Only their fire alpha shows the moving state: 0.7 when moving, 0.35
 		// when still.
 		if (isClone) {
@@ -254,7 +254,7 @@ public class Platform : MonoBehaviour {
 			isMoving = false;
 		}
 		this.isMoving = isMoving;
-		forward = fw;
+		forward = isForward;
 		// movingTime is divided by the ball's time scale, so a faster ball means faster tile
 		// sweeps. Ball.b.timeScale must not be zero.
 		movingTime = RemoteCfg.GetFloat(RemoteCfg.Key.Tile_MovingTime) / Ball.b.timeScale;
@@ -408,8 +408,7 @@ public class Platform : MonoBehaviour {
                 // The sink runs at 7x per second, about 0.14 s. Height is curve(sinkTime) *
                 // Tile_Sag, which overwrites y while it runs.
                 sinkTime -= Time.deltaTime * 7f;
-                float s = curve.Evaluate(sinkTime) * sag;
-                tempPos.y = s;
+                tempPos.y = curve.Evaluate(sinkTime) * sag;
             }
 			if (RemoteCfg.GetBool (RemoteCfg.Key.Enable_NeonTiles)) {
 				// Scale z and the container offset grow with distance ahead of the camera: 10
@@ -599,17 +598,17 @@ public class Platform : MonoBehaviour {
 			// a trigger of 2 gives 4 particles.
 			psMain.maxParticles = perfectCount - perfectTrigger;
 			if (Spawner.s.themeId != 8) {
-				ParticleSystem.MinMaxCurve curve = psSize.size;
+				ParticleSystem.MinMaxCurve sizeCurve = psSize.size;
 				// The burst size grows with the streak: 1 particle gives 3x, 2 give 3.5x, 3 or
 				// more give 4x.
 				if (psMain.maxParticles == 1) {
-					curve.curveMultiplier = 3f;
+					sizeCurve.curveMultiplier = 3f;
 				} else if (psMain.maxParticles == 2) {
-					curve.curveMultiplier = 3.5f;
+					sizeCurve.curveMultiplier = 3.5f;
 				} else {
-					curve.curveMultiplier = 4f;
+					sizeCurve.curveMultiplier = 4f;
 				}
-				psSize.size = curve;
+				psSize.size = sizeCurve;
 			}
 			ps.Play ();
 			

@@ -175,14 +175,14 @@ public class Spawner : MonoBehaviour, GameSubscriber
             delayTime -= jumpTime;
         }
 
-        GameObject stepObjectClone = Platform.GetDefault();
+        GameObject platformPrefab = Platform.GetDefault();
 
         blockList = new List<Platform>();
         cloneList = new List<Platform>();
 
         for (int i = 0; i < blockTotal; ++i)
         {
-            Platform bl = Instantiate<GameObject>(stepObjectClone).transform.GetComponent<Platform>();
+            Platform bl = Instantiate<GameObject>(platformPrefab).transform.GetComponent<Platform>();
 
             bl.Make();
 
@@ -191,7 +191,7 @@ public class Spawner : MonoBehaviour, GameSubscriber
 
         for (int i = 0; i < cloneTotal; ++i)
         {
-            Platform bl = Instantiate<GameObject>(stepObjectClone).transform.GetComponent<Platform>();
+            Platform bl = Instantiate<GameObject>(platformPrefab).transform.GetComponent<Platform>();
 
             bl.Make(true);
             bl.SetOrdering(true);
@@ -206,7 +206,7 @@ public class Spawner : MonoBehaviour, GameSubscriber
         float deltaSize = blockScale.z * blockDefSize / blockScale.x;
         blockScale = Util.SetPositionXZ(blockScale, blockDefSize, deltaSize);
 
-        blockPosition = stepObjectClone.transform.position;
+        blockPosition = platformPrefab.transform.position;
 
         // Platforms stop growing once their x scale reaches the widest lateral offset plus the
         // starting width.
@@ -575,22 +575,22 @@ public class Spawner : MonoBehaviour, GameSubscriber
             {
                 if (!Mathf.Approximately(position.x, mapPosXs[i]))
                 {
-                    int sameIndex;
-                    for (sameIndex = 0; sameIndex < cloneList.Count; sameIndex++)
+                    int freeIndex;
+                    for (freeIndex = 0; freeIndex < cloneList.Count; freeIndex++)
                     {
-                        if (!cloneList[sameIndex].gameObject.activeSelf) break;
+                        if (!cloneList[freeIndex].gameObject.activeSelf) break;
                     }
-                    if (sameIndex >= cloneList.Count) continue;
+                    if (freeIndex >= cloneList.Count) continue;
                     Vector3 newPosition = position;
                     newPosition.x = mapPosXs[i];
-                    cloneList[sameIndex].transform.position = newPosition;
-                    cloneList[sameIndex].gameObject.SetActive(true);
-                    cloneList[sameIndex].Moving(isMoving, tempType, randomDirect, (gamePlay != GAME_PLAY.NORMAL));
-                    cloneList[sameIndex].FlyEffect();
+                    cloneList[freeIndex].transform.position = newPosition;
+                    cloneList[freeIndex].gameObject.SetActive(true);
+                    cloneList[freeIndex].Moving(isMoving, tempType, randomDirect, (gamePlay != GAME_PLAY.NORMAL));
+                    cloneList[freeIndex].FlyEffect();
 
                     if (isMoving)
                     {
-                        bl.AddFakeTiles(cloneList[sameIndex].gameObject);
+                        bl.AddFakeTiles(cloneList[freeIndex].gameObject);
                     }
                 }
             }
@@ -606,12 +606,12 @@ public class Spawner : MonoBehaviour, GameSubscriber
                     break;
                 }
             }
-            int sameIndex;
-            for (sameIndex = 0; sameIndex < cloneList.Count; sameIndex++)
+            int freeIndex;
+            for (freeIndex = 0; freeIndex < cloneList.Count; freeIndex++)
             {
-                if (!cloneList[sameIndex].gameObject.activeSelf) break;
+                if (!cloneList[freeIndex].gameObject.activeSelf) break;
             }
-            if (sameIndex < cloneList.Count)
+            if (freeIndex < cloneList.Count)
             {
                 Vector3 newPositionReplace = position;
                 // GRID2 adds one fake: the centre lane when the real tile is on a side, otherwise
@@ -635,14 +635,14 @@ public class Spawner : MonoBehaviour, GameSubscriber
                         newPositionReplace.x = mapPosXs[2];
                     }
                 }
-                cloneList[sameIndex].transform.position = newPositionReplace;
-                cloneList[sameIndex].gameObject.SetActive(true);
-                cloneList[sameIndex].Moving(isMoving, tempType, randomDirect, (gamePlay != GAME_PLAY.NORMAL));
-                cloneList[sameIndex].FlyEffect();
+                cloneList[freeIndex].transform.position = newPositionReplace;
+                cloneList[freeIndex].gameObject.SetActive(true);
+                cloneList[freeIndex].Moving(isMoving, tempType, randomDirect, (gamePlay != GAME_PLAY.NORMAL));
+                cloneList[freeIndex].FlyEffect();
 
                 if (isMoving)
                 {
-                    bl.AddFakeTiles(cloneList[sameIndex].gameObject);
+                    bl.AddFakeTiles(cloneList[freeIndex].gameObject);
                 }
             }
         }
@@ -798,9 +798,9 @@ public class Spawner : MonoBehaviour, GameSubscriber
             // Themes 1 and 2 skip the scenery sprites, so colorySprites keeps its previous list.
             if (themeId != 1 && themeId != 2)
             {
-                int num = cloneTrees.transform.GetChild(0).childCount;
+                int treeCount = cloneTrees.transform.GetChild(0).childCount;
                 colorySprites = new List<SpriteRenderer>();
-                for (int i = 0; i < num; i++)
+                for (int i = 0; i < treeCount; i++)
                 {
                     colorySprites.Add(cloneTrees.transform.GetChild(0).GetChild(i).GetComponent<SpriteRenderer>());
                     colorySprites.Add(cloneTrees.transform.GetChild(1).GetChild(i).GetComponent<SpriteRenderer>());
@@ -1060,9 +1060,9 @@ public class Spawner : MonoBehaviour, GameSubscriber
         // Growth per frame is scaled by deltaTime against a 0.2 s target. The final size is set at
         // once from this rate, while the visible tiles grow frame by frame.
         float delta = RemoteCfg.GetFloat(RemoteCfg.Key.Tile_DeltaSize) * Time.deltaTime / 0.2f;
-        Vector3 rt = new Vector3(1f, 0f, blockScaleCurrent.z / blockScaleCurrent.x) * delta;
+        Vector3 scaleStep = new Vector3(1f, 0f, blockScaleCurrent.z / blockScaleCurrent.x) * delta;
 
-        float tempDelTa = RemoteCfg.GetFloat(RemoteCfg.Key.Tile_DeltaSize);
+        float remainingDelta = RemoteCfg.GetFloat(RemoteCfg.Key.Tile_DeltaSize);
 
         // The size changes only if one more step stays between the minimum and maximum tile size.
         // Otherwise nothing happens.
@@ -1071,11 +1071,11 @@ public class Spawner : MonoBehaviour, GameSubscriber
         {
             if (perfectCount > 0)
             {
-                blockScaleCurrent += rt * 0.2f / Time.deltaTime;
+                blockScaleCurrent += scaleStep * 0.2f / Time.deltaTime;
             }
             else
             {
-                blockScaleCurrent -= rt * 0.2f / Time.deltaTime;
+                blockScaleCurrent -= scaleStep * 0.2f / Time.deltaTime;
             }
         }
         else
@@ -1083,20 +1083,20 @@ public class Spawner : MonoBehaviour, GameSubscriber
             yield break;
         }
 
-        while (tempDelTa > 0)
+        while (remainingDelta > 0)
         {
-            tempDelTa -= delta;
+            remainingDelta -= delta;
             foreach (Platform bl in blockList)
             {
                 if (bl.sq.transform.localScale.x < scaleTextSize.x)
                 {
                     if (perfectCount > 0)
                     {
-                        bl.sq.transform.localScale += rt;
+                        bl.sq.transform.localScale += scaleStep;
                     }
                     else
                     {
-                        bl.sq.transform.localScale -= rt;
+                        bl.sq.transform.localScale -= scaleStep;
                     }
                 }
             }
@@ -1105,11 +1105,11 @@ public class Spawner : MonoBehaviour, GameSubscriber
             {
                 if (perfectCount > 0)
                 {
-                    bl.sq.transform.localScale += rt;
+                    bl.sq.transform.localScale += scaleStep;
                 }
                 else
                 {
-                    bl.sq.transform.localScale -= rt;
+                    bl.sq.transform.localScale -= scaleStep;
                 }
             }
             yield return null;
@@ -1320,11 +1320,11 @@ public class Spawner : MonoBehaviour, GameSubscriber
 
     public void ClearClone(float z)
     {
-        foreach (Platform cl in cloneList)
+        foreach (Platform clone in cloneList)
         {
-            if (Mathf.Approximately(cl.transform.position.z, z))
+            if (Mathf.Approximately(clone.transform.position.z, z))
             {
-                StartCoroutine(cl.Hide());
+                StartCoroutine(clone.Hide());
             }
         }
     }

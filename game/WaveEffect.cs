@@ -67,20 +67,20 @@ public class WaveEffect : MonoBehaviour
             timeCount -= Time.deltaTime;
 
             // Triangle ramp over one second: 0 at the ends, 1 at the middle.
-            float a = 1 - Mathf.Abs(1 - (timeCount / max) * 2);
+            float ramp = 1 - Mathf.Abs(1 - (timeCount / max) * 2);
             if (item1.Value != null)
             {
-                item1.Value.fillAmount = a * amount1;
+                item1.Value.fillAmount = ramp * amount1;
             }
 
             if (item2.Value != null)
             {
-                item2.Value.fillAmount = a * amount2;
+                item2.Value.fillAmount = ramp * amount2;
             }
 
             if (item3.Value != null)
             {
-                item3.Value.fillAmount = a * amount3;
+                item3.Value.fillAmount = ramp * amount3;
             }
 
             yield return null;
