@@ -8,7 +8,7 @@ using System.Collections.Generic;
 public class AudioPlayer : MonoBehaviour
 {
 	/// <summary>
-	/// Per-clip and per-channel state: id is the SoundPool sound id in the dictionary and the
+	/// Per-clip and per-channel state: id is the SoundPool sound id in clips and the
 	/// stream id in a channel slot (0 means none); time is the clip length or seconds left.
 	/// </summary>
 	struct AudioPlayerData
@@ -20,7 +20,7 @@ public class AudioPlayer : MonoBehaviour
 	
 	static AudioPlayer instance = null;
 	
-	static Dictionary<string, AudioPlayerData> dictionary = null;
+	static Dictionary<string, AudioPlayerData> clips = null;
 	static AudioPlayerData[] streams = null;
 
 	static AndroidJavaObject androidSoundPool = null;
@@ -55,15 +55,15 @@ public class AudioPlayer : MonoBehaviour
 	
 	void Initialize()
 	{
-		dictionary = new Dictionary<string, AudioPlayerData>();
+		clips = new Dictionary<string, AudioPlayerData>();
 		streams = new AudioPlayerData[numChannels];
 		
 		int maxStreams = numChannels;
-		int srcQuality = 3;
-		int defaultPriority = 0;
+		int streamType = 3;
+		int srcQuality = 0;
 		// SoundPool(maxStreams, streamType, srcQuality) is the legacy constructor, so the second
 		// argument is taken as a stream type and the third as quality.
-		androidSoundPool = new AndroidJavaObject("android.media.SoundPool", maxStreams, srcQuality, defaultPriority);
+		androidSoundPool = new AndroidJavaObject("android.media.SoundPool", maxStreams, streamType, srcQuality);
 		
 		androidMediaPlayer = new AndroidJavaObject("android.media.MediaPlayer");
 	}
@@ -90,7 +90,7 @@ public class AudioPlayer : MonoBehaviour
 		}
 		
 		streams = null;
-		dictionary = null;
+		clips = null;
 	}
 	
 	void Update()
@@ -124,7 +124,7 @@ public class AudioPlayer : MonoBehaviour
 	{
 		// Duplicate names are ignored, so a clip is loaded at most once; Load does nothing after
 		// EndLoad releases the player.
-		if (androidSoundPool != null && androidMediaPlayer != null && !dictionary.ContainsKey(name))
+		if (androidSoundPool != null && androidMediaPlayer != null && !clips.ContainsKey(name))
 		{
 			using (AndroidJavaClass cls = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
 			{
@@ -159,7 +159,7 @@ public class AudioPlayer : MonoBehaviour
 								data.id = id;
 								data.time = time;
 								data.flag = true;
-								dictionary.Add(name, data);
+								clips.Add(name, data);
 							}
 						}
 					}
@@ -177,9 +177,9 @@ public class AudioPlayer : MonoBehaviour
 			Stop(channel);
 
 			AudioPlayerData data;
-			if (Configuration.instance.SoundIsOn() && dictionary.TryGetValue(name, out data) && data.flag)
+			if (Configuration.instance.SoundIsOn() && clips.TryGetValue(name, out data) && data.flag)
 			{
-				int soundId = 0;
+				int priority = 0;
 				int loopInt;
 				if (loop)
 				{
@@ -192,7 +192,7 @@ public class AudioPlayer : MonoBehaviour
 					loopInt = 0;
 				}
 				float rate = 1.0f;
-				int streamId = androidSoundPool.Call<int>("play", data.id, volume, volume, soundId, loopInt, rate);
+				int streamId = androidSoundPool.Call<int>("play", data.id, volume, volume, priority, loopInt, rate);
 				if (streamId != 0)
 				{
 					streams[channel].id = streamId;

@@ -48,8 +48,6 @@ public class CoreData : MonoBehaviour
 
     public Item GetCurrentSong()
     {
-        Item item = default(Item);
-
         // Order: the saved local song, then the saved remote song. With no saved remote id, the
         // first OPEN song is used, then any local song.
         string songid = PlayerPrefs.GetString("current_song", null);
@@ -59,18 +57,16 @@ public class CoreData : MonoBehaviour
         }
         if (!RemoteFilesData.instance.songList.ContainsKey(songid))
         {
-            foreach (Item _item in RemoteFilesData.instance.songList.Values)
+            foreach (Item song in RemoteFilesData.instance.songList.Values)
             {
-                if (_item.type == SONGTYPE.OPEN.ToString())
+                if (song.type == SONGTYPE.OPEN.ToString())
                 {
-                    item = _item;
-                    return item;
+                    return song;
                 }
             }
-            foreach (Item _item in RemoteFilesData.instance.localSongList.Values)
+            foreach (Item song in RemoteFilesData.instance.localSongList.Values)
             {
-                item = _item;
-                return item;
+                return song;
             }
         }
         return RemoteFilesData.instance.songList[songid];
@@ -82,15 +78,15 @@ public class CoreData : MonoBehaviour
     /// </summary>
     public Item GetRandomSong()
     {
-        int open = 0;
+        int lockedCount = 0;
         int rand = Random.Range(2, 6);
 
         foreach (Item item in RemoteFilesData.instance.songList.Values)
         {
             if (GetSongType(item.path, item.type) == SONGTYPE.LOCK)
             {
-                open++;
-                if (open == rand)
+                lockedCount++;
+                if (lockedCount == rand)
                 {
                     return item;
                 }
@@ -141,7 +137,7 @@ public class CoreData : MonoBehaviour
         if (!RemoteFilesData.instance.IsLocalSong(songid))
         {
             // The total is read through GetBestScore, so it is stored under the key
-            // "bestscorebestscoreTotal", while line 579 writes "bestscoreTotal".
+            // "bestscorebestscoreTotal", while the SetInt below writes "bestscoreTotal".
             int scoreTotal = GetBestScore("bestscoreTotal");
             if (scoreTotal == 0)
             {

@@ -65,8 +65,8 @@ public class FileSelectorItem : MonoBehaviour
 		 System.IO.FileInfo[] files = rootDirectory.GetFiles();
 		 for (int i = 0; i < files.Length; i++)
 		 {
-			 string[] list = files[i].Name.Split('.');
-			 string extention = list[list.Length - 1];
+			 string[] nameParts = files[i].Name.Split('.');
+			 string extention = nameParts[nameParts.Length - 1];
 			 if (extention.ToLower() == "mp3")
 			 {
 				 Item item = new Item(files[i].FullName, files[i].Name, 120.0f, 0.0f, 0, SONGTYPE.OPEN.ToString(), 0);

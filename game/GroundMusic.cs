@@ -203,10 +203,10 @@ public class GroundMusic : MonoBehaviour
         float currentTime = 0f;
         // The step uses the frame time at the start only, so the fade length follows the first
         // frame rather than real time.
-        float deltaTime = Time.deltaTime / timer;
+        float step = Time.deltaTime / timer;
         while (currentTime < 1f)
         {
-            currentTime = currentTime + deltaTime;
+            currentTime = currentTime + step;
             audioSource.volume = Mathf.Lerp(startVolume, endVolume, currentTime);
             yield return null;
         }
@@ -230,11 +230,11 @@ public class GroundMusic : MonoBehaviour
             float startVolume = audioSource.volume;
             float endVolume = 0f;
             float currentTime = 0f;
-            float deltaTime = Time.deltaTime / timer;
+            float step = Time.deltaTime / timer;
 
             while (currentTime < 1f)
             {
-                currentTime = currentTime + deltaTime;
+                currentTime = currentTime + step;
                 audioSource.volume = Mathf.Lerp(startVolume, endVolume, currentTime);
                 yield return null;
             }

@@ -105,11 +105,11 @@ public class RemoteFilesData : MonoBehaviour
                 {
                     // The file is read from disk a second time here; noteDatas is replaced only
                     // when parsing succeeds.
-                    NoteGeneration.LoadFileContent(RemoteFilesData.LoadFileBinary(path), Difficulty.NORMAL, _resSucess => {
-                        noteDatas = _resSucess;
+                    NoteGeneration.LoadFileContent(RemoteFilesData.LoadFileBinary(path), Difficulty.NORMAL, notes => {
+                        noteDatas = notes;
 
-                    }, (_resError) => {
-                        Debug.LogError("Error:" + _resError);
+                    }, (error) => {
+                        Debug.LogError("Error:" + error);
 
                     });
                 }
@@ -413,8 +413,8 @@ public class RemoteFilesData : MonoBehaviour
             path = "Sound/" + RemoteFilesData.configFileName.Replace(".csv", "_midi");
         else
             path = "Sound/" + RemoteFilesData.configFileName.Replace(".csv", string.Empty);
-        TextAsset temp = Resources.Load(path) as TextAsset;
-        data = temp.text;
+        TextAsset asset = Resources.Load(path) as TextAsset;
+        data = asset.text;
 
         Dictionary<string, Item> tempList = CSVReader.GetConfig(data);
 
@@ -465,9 +465,9 @@ public class RemoteFilesData : MonoBehaviour
         Dictionary<string, Item> newSongLocalList = new Dictionary<string, Item>();
         newSongLocalList.Add(song.path, song);
 
-        foreach (Item valuePair in localSongList.Values)
+        foreach (Item localSong in localSongList.Values)
         {
-            newSongLocalList.Add(valuePair.path, valuePair);
+            newSongLocalList.Add(localSong.path, localSong);
         }
         localSongList = newSongLocalList;
 
@@ -526,8 +526,8 @@ public class RemoteFilesData : MonoBehaviour
 
         if (string.IsNullOrEmpty(data))
         {
-            TextAsset temp = Resources.Load(languageFileName.Replace(".csv", string.Empty)) as TextAsset;
-            data = temp.text;
+            TextAsset asset = Resources.Load(languageFileName.Replace(".csv", string.Empty)) as TextAsset;
+            data = asset.text;
         }
         return data;
     }

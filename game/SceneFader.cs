@@ -103,8 +103,7 @@ public class SceneFader : MonoBehaviour {
 
         while (t > 0) {
             t -= tSpeed;
-            float a = curve.Evaluate(t);
-            tColor.a = a;
+            tColor.a = curve.Evaluate(t);
             img.color = tColor;
             yield return null;
         }

@@ -149,10 +149,10 @@ public class SongList : MonoBehaviour
             songItem.bestScoreText.text = count + " Bài hát";
             // Price comes from store product index 6. If the store has no product yet, the price
             // text keeps its old value.
-            var p = InAppPurchaser.instance.GetProduct(6);//lay gia tu google store
-            if (p != null)
+            var product = InAppPurchaser.instance.GetProduct((int)SHOPITEM.PACKAGE);//lay gia tu google store
+            if (product != null)
             {
-                songItem.priceText.text = p.metadata.localizedPrice + "\n VND";
+                songItem.priceText.text = product.metadata.localizedPrice + "\n VND";
             }
 
             positionY += itemHeight;
@@ -189,8 +189,8 @@ public class SongList : MonoBehaviour
         bool isFirstPush = false;
         var lastPushingTimeStr = PlayerPrefs.GetString("first_open_time");
 
-        string mGameName = Application.productName;
-        string mGameDescription = LocalizationManager.instance.GetLocalizedValue("PUSH_5");
+        string gameName = Application.productName;
+        string gameDescription = LocalizationManager.instance.GetLocalizedValue("PUSH_5");
 
         bool pushHidden = false;
         // first_open_time holds the last push time. On the first run it is only stamped and a
@@ -199,8 +199,8 @@ public class SongList : MonoBehaviour
         if (string.IsNullOrEmpty(lastPushingTimeStr))
         {
             PlayerPrefs.SetString("first_open_time", System.DateTime.Now.ToString());
-            int m_NotificationIconId = 5;
-            UTNotifications.Manager.Instance.ScheduleNotification((int)(86400 * RemoteCfg.GetFloat(RemoteCfg.Key.PushNewSongDate)), mGameName, mGameDescription, m_NotificationIconId);
+            int notificationId = 5;
+            UTNotifications.Manager.Instance.ScheduleNotification((int)(86400 * RemoteCfg.GetFloat(RemoteCfg.Key.PushNewSongDate)), gameName, gameDescription, notificationId);
         }
         else if (DateTime.Parse(lastPushingTimeStr) < DateTime.Now.AddHours(-24 * RemoteCfg.GetFloat(RemoteCfg.Key.PushNewSongDate)))
         {
@@ -232,8 +232,8 @@ public class SongList : MonoBehaviour
                     if (pushHidden)//lan dau vs push song
                     {
                         UTNotifications.Manager.Instance.CancelNotification(5);
-                        int m_NotificationIconId = 5;
-                        UTNotifications.Manager.Instance.ScheduleNotification((int)(86400 * RemoteCfg.GetFloat(RemoteCfg.Key.PushNewSongDate)), mGameName, mGameDescription, m_NotificationIconId);
+                        int notificationId = 5;
+                        UTNotifications.Manager.Instance.ScheduleNotification((int)(86400 * RemoteCfg.GetFloat(RemoteCfg.Key.PushNewSongDate)), gameName, gameDescription, notificationId);
                         PlayerPrefs.SetString("first_open_time", System.DateTime.Now.ToString());
                         pushHidden = false;
                     }
