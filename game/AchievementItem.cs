@@ -25,7 +25,7 @@ public class AchievementItem : MonoBehaviour
     void Awake()
     {
         // Type 0 is treated as an unset object; only set items show a reward at wake.
-        if (obj.type != 0)
+        if (obj.type != AchievementType.NONE)
         {
             obj.UpdateDiamondFromRemote();
             diamondClaimText.text = obj.diamond.ToString();
@@ -62,7 +62,7 @@ public class AchievementItem : MonoBehaviour
             {
                 progressText.text = obj.current + "/" + obj.value;
                 // Example: 3 of 10 gives a fill of 0.3.
-                progressIcon.fillAmount = (float)obj.current / (float)obj.value;
+                progressIcon.fillAmount = (float)obj.current / obj.value;
                 statusIcon.gameObject.SetActive(true);
                 if (obj.current == obj.value)
                 {
@@ -137,13 +137,13 @@ public class AchievementItem : MonoBehaviour
 
             // The stored gift time is parsed every frame, so it must be a string DateTime.Parse
             // accepts in the current culture.
-            DateTime date1 = DateTime.Parse(Configuration.GetGiftTime(obj.type.ToString()));
+            DateTime giftTime = DateTime.Parse(Configuration.GetGiftTime(obj.type.ToString()));
 
-            int timeNow = (int)(DateTime.Now - date1).TotalSeconds;
+            int elapsedSeconds = (int)(DateTime.Now - giftTime).TotalSeconds;
 
             // Seconds left in a 24-hour cooldown; e.g. 3700 s elapsed leaves 82700 s, shown as 22
             // : 58 : 20.
-            int showTime = 24 * 60 * 60 - timeNow;
+            int showTime = 24 * 60 * 60 - elapsedSeconds;
             int h = showTime / 3600;
             int m = (showTime - h * 3600) / 60;
             int s = showTime % 60;
@@ -188,8 +188,8 @@ public class AchievementItem : MonoBehaviour
         // Text for the web tweet intent; URL-escaped below.
         string tweet = "What an awesome trending music game! \nVery funny, exicting, and challenge!\n" + "Check it Out! 👉" + Application.productName +  "👈 " + '\n' + "#" + (Application.productName).Replace(" ", string.Empty) + " #Playing #Free #Music #Game #Awesome #Fun #Trending #Trend #Evvezo";
         var url = "https://t.co/swl2VZU0Hr";
-        var mail_url = "https://twitter.com/intent/tweet?url=" + url + "&text=" + WWW.EscapeURL(tweet);
-        Application.OpenURL(mail_url);
+        var tweetUrl = "https://twitter.com/intent/tweet?url=" + url + "&text=" + WWW.EscapeURL(tweet);
+        Application.OpenURL(tweetUrl);
         // Twitter gives no callback, so the reward is granted when the app returns to the
         // foreground.
         waitReturn = true;

@@ -27,7 +27,7 @@ public class AdIronSource : AdNetwork
                 string playerprefString = "segment";
                 if (segments.Count > 0)
                 {
-                    IronSourceSegment isSegment = new IronSourceSegment();
+                    IronSourceSegment ironSourceSegment = new IronSourceSegment();
                     foreach (string s in segments)
                     {
                         if (Configuration.instance.isTutorial)
@@ -38,16 +38,16 @@ public class AdIronSource : AdNetwork
                         }
                         if (Configuration.instance.isTutorial || PlayerPrefs.GetInt(playerprefString + s, 0) == 1 || Configuration.isAdmin())
                         {
-                            isSegment.setCustom(s, "1");
+                            ironSourceSegment.setCustom(s, "1");
                             AnalyticHelper.FireString(s);
 
                         }
                     }
 
                     // A segment is sent only when at least one custom value was set.
-                    if(isSegment.customs.Count > 0)
+                    if(ironSourceSegment.customs.Count > 0)
                     {
-                        IronSource.Agent.setSegment(isSegment);
+                        IronSource.Agent.setSegment(ironSourceSegment);
                     }
 
                 }
@@ -169,7 +169,7 @@ public class AdIronSource : AdNetwork
         AdsManager.instance.InterstitialAdClosedEvent();
     }
     /// RewardedVideo
-    void RewardedVideoAdRewardedEvent(IronSourcePlacement ssp)
+    void RewardedVideoAdRewardedEvent(IronSourcePlacement placement)
     {
         AdsManager.instance.RewardedVideoAdRewardedEvent();
     }
@@ -185,7 +185,7 @@ public class AdIronSource : AdNetwork
     {
         AdsManager.instance.RewardedVideoAdShowFailedEvent(error.getDescription());
     }
-    void RewardedVideoAdClickedEvent(IronSourcePlacement ssp)
+    void RewardedVideoAdClickedEvent(IronSourcePlacement placement)
     {
         // call when rewarded ad is click and will leave game(will pause game).
         AdsManager.instance.RewardedVideoClickedEvent();

@@ -13,9 +13,9 @@ internal class Module
     }
     public static void InitAndroidCustomAPI()//请把这个方法放到打开应用时执行一次就可以了
     {
-        UnityEngine.GameObject null_Object = new UnityEngine.GameObject("AndroidCustomAPI");
-        null_Object.AddComponent<AndroidCustomAPI>();
-        UnityEngine.Object.DontDestroyOnLoad(null_Object);
+        UnityEngine.GameObject apiObject = new UnityEngine.GameObject("AndroidCustomAPI");
+        apiObject.AddComponent<AndroidCustomAPI>();
+        UnityEngine.Object.DontDestroyOnLoad(apiObject);
     }
     public static void AdShowBanner()
     {

@@ -128,7 +128,7 @@ public class AppsFlyerInit : MonoBehaviour
     /// The counter lives in PlayerPrefs under "COUNT_" + k, so it persists across launches and
     /// increases on every call. The first call returns "1".
     /// </summary>
-    private static string GetCountNumber(string k, int N = 5, int max = 15)
+    private static string GetCountNumber(string k, int bucketSize = 5, int max = 15)
     {
         int count = PlayerPrefs.GetInt("COUNT_" + k, 0);
         count++;
@@ -147,7 +147,7 @@ public class AppsFlyerInit : MonoBehaviour
                 if (count > max)
                     return "N";
                 else
-                    count = (count / N * N) + N;
+                    count = (count / bucketSize * bucketSize) + bucketSize;
             }
 
         }

@@ -41,12 +41,11 @@ public class RateUs : PopupUI
         {
             if (rateAsk || rateLater)
             {
-                foreach (var pair in RemoteFilesData.instance.songList.Values)
+                foreach (var song in RemoteFilesData.instance.songList.Values)
                 {
-                    Item temp = pair;
-                    if (CoreData.GetSongType(temp.path, temp.type) == SONGTYPE.OPEN)
+                    if (CoreData.GetSongType(song.path, song.type) == SONGTYPE.OPEN)
                     {
-                        int score = PlayerPrefs.GetInt("bestscore" + temp.path);
+                        int score = PlayerPrefs.GetInt("bestscore" + song.path);
                         if (score > RemoteCfg.GetInt(RemoteCfg.Key.RateAtScore) && rateAsk
                             || score > RemoteCfg.GetInt(RemoteCfg.Key.RateAtScore) + 100 && rateLater)
                         {

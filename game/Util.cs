@@ -51,8 +51,8 @@ public class Util : MonoBehaviour
 		GameObject ui = ShowPopUp("MessagePopup");
 		if (ui != null)
 		{
-            MessagePopup channelPopup = ui.GetComponent<MessagePopup>();
-            channelPopup.Set(msg, setFunc);
+            MessagePopup messagePopup = ui.GetComponent<MessagePopup>();
+            messagePopup.Set(msg, setFunc);
 		}
 	}
 
@@ -127,7 +127,7 @@ public class Util : MonoBehaviour
 
 		// The radius is taken from the height alone, so only square textures give a full circle.
 		// For 100x100, radius and centre are both 49.
-		float diam = sourceTex.height / 2 - 1;
+		float radius = sourceTex.height / 2 - 1;
 		float cx = sourceTex.width / 2 - 1;
 		float cy = sourceTex.height / 2 - 1;
 		Color[] sourceColors = sourceTex.GetPixels(0, 0, sourceTex.width, sourceTex.height);
@@ -140,7 +140,7 @@ public class Util : MonoBehaviour
 			int row = Mathf.FloorToInt(i / width);
 			int col = Mathf.FloorToInt(i - row * width);
 			// Pixels inside the circle keep their colour; the rest become transparent.
-			if (diam * diam >= (col - cx) * (col - cx) + (row - cy) * (row - cy))
+			if (radius * radius >= (col - cx) * (col - cx) + (row - cy) * (row - cy))
 			{
 				resultTex.SetPixel(col, row, sourceColors[i]);
 			}
